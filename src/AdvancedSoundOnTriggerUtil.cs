@@ -1,0 +1,163 @@
+using UnityEngine;
+
+/// <summary>
+/// Plays a random primary clip either once on player entry or after a random delay that starts on
+/// entry, with an optional follow-up clip and limited replays.
+/// </summary>
+public class AdvancedSoundOnTriggerUtil : MonoBehaviour
+{
+	public enum State
+	{
+		TimeBased, TriggerBased
+	}
+
+	public State state;
+
+	[Header("Primary Audio")]
+	public GameObject randomAudioSource;
+	public AudioClip[] randomAudioClips;
+	public float minTimeBeforeAudio;
+	public float maxTimeBeforeAudio;
+
+	[Space(10)]
+	[Header("Follow up Audio")]
+	public bool hasFollowUp;
+	public GameObject randomFollowUpAudioSource;
+	public AudioClip[] followUpAudioClips;
+	public float minTimeBeforeFollowUpAudio;
+	public float maxTimeBeforeFollowUpAudio;
+	
+	[Space(10)]
+	[Header("Primary Audio Reset")]
+	public bool shouldPrimaryReset;
+	public float timeBeforeReset;
+	public int amountOfTimesItShouldReset;
+
+	[Space(5)]
+	[Header("Follow Up Reset")]
+	public bool shouldFollowUpReset;
+	public int amountOfTimesFollowUpShouldReset;
+
+	private float timeBeforeTrigger;
+	private bool startCountdown;
+	private bool audioPlayed;
+
+	private float timeBeforeFollowUp;
+	private bool followUpPlayed;
+
+	private int amountOfTimesItHasReset;
+	private int amountOfTimesFollowUpHasReset;
+	private float timeLeftForReset;
+
+	private OptionsModel options;
+
+	private void Start()
+	{
+		options = ModelManager.instance.GetModel("OptionsModel") as OptionsModel;
+
+		// pick time to wait before playing
+		this.timeBeforeTrigger = Random.Range(this.minTimeBeforeAudio, this.maxTimeBeforeAudio);
+		timeLeftForReset = timeBeforeReset;
+		audioPlayed = false;
+		startCountdown = false;
+		followUpPlayed = false;
+
+		EventManager.StartListening("optionsSFXVolumeChanged", OnSoundFXVolumeChanged);
+	}
+
+	private void OnDestroy()
+	{
+		EventManager.StopListening("optionsSFXVolumeChanged", OnSoundFXVolumeChanged);
+	}
+
+	/// <summary>
+	/// Takes the volume from the options model, not from the event argument; the primary source
+	/// must be set, the follow-up one may be null.
+	/// </summary>
+	private void OnSoundFXVolumeChanged(object[] arg0)
+	{
+		randomAudioSource.GetComponent<AudioSource>().volume = options.GetSoundFXVolume();
+		if(randomFollowUpAudioSource != null) {
+			randomFollowUpAudioSource.GetComponent<AudioSource>().volume = options.GetSoundFXVolume();
+		}
+	}
+
+	private void FixedUpdate()
+	{
+		if(state == State.TimeBased)
+		{
+			if (!audioPlayed && startCountdown)
+			{
+				// Time.deltaTime inside FixedUpdate returns the fixed step, so the countdown runs
+				// in real seconds.
+				this.timeBeforeTrigger -= Time.deltaTime;
+
+				if (timeBeforeTrigger < 0)
+				{
+					this.audioPlayed = true;
+					// An empty clip array makes Random.Range(0, 0) return 0 and the index throws.
+					this.randomAudioSource.GetComponent<AudioSource>().PlayOneShot(this.randomAudioClips[Random.Range(0, this.randomAudioClips.Length)], options.GetSoundFXVolume());
+				}
+			}
+		}
+
+		if(audioPlayed && hasFollowUp && !followUpPlayed)
+		{
+			bool isPlaying = randomAudioSource.GetComponent<AudioSource>().isPlaying;
+			timeBeforeFollowUp -= Time.deltaTime;
+
+			// Waits until the primary clip ends; timeBeforeFollowUp is never reset from the
+			// inspector range, so it starts at 0 and passes below 1 at once.
+			if (!isPlaying && timeBeforeFollowUp < 1)
+			{
+				followUpPlayed = true;
+				randomFollowUpAudioSource.GetComponent<AudioSource>().PlayOneShot(followUpAudioClips[Random.Range(0, followUpAudioClips.Length)], options.GetSoundFXVolume());
+			}
+		}
+
+		if(shouldPrimaryReset)
+		{
+			// With amountOfTimesItShouldReset at 2 the primary plays at most three times: once,
+			// then after each of two resets.
+			if (audioPlayed && amountOfTimesItShouldReset > amountOfTimesItHasReset)
+			{
+				timeLeftForReset -= Time.deltaTime;
+
+				if(timeLeftForReset < 0)
+				{
+					timeBeforeTrigger = Random.Range(this.minTimeBeforeAudio, this.maxTimeBeforeAudio);
+					audioPlayed = false;
+					timeLeftForReset = timeBeforeReset;
+					amountOfTimesItHasReset++;
+				}
+			}
+		}
+
+		if(shouldFollowUpReset)
+		{
+			if (followUpPlayed && amountOfTimesFollowUpShouldReset > amountOfTimesFollowUpHasReset)
+			{
+				// Clearing followUpPlayed lets the follow-up play again once the primary has
+				// played; this does not wait for a primary reset.
+				followUpPlayed = false;
+				amountOfTimesFollowUpHasReset++;
+			}
+		}
+	}
+
+	private void OnTriggerEnter(Collider col)
+	{
+		if (col.tag == "Player" && !audioPlayed && state == State.TriggerBased)
+		{
+			audioPlayed = true;
+			randomAudioSource.GetComponent<AudioSource>().PlayOneShot(randomAudioClips[Random.Range(0, randomAudioClips.Length)], options.GetSoundFXVolume());
+		}
+
+		// Only the first player entry starts the countdown; later entries do nothing until a reset
+		// clears audioPlayed.
+		if(col.tag == "Player" && state == State.TimeBased && !startCountdown)
+		{
+			startCountdown = true;
+		}
+	}
+}

@@ -1,0 +1,14 @@
+/// <summary>
+/// Event names for the event hub; listeners must use exactly these strings.
+/// </summary>
+public class GameEventTypes
+{
+    public const string ALL_PLAYERS_READY = "gameAllPlayerReady";
+    public const string GAME_STARTED = "gameGameStarted";
+    public const string PLAYERS_SPAWNED = "gamePlayersSpawned";
+    public const string GAME_OVER = "gameGameOver";
+    public const string EXIT_GAME = "gameExitGame";
+    public const string STARTING_FROM_CHECKPOINT = "gameStartingFromCheckpoint";
+    public const string CALCULATE_PUZZLE_SOLUTION ="calculatePuzzleSolution";
+    public const string PLAY_VIDEO = "gamePlayVideo";
+}

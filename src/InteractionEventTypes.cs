@@ -1,0 +1,39 @@
+/// <summary>
+/// String event names shared by senders and listeners through EventManager.
+/// </summary>
+public class InteractionEventTypes
+{
+     private const string PREFIX = "INTERACTION_";
+     /// <summary>
+     /// Arguments: the pickup, then the BaseSnapLocation it went into.
+     /// </summary>
+     public const string SNAP_ITEM_PLACE_CONFIRMED = "INTERACTION_SNAP_ITEM_PLACE_CONFIRMED";
+     /// <summary>
+     /// The first argument is the BasePickup that was picked up.
+     /// </summary>
+     public const string ITEM_PICKEDUP = "INTERACTION_ITEM_PICKEDUP";
+
+     /// <summary>
+     /// Raised by a slot, which passes itself as the argument.
+     /// </summary>
+     public const string SNAP_ITEM_TO_POSITION = "INTERACTION_SNAP_ITEM_TO_POSITION";
+     public const string SNAP_ITEM_CONFIRMED = "INTERACTION_SNAP_ITEM_CONFIRMED";
+     /// <summary>
+     /// Raised with no arguments.
+     /// </summary>
+     public const string SNAP_ITEM_CANCELLED = "INTERACTION_SNAP_ITEM_CANCELLED";
+
+     public const string ITEM_PLACED = "INTERACTION_ITEM_PLACED";
+     public const string ITEM_DROPPED = "INTERACTION_ITEM_DROPPED";
+
+     public const string UPDATE_USE_INDICATOR = "INTERACTION_UPDATE_USE_INDICATOR";
+
+     public const string DOOR_OPEN = "INTERACTION_DOOR_OPEN";
+     public const string DOOR_CLOSE = "INTERACTION_DOOR_CLOSE";
+     public const string DOOR_LOCK = "INTERACTION_DOOR_LOCK";
+     public const string DOOR_UNLOCK = "INTERACTION_DOOR_UNLOCK";
+
+     public const string TRAP_DOOR_UNLOCK = "INTERACTION_TRAP_DOOR_UNLOCK";
+     public const string TRAP_DOOR_LOCK = "INTERACTION_TRAP_DOOR_LOCK";
+     public const string LOOKING_AT_INTERACTABLE = "INTERACTION_LOOKING_AT_INTERACTABLE";
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public class OutroTextDelayModel
+{
+    public string line;
+    public float delayFadeOut;
+    public float delayFadeIn;
+}

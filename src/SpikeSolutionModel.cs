@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SpikeSolutionModel : MonoBehaviour
+{
+    public SpikePressurePlateSlotView[] solutionSequence;
+    public Material openBookMaterial;
+}

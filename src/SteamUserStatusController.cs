@@ -1,0 +1,28 @@
+using Steamworks;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class SteamUserStatusController : MonoBehaviour
+{
+	private void Start()
+	{
+		PhotonNetwork.playerName = SteamFriends.GetPersonaName();
+		SceneManager.sceneLoaded += OnSceneLoaded;
+	}
+	private void OnDestroy()
+	{
+		SceneManager.sceneLoaded -= OnSceneLoaded;
+	}
+	private void OnSceneLoaded(Scene scene, LoadSceneMode loadMode)
+	{
+		if(scene.buildIndex != 6 && scene.buildIndex != 7)
+		{
+			SteamFriends.SetRichPresence("status", "Currently browsing the menus");
+		}
+		else
+		{
+			SteamFriends.SetRichPresence("status", "Currently ingame");
+		}
+		
+	}
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Only the base prop positions are checked.
+/// </summary>
+public class TheaterSceneThreeSolutionModel : TheaterSceneSolutionBaseModel {
+
+    public override bool CheckSolution() {
+        if (!base.CheckSolution()) {
+            return false;
+        }
+
+        return true;
+
+    }
+
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+/// <summary>
+/// Only the base prop positions are checked.
+/// </summary>
+public class TheaterSceneTwoSolutionModel : TheaterSceneSolutionBaseModel {
+
+    public override bool CheckSolution() {
+        if (!base.CheckSolution()) {
+            return false;
+        }
+        return true;
+	}
+}
