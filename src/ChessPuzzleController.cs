@@ -96,7 +96,7 @@ public class ChessPuzzleController : BasePuzzleController
     [PunRPC]
     private void ChessPuzzleAchievementsUnlocked()
     {
-        if(pModel.GetUserRole() == UserRole.Roamer) { 
+        if(pModel.GetUserRole() == (int)SpawnPointView.PLAYER_ROLE.ROLE_ONE) { 
             EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", new object[] { "CHESS_PUZZLE_ROAM" }); 
         }
         else

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Unity;
 using UnityEngine.Audio;
 using System;
 

@@ -58,7 +58,7 @@ public class DungeonPuzzleController : BasePuzzleController {
     private void DungeonAchievementsUnlocked () {
         // Each client awards by its own role: students get the roam achievement and everyone else
         // the study achievement.
-        if (pModel.GetUserRole () == PlayerInfoModel.PlayerRoles.Student) {
+        if (pModel.GetUserRole () == (int)SpawnPointView.PLAYER_ROLE.ROLE_ONE) {
             EventManager.TriggerEvent ("ACHIEVEMENT_UNLOCKED", "DUNGEON_PUZZLE_ROAM");
         } else {
             EventManager.TriggerEvent ("ACHIEVEMENT_UNLOCKED", "DUNGEON_PUZZLE_STUDY");
@@ -80,7 +80,7 @@ public class DungeonPuzzleController : BasePuzzleController {
     void EndReached (object[] arg0) {
 
         // Only a student reaching the end completes the puzzle.
-        if (pModel.GetUserRole () != PlayerInfoModel.PlayerRoles.Student) {
+        if (pModel.GetUserRole () != (int)SpawnPointView.PLAYER_ROLE.ROLE_ONE) {
             return;
         }
 

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using Mirror;
 
 public class DungeonStartingSlabView : PuzzleStartingSlabView {
 

@@ -1,5 +1,4 @@
 using System.Collections;
-using Photon;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -67,7 +67,7 @@ public class EyePuzzleController : BasePuzzleController {
 
     [PunRPC]
     private void EyePuzzleCompleted() {
-        if (pModel.GetUserRole() == (int)LevelStartData.UserRole.DUNGEON_DELVER) {
+        if (pModel.GetUserRole() == (int)SpawnPointView.PLAYER_ROLE.ROLE_ONE) {
             EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", new object[] { "EYES_PUZZLE_ROAM" });
         } else {
             EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", new object[] { "EYES_PUZZLE_STUDY" });

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Events;
-using Mirror;
 
 /// <summary>
 /// The slab starts the puzzle once, and only after a walkie-talkie pickup has been heard.

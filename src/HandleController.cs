@@ -1,4 +1,3 @@
-using Gamelogic.Grids;
 using Photon;
 using TeamUtility.IO;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using Mirror;
 using UnityEngine;
 
 public abstract class PuzzleStartingSlabView : MonoBehaviour

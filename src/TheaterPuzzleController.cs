@@ -86,7 +86,7 @@ public class TheaterPuzzleController : BasePuzzleController {
     [PunRPC]
     void TheaterAchievementsUnlocked() {
         // Achievements        
-        if(pModel.GetUserRole() == UserRole.ROAM) {
+        if(pModel.GetUserRole() == (int)SpawnPointView.PLAYER_ROLE.ROLE_ONE) {
             EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "THEATER_PUZZLE_ROAM");
         } else {
             EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "THEATER_PUZZLE_STUDY");

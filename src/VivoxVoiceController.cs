@@ -7,7 +7,6 @@ using Steamworks;
 using UnityEngine;
 using UnityEngine.Events;
 using VivoxUnity;
-using Mirror;
 
 /// <summary>
 /// Bridges Photon room events and a Vivox login session: logs in at startup, joins a voice channel

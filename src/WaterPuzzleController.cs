@@ -82,7 +82,7 @@ public class WaterPuzzleController : BasePuzzleController
 
         // Perfect play is judged only on the NAV player's client; other clients keep their own
         // flag, which stays true.
-        if (pModel.GetUserRole() == (int)PlayerInfoModel.UserRoles.NAV)
+        if (pModel.GetUserRole() == (int)SpawnPointView.PLAYER_ROLE.ROLE_TWO)
         {
             // Perfect play needs exactly as many turns as needed valves, each turn on a different
             // needed valve.
@@ -115,7 +115,7 @@ public class WaterPuzzleController : BasePuzzleController
     [PunRPC]
     private void WaterPuzzleAchievementsUnlocked()
     {
-        if (pModel.GetUserRole() == (int)PlayerInfoModel.UserRoles.ROAM)
+        if (pModel.GetUserRole() == (int)SpawnPointView.PLAYER_ROLE.ROLE_ONE)
         {
             EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "WATER_PUZZLE_ROAM");
         }

@@ -62,7 +62,7 @@ public class WaterPuzzleRaiseWaterView : MonoBehaviour
             {
                 EventManager.TriggerEvent(WaterEventTypes.OPEN_DOORS);
                 
-                if (playerInfoModel.GetUserRole() == (int)PlayerInfoModel.UserRoles.ROAM)
+                if (playerInfoModel.GetUserRole() == (int)SpawnPointView.PLAYER_ROLE.ROLE_ONE)
                 {
                     EventManager.TriggerEvent("DYNAMIC_MESH_FILTER_TOGGLE_MESH_AREAS", areasEnabledOnComplete, 0.05f);
                 }

@@ -1,0 +1,190 @@
+// Stand-in for the game engine's coroutines and yield instructions: a coroutine runs to its first yield
+// when started and resumes in the frame loop (null: next frame; WaitForSeconds: once that much frame
+// time has passed; WaitForEndOfFrame: after LateUpdate; WaitUntil/WaitWhile; nested routines).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class YieldInstruction
+    {
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float seconds;
+
+        public WaitForSeconds(float seconds)
+        {
+            this.seconds = seconds;
+        }
+    }
+
+    public class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        readonly float until;
+
+        public WaitForSecondsRealtime(float time)
+        {
+            until = Time.realtimeSinceStartup + time;
+        }
+
+        public override bool keepWaiting
+        {
+            get { return Time.realtimeSinceStartup < until; }
+        }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction
+    {
+    }
+
+    public sealed class WaitForFixedUpdate : YieldInstruction
+    {
+    }
+
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current
+        {
+            get { return null; }
+        }
+
+        public bool MoveNext()
+        {
+            return keepWaiting;
+        }
+
+        public void Reset()
+        {
+        }
+    }
+
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+
+        public WaitUntil(Func<bool> predicate)
+        {
+            this.predicate = predicate;
+        }
+
+        public override bool keepWaiting
+        {
+            get { return !predicate(); }
+        }
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+
+        public WaitWhile(Func<bool> predicate)
+        {
+            this.predicate = predicate;
+        }
+
+        public override bool keepWaiting
+        {
+            get { return predicate(); }
+        }
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool allowSceneActivation = true;
+
+        public bool isDone { get; internal set; }
+
+        public float progress
+        {
+            get { return isDone ? 1f : 0.9f; }
+        }
+    }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly MonoBehaviour owner;
+        internal readonly IEnumerator routine;
+        internal string methodName;
+        readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        object waitingOn;
+        float resumeAt;
+        internal bool done;
+        internal bool atEndOfFrame;
+        int steppedFrame = -1;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        {
+            this.owner = owner;
+            this.routine = routine;
+            this.methodName = methodName;
+            stack.Push(routine);
+        }
+
+        internal void Stop()
+        {
+            done = true;
+            owner.coroutines.Remove(this);
+        }
+
+        /// <summary>Whether the coroutine may resume now (in the normal or the end-of-frame pass).</summary>
+        internal bool Ready(bool endOfFrame)
+        {
+            if (done) return false;
+            if (atEndOfFrame != endOfFrame) return false;
+            if (!endOfFrame && steppedFrame == Time.frameCount) return false;
+            if (waitingOn is WaitForSeconds) return Time.time >= resumeAt - 1e-5f;
+            Coroutine inner = waitingOn as Coroutine;
+            if (inner != null) return inner.done;
+            AsyncOperation op = waitingOn as AsyncOperation;
+            if (op != null) return op.isDone;
+            return true;
+        }
+
+        internal void Step()
+        {
+            atEndOfFrame = false;
+            waitingOn = null;
+            steppedFrame = Time.frameCount;
+            while (!done && stack.Count > 0)
+            {
+                IEnumerator top = stack.Peek();
+                bool more;
+                try
+                {
+                    more = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    EngineLoop.Report(e);
+                    Stop();
+                    return;
+                }
+                if (done) return;
+                if (!more)
+                {
+                    stack.Pop();
+                    continue;
+                }
+                object y = top.Current;
+                IEnumerator nested = y as IEnumerator;
+                if (nested != null)
+                {
+                    stack.Push(nested);
+                    if (nested is CustomYieldInstruction) return;
+                    continue;
+                }
+                waitingOn = y;
+                WaitForSeconds wait = y as WaitForSeconds;
+                if (wait != null) resumeAt = Time.time + wait.seconds;
+                atEndOfFrame = y is WaitForEndOfFrame;
+                return;
+            }
+            Stop();
+        }
+    }
+}
