@@ -55,11 +55,6 @@ internal static class PhotonServer
         Reset();
     }
 
-    // Touching the class runs the static constructor (and hooks the reset).
-    internal static void EnsureStarted()
-    {
-    }
-
     private static void Reset()
     {
         session++;

@@ -8,11 +8,6 @@ using UnityEngine;
 
 public static class PhotonStandIn
 {
-    static PhotonStandIn()
-    {
-        PhotonServer.EnsureStarted();
-    }
-
     // RPCs this client sent to the other clients, in order.
     public static List<SentRpc> SentToOthers
     {
