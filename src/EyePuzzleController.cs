@@ -54,6 +54,7 @@ public class EyePuzzleController : BasePuzzleController {
 
     
     protected override void OnPuzzleSolved() {
+        puzzleFinished = true;
         EventManager.TriggerEvent("PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE", new object[] { PuzzleTypes.EYES});
         foreach (DoorView d in doorToOpen) {
             if(d != null) {

@@ -14,10 +14,6 @@ public class WaterEffect : MonoBehaviour
     {
         vignette = GetComponent<VignetteAndChromaticAberration>();
         vignette.intensity = 0.0f;
-        // Gives two steps per second at the default half-second interval, so the vignette fills in
-        // about timeBeforeDrowning seconds. For example, 5 gives 0.1 per step. This is computed
-        // once only.
-        vignetteStep = 1.0f / (timeBeforeDrowning * 2);
     }
 
     /// <summary>
@@ -26,6 +22,7 @@ public class WaterEffect : MonoBehaviour
     public void EnableEffect(float seconds)
     {
         vignette.blur = 1.0f;
+        vignetteStep = stepInterval / seconds;
         // Cancelling the opposite repeat keeps the fade-in and the fade-out from running together.
         this.CancelInvoke("DecreaseVignette");
         this.InvokeRepeating("IncreaseVignette", stepInterval, stepInterval);
@@ -66,6 +63,6 @@ public class WaterEffect : MonoBehaviour
             return;
         }
         // Fades out four times faster than it fades in.
-        vignette.intensity -= vignetteStep * 4;
+        vignette.intensity = Mathf.Max(vignette.intensity - vignetteStep * 4, 0.0f);
     }
 }

@@ -76,6 +76,7 @@ public class WaterPuzzleController : BasePuzzleController
 
     protected override void OnPuzzleSolved()
     {
+        puzzleFinished = true;
         EventManager.TriggerEvent("PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE", PuzzleTypes.WATER);
         EventManager.TriggerEvent(WaterEventTypes.WATER_PUZZLE_COMPLETED);
         EventManager.TriggerEvent(WaterEventTypes.RAISE_WATER_LEVEL, false);
