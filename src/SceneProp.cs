@@ -42,9 +42,9 @@ public class SceneProp : Photon.PunBehaviour {
     }
 
     void OnResetPropForScene(object[] arg0) {
-        // Scene 4 resets every prop except KING; scenes 3 and 5 keep positions; any other scene
-        // sends every prop to 0.
-        switch((int)arg0[0]) {
+        // Scenes count from 1 here (the index sent is 0-based): scene 4 resets every prop except
+        // KING; scenes 3 and 5 keep positions; any other scene sends every prop to 0.
+        switch((int)arg0[0] + 1) {
             case 4:
                 if(scene_prop != SCENE_PROP.KING) {
                     MoveProp(0);
