@@ -99,7 +99,7 @@ public class SteamAcceptInviteController : MonoBehaviour
 
 		while (!lobbyActive)
 		{
-			if (SceneManagerHelper.ActiveSceneBuildIndex != 5)
+			if (SceneManagerHelper.ActiveSceneBuildIndex == 5)
 			{
 				lobbyActive = true;
 			}

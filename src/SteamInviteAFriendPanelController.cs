@@ -19,33 +19,6 @@ public class SteamInviteAFriendPanelController : PunBehaviour
 	}
 	private void OpenPanel(object[] buttonState)
 	{
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "CHESS_PUZZLE_ROAM");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "CHESS_PUZZLE_STUDY");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "DUNGEON_PUZZLE_ROAM");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "DUNGEON_PUZZLE_STUDY");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "ENDING_ESCAPED_ALONE");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "ENDING_STAYED_BEHIND");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "EYES_PUZZLE_ROAM");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "EYES_PUZZLE_STUDY");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "INVITE_A_FRIEND");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "PAINTING_PUZZLE_ROAM");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "PAINTING_PUZZLE_STUDY");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "PERFECT_PLAYTHROUGH");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "PERFECT_PLAY_CHESS_PUZZLE");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "PERFECT_PLAY_DUNGEON_PUZZLE");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "PERFECT_PLAY_EYES_PUZZLE");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "PERFECT_PLAY_PAINTING_PUZZLE");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "PERFECT_PLAY_SPIKE_PUZZLE");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "PERFECT_PLAY_THEATER_PUZZLE");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "PERFECT_PLAY_WATER_PUZZLE");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "RED_LEVER_EASTER_EGG");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "SPIKE_PUZZLE_ROAM");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "SPIKE_PUZZLE_STUDY");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "THEATER_PUZZLE_ROAM");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "THEATER_PUZZLE_STUDY");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "WATER_PUZZLE_ROAM");
-		EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "WATER_PUZZLE_STUDY");
-
 		steamPanel.SetActive(true);
 		inviteButtonLobby.SetActive((bool)buttonState[0]);
 	}

@@ -437,8 +437,8 @@ public class VivoxVoiceController : Photon.PunBehaviour
             try
             {
                 loginSession.EndLogin(ar);
-            }catch (Exception){
-                Debug.LogError(DEBUG + "e");
+            }catch (Exception e){
+                Debug.LogError(DEBUG + e);
                 // On failure the handler is removed, so loginState keeps its last value and stops
                 // tracking this session.
                 loginSession.PropertyChanged -= OnLoginSessionPropertyChanged;
@@ -689,7 +689,7 @@ public class VivoxVoiceController : Photon.PunBehaviour
     {
         foreach (var obj in objs)
         {
-            if (obj == null) {throw new ArgumentNullException(DEBUG + obj.GetType(), "Specify a non-null/non-empty argument.");}
+            if (obj == null) {throw new ArgumentNullException(DEBUG + nameof(objs), "Specify a non-null/non-empty argument.");}
         }
     }
 }
