@@ -114,6 +114,28 @@ public class AreaHSteamTests : GameTest
     }
 
     [Fact]
+    public void AFailedRoomCreationReopensTheInviteButtonWithAMessage()
+    {
+        Managers();
+        SteamInviteAFriendPanelController panel;
+        var inviter = InvitePanel(out panel);
+        EngineLoop.Frame();
+        ConnectToPhoton();
+        panel.OpenPanelButton();
+        EngineLoop.Frames(3);
+        PhotonStandIn.AddRoom(SteamStandIn.Lobbies.Single().Id.ToString(), new RoomOptions { MaxPlayers = 2 });
+
+        inviter.roomNameInputField.text = "Crypt";
+        inviter.StartInvitingProcess();
+        EngineLoop.Frames(3);
+
+        Assert.False(PhotonNetwork.inRoom);
+        Assert.Equal("Failed to create room", MessageModel.instance.GetCurrentMessage());
+        Assert.False(panel.steamPanel.activeSelf);
+        Assert.True(panel.inviteButtonLobby.activeSelf);
+    }
+
+    [Fact]
     public void WithoutSteamTheInvitePanelReportsTheFailureAndAchievementsOnlyLog()
     {
         SteamStandIn.SteamClientRunning = false;
