@@ -133,6 +133,7 @@ public class KeybindingsController : MonoBehaviour
             // unbound.
             CheckIfKeyAlreadyUsed(newKeybindConfiguration.positive, keyName);
             LoadFromModel();
+            eventSystem.sendNavigationEvents = true;
             // Returning true ends the scan after the first key.
             return true;
         }

@@ -31,8 +31,7 @@ public class LoadSettingsOnStartup : MonoBehaviour
         QualitySettings.maxQueuedFrames = graphicsModel.GetMaxQueuedFrames() ? 1 : 2;
         QualitySettings.SetQualityLevel(graphicsModel.GetQualityLevel(), false);
         QualitySettings.masterTextureLimit = graphicsModel.GetTextureResolution();
-        // Off maps to syncing every second blank, not to no vsync.
-        QualitySettings.vSyncCount = graphicsModel.GetVSync() ? 1 : 2;
+        QualitySettings.vSyncCount = graphicsModel.GetVSync() ? 1 : 0;
         QualitySettings.anisotropicFiltering = graphicsModel.GetAnisotropicFiltering() ? AnisotropicFiltering.Enable : AnisotropicFiltering.Disable;
         // The stored index 0 to 3 picks 0, 2, 4 or 8 samples, so 2 gives 4x; values outside that
         // range throw.

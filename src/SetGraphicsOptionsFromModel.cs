@@ -20,13 +20,11 @@ public class SetGraphicsOptionsFromModel : MonoBehaviour
     #region Load Settings
     private void LoadGraphicsSettingsFromModel()
     {
+        // The quality level resets shadows and the other per-level values, so it comes first.
+        SetQualityLevelFromModel();
         SetShadowQualityFromModel();
         SetFullscreenModeFromModel();
         SetMQFFromModel();
-        // SetQualityLevel is called after shadows and queued frames, so any of those values the
-        // quality level resets are lost; only texture, AA, vsync and anisotropic filtering are
-        // applied after it.
-        SetQualityLevelFromModel();
         SetTextureQualityFromModel();
         SetAntiAliasingFromModel();
         SetVsyncFromModel();
@@ -86,8 +84,7 @@ public class SetGraphicsOptionsFromModel : MonoBehaviour
 
     private void SetVsyncFromModel()
     {
-        // False maps to vSyncCount 2, which syncs every second vblank and does not turn vsync off.
-        QualitySettings.vSyncCount = graphicsModel.GetVSync() ? 1 : 2;
+        QualitySettings.vSyncCount = graphicsModel.GetVSync() ? 1 : 0;
     }
 
     private void SetAnisotropicFilteringFromModel()
