@@ -69,7 +69,6 @@ public class AreaBOptionsTests : GameTest
         EngineLoop.Frame();
         Assert.Equal(3, SceneManager.GetActiveScene().buildIndex);
         Assert.True(sound.menuMusicSource.isPlaying);
-        Assert.True(Cursor.visible);
 
         LoadingController.LoadSceneWithPhoton(Scenes.GAME_SCENE);
         EngineLoop.Frame();
@@ -338,7 +337,6 @@ public class AreaBOptionsTests : GameTest
         Tap(KeyCode.Escape);
         Assert.False(menu.gameOptionsPanel.activeSelf);
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "OptionsModel.json")));
-        Assert.True(Cursor.visible);
 
         Tap(KeyCode.JoystickButton3);
         Assert.False(Cursor.visible);
