@@ -95,6 +95,7 @@ public class AdvancedSoundOnTriggerUtil : MonoBehaviour
 				if (timeBeforeTrigger < 0)
 				{
 					this.audioPlayed = true;
+					this.timeBeforeFollowUp = Random.Range(this.minTimeBeforeFollowUpAudio, this.maxTimeBeforeFollowUpAudio);
 					// An empty clip array makes Random.Range(0, 0) return 0 and the index throws.
 					this.randomAudioSource.GetComponent<AudioSource>().PlayOneShot(this.randomAudioClips[Random.Range(0, this.randomAudioClips.Length)], options.GetSoundFXVolume());
 				}
@@ -106,8 +107,7 @@ public class AdvancedSoundOnTriggerUtil : MonoBehaviour
 			bool isPlaying = randomAudioSource.GetComponent<AudioSource>().isPlaying;
 			timeBeforeFollowUp -= Time.deltaTime;
 
-			// Waits until the primary clip ends; timeBeforeFollowUp is never reset from the
-			// inspector range, so it starts at 0 and passes below 1 at once.
+			// Waits until the primary clip ends and the delay picked when it started is below 1.
 			if (!isPlaying && timeBeforeFollowUp < 1)
 			{
 				followUpPlayed = true;
@@ -150,6 +150,7 @@ public class AdvancedSoundOnTriggerUtil : MonoBehaviour
 		if (col.tag == "Player" && !audioPlayed && state == State.TriggerBased)
 		{
 			audioPlayed = true;
+			timeBeforeFollowUp = Random.Range(minTimeBeforeFollowUpAudio, maxTimeBeforeFollowUpAudio);
 			randomAudioSource.GetComponent<AudioSource>().PlayOneShot(randomAudioClips[Random.Range(0, randomAudioClips.Length)], options.GetSoundFXVolume());
 		}
 

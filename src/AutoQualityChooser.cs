@@ -88,10 +88,8 @@ public class AutoQualityChooser : MonoBehaviour
 
     private void SetToHighestSettings()
     {
-        // Quality level 5 goes to QualitySettings but 4 goes to the model, so the model does not
-        // share Unity's level indices.
         QualitySettings.SetQualityLevel(5, false);
-        graphicsModel.SetQualityLevel(4);
+        graphicsModel.SetQualityLevel(5);
 
         // The model stores an index into {0,2,4,8}, so 8x MSAA is stored as 3.
         QualitySettings.antiAliasing = 8;
@@ -115,6 +113,7 @@ public class AutoQualityChooser : MonoBehaviour
         {
             CancelInvoke();
             CalculateAverageFPS();
+            return;
         }
 
         sampleData[currentSample] = fps;
