@@ -7,7 +7,8 @@ using UnityEngine;
 public static class AudioFading
 {
     /// <summary>
-    /// Starts playback at volume 0 and raises it to the volume the source had before the call.
+    /// Starts playback at volume 0 and raises it to the volume the source had before the call. It
+    /// stops where something else sets the volume meanwhile: an option change or a later fade.
     /// </summary>
     public static IEnumerator FadeIn(AudioSource audioSource, float seconds)
     {
@@ -17,8 +18,10 @@ public static class AudioFading
 
         while (audioSource.volume < targetVolume)
         {
-            audioSource.volume = Mathf.MoveTowards(audioSource.volume, targetVolume, targetVolume * Time.deltaTime / seconds);
+            float volume = Mathf.MoveTowards(audioSource.volume, targetVolume, targetVolume * Time.deltaTime / seconds);
+            audioSource.volume = volume;
             yield return null;
+            if (audioSource.volume != volume) yield break;
         }
     }
 

@@ -284,21 +284,24 @@ public class AreaIAmbienceTests : GameTest
         wind.generatorSource = AreaIScene.Source("Generator");
         wind.generatorSource.clip = AreaIScene.Clip("generator", 20);
         wind.generatorSource.loop = true;
+        var dungeon = new GameObject("DungeonPuzzle");
+        dungeon.AddComponent<PhotonView>();
+        var puzzle = dungeon.AddComponent<DungeonPuzzleController>();
+        puzzle.puzzleType = PuzzleTypes.DUNGEON;
+        puzzle.doorsToOpen = new DoorView[0];
+        puzzle.perfectSolution = new MazeDoorSwitch.MAZE_DOOR_SWITCH_TYPE[0];
         var dungeonEnd = new GameObject("DungeonEnd").AddComponent<DungeonEndPuzzleTrigger>();
         EngineLoop.Frame();
 
-        EventManager.TriggerEvent("PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE", PuzzleTypes.DUNGEON);
-        EngineLoop.RunFor(4.1f);
-        Assert.True(wind.audioCalm.isPlaying && wind.audioInside.isPlaying);
-        Assert.Equal(0.25f, wind.audioCalm.volume, 3);
-        Assert.Equal(0.25f, wind.audioInside.volume, 3);
-
-        // Leaving the dungeon sends the first snow intensity.
+        // The student leaving the dungeon solves it, and the first snow intensity follows at once.
         AreaIScene.Touch(dungeonEnd, AreaIScene.Player(true));
         EngineLoop.RunFor(2.1f);
         Assert.True(wind.audioStorm.isPlaying);
         Assert.Equal(0.25f, wind.audioStorm.volume, 3);
         Assert.False(wind.audioCalm.isPlaying);
+        EngineLoop.RunFor(2f);
+        Assert.True(wind.audioInside.isPlaying);
+        Assert.Equal(0.25f, wind.audioInside.volume, 3);
         // The generator raises it again; the storm goes on as it was.
         EventManager.TriggerEvent("CHESS_PUZZLE_SET_SNOW_PARTICLE_INTENSITY", new object[] { 10f, PhotonNetwork.player.ID });
         EngineLoop.Frame();
@@ -336,12 +339,14 @@ public class AreaIAmbienceTests : GameTest
         Assert.False(hallway.snowstorm.activeSelf || hallway.windSource.isPlaying);
 
         EventManager.TriggerEvent("PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE", PuzzleTypes.THEATER);
-        EngineLoop.RunFor(3.1f);
         Assert.True(hallway.snowstorm.activeSelf);
+        EngineLoop.RunFor(1.5f);
+        Assert.InRange(hallway.windSource.volume, 0.1f, 0.15f);
+        // The slider moved while the wind rises: the fade ends there.
+        AreaIScene.EffectsSlider(0.05f);
+        EngineLoop.RunFor(2f);
         Assert.True(hallway.windSource.isPlaying && hallway.windSource.loop);
-        Assert.Equal(0.25f, hallway.windSource.volume, 3);
-        AreaIScene.EffectsSlider(0.1f);
-        Assert.Equal(0.1f, hallway.windSource.volume);
+        Assert.Equal(0.05f, hallway.windSource.volume);
     }
 
     [Fact]
