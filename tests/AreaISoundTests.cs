@@ -73,7 +73,7 @@ public class AreaISoundTests : GameTest
         AudioClip first = AreaIScene.Clip("first", 60), hieroglyph = AreaIScene.Clip("hieroglyph", 30);
         AudioClip afterHieroglyph = AreaIScene.Clip("afterHieroglyph", 60);
         AudioSource roamingSource = AreaIScene.Source("Roaming"), puzzleSource = AreaIScene.Source("PuzzleMusic");
-        AudioSource waterSource = AreaIScene.Source("WaterMusic");
+        AudioSource otherSource = AreaIScene.Source("OtherMusic");
         var roaming = new GameObject("RoamingMusic").AddComponent<RoamingMusicController>();
         roaming.firstRoamingTrack = first;
         roaming.roamingAudioSource = roamingSource;
@@ -82,8 +82,11 @@ public class AreaISoundTests : GameTest
         music.audioSourceOfPuzzle = puzzleSource;
         music.soundtracksOfPuzzles = new[] { new SoundtrackModel { puzzleType = PuzzleTypes.HIEROGLYPH, audioClip = new[] { hieroglyph }, shouldLoop = true } };
         var water = new GameObject("WaterMusic").AddComponent<WaterPuzzleSoundtrackController>();
-        water.audioSourceOfPuzzle = waterSource;
+        water.audioSourceOfPuzzle = otherSource;
         water.soundtracksOfPuzzles = new[] { new SoundtrackModel { puzzleType = PuzzleTypes.WATER, audioClip = new[] { AreaIScene.Clip("water", 30) } } };
+        var theater = new GameObject("TheaterMusic").AddComponent<TheaterPuzzleSoundtrackController>();
+        theater.audioSourceOfPuzzle = otherSource;
+        theater.soundtracksOfPuzzles = new[] { new SoundtrackModel { puzzleType = PuzzleTypes.THEATER, audioClip = new[] { AreaIScene.Clip("theater", 30) } } };
         EngineLoop.Frame();
 
         // GameSceneController, half a second after the game starts.
@@ -102,7 +105,7 @@ public class AreaISoundTests : GameTest
         Assert.True(puzzleSource.isPlaying && puzzleSource.loop);
         Assert.Equal(0.25f, puzzleSource.volume, 3);
         Assert.False(roamingSource.isPlaying);
-        Assert.False(waterSource.isPlaying);
+        Assert.False(otherSource.isPlaying);
 
         AreaIScene.MusicSlider(0.4f);
         Assert.Equal(0.4f, puzzleSource.volume, 3);
@@ -144,10 +147,9 @@ public class AreaISoundTests : GameTest
         torch.transform.position = new Vector3(0f, 1f, 2f);
 
         // The local player looks at the torch from two metres.
-        GameObject player = AreaIScene.Player(true);
         var eyes = new GameObject("PlayerCamera").AddComponent<Camera>();
         eyes.transform.position = new Vector3(0f, 1f, 0f);
-        var interaction = AreaIScene.Build<PlayerInteraction>("PlayerBody", p =>
+        AreaIScene.Build<PlayerInteraction>("PlayerBody", p =>
         {
             p.camera = eyes;
             p.maxInteractionDistance = 10f;
