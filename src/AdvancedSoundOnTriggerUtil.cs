@@ -107,7 +107,8 @@ public class AdvancedSoundOnTriggerUtil : MonoBehaviour
 			bool isPlaying = randomAudioSource.GetComponent<AudioSource>().isPlaying;
 			timeBeforeFollowUp -= Time.deltaTime;
 
-			// Waits until the primary clip ends and the delay picked when it started is below 1.
+			// Waits until the primary clip ends and under a second is left of the delay picked when
+			// it started.
 			if (!isPlaying && timeBeforeFollowUp < 1)
 			{
 				followUpPlayed = true;
