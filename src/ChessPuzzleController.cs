@@ -114,8 +114,6 @@ public class ChessPuzzleController : BasePuzzleController
         puzzleFinished = true;
         puzzleStarted = false;
 
-        // OnPuzzleSolved raises the same solved event again, so listeners get it twice per client.
-        EventManager.TriggerEvent("PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE", new object[] { PuzzleTypes.CHESS });
         OnPuzzleSolved();
     }
 

@@ -83,7 +83,7 @@ public class ProjectorHandleController : MonoBehaviour, IInteractable
         isInteractable = false;
         EventManager.TriggerEvent("CHESS_PUZZLE_PROJECTOR_CRANK_USED");
 
-        EventManager.TriggerEvent("CHESS_PUZZLE_STOP_REWIND");
+        EventManager.TriggerEvent("CHESS_PUZZLE_REWIND_FILM");
 
         animator.SetTrigger("Play");
         // The animation stops after a fixed duration instead of at the end of the clip.
@@ -94,6 +94,7 @@ public class ProjectorHandleController : MonoBehaviour, IInteractable
     private void StopAnimation()
     {
         animator.SetTrigger("Stop");
+        EventManager.TriggerEvent("CHESS_PUZZLE_STOP_REWIND");
     }
 
     public string GetUseIndicator()

@@ -1,0 +1,355 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// Area F: the dungeon maze, the generator with its barometer, the film projector and the chess
+/// puzzle, each built as the game scene holds it and run from its start slab or interaction.
+/// </summary>
+public class AreaFPuzzleTests : GameTest
+{
+    readonly Dictionary<string, List<object[]>> heard = new Dictionary<string, List<object[]>>();
+    GameObject player;
+    int playerViewId;
+
+    // ---- scene helpers ----
+
+    /// <summary>Hub, sounds and models, a room with the partner in it, and the local player.</summary>
+    void Scene(int role = 0)
+    {
+        Hub();
+        GameObject sounds = new GameObject("Sounds");
+        SoundEffectTypes sfx = sounds.AddComponent<SoundEffectTypes>();
+        foreach (var field in typeof(SoundEffectTypes).GetFields().Where(f => f.FieldType == typeof(AudioClip)))
+        {
+            field.SetValue(sfx, AudioClip.Create(field.Name, 44100, 1, 44100, false));
+        }
+        sounds.AddComponent<OneShotAudioManager>();
+        ((PlayerInfoModel)ModelManager.instance.GetModel(PlayerInfoModel.ID)).SetUserRole(role);
+
+        PhotonNetwork.ConnectUsingSettings("1.9.1");
+        EngineLoop.Frames(3);
+        PhotonNetwork.CreateRoom("crypt", new RoomOptions { MaxPlayers = 2 }, null);
+        EngineLoop.Frames(3);
+        PhotonStandIn.AddRemotePlayer("Partner");
+
+        player = new GameObject("Player");
+        player.tag = "Player";
+        player.AddComponent<BoxCollider>();
+        PhotonView view = player.AddComponent<PhotonView>();
+        view.TransferOwnership(PhotonNetwork.player.ID);
+        playerViewId = view.viewID;
+        GameObject camera = Child(player, "Camera", Vector3.up);
+        camera.AddComponent<Camera>();
+        camera.AddComponent<CameraEffectsController>();
+    }
+
+    void Listen(params string[] names)
+    {
+        foreach (string name in names)
+        {
+            List<object[]> list = new List<object[]>();
+            heard[name] = list;
+            EventManager.StartListening(name, args => list.Add(args));
+        }
+    }
+
+    List<object[]> Heard(string name)
+    {
+        return heard[name];
+    }
+
+    List<string> Achievements()
+    {
+        return Heard("ACHIEVEMENT_UNLOCKED").Select(a => (string)a[0]).ToList();
+    }
+
+    static GameObject Child(GameObject parent, string name, Vector3 position)
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null) go.transform.SetParent(parent.transform, false);
+        go.transform.position = position;
+        return go;
+    }
+
+    /// <summary>What the player's interaction does: only an interactable object is used, with the player's view id.</summary>
+    void Use(IInteractable target)
+    {
+        Assert.True(target.IsInteractable(), target + " should be interactable");
+        target.OnInteraction(playerViewId);
+        EngineLoop.Frame();
+    }
+
+    void Press(KeyCode key)
+    {
+        EngineLoop.PressKey(key);
+        EngineLoop.Frame();
+        EngineLoop.ReleaseKey(key);
+        EngineLoop.Frame();
+    }
+
+    void Enter(MonoBehaviour trigger, string message = "OnTriggerEnter")
+    {
+        EngineLoop.Call(trigger, message, new object[] { player.GetComponent<Collider>() });
+    }
+
+    /// <summary>Component-wise, as the spun reel's rotation drifts off unit length.</summary>
+    static bool Same(Quaternion a, Quaternion b)
+    {
+        return Mathf.Abs(a.x - b.x) + Mathf.Abs(a.y - b.y) + Mathf.Abs(a.z - b.z) + Mathf.Abs(a.w - b.w) < 1e-4f;
+    }
+
+    static bool SentToPartner(string rpc)
+    {
+        return PhotonStandIn.SentToOthers.Any(r => r.MethodName == rpc);
+    }
+
+    // ---- generator room ----
+
+    BarometerView barometer;
+    Image pointer;
+    GameObject[] generatorLights;
+    GeneratorHandleController crank;
+    GeneratorController generator;
+    GeneratorRedBlinkingLight blinker;
+    DoorView powerDoor;
+
+    void BuildGeneratorRoom()
+    {
+        GameObject room = new GameObject("GeneratorRoom");
+        powerDoor = Door(room, "PowerDoor");
+
+        GameObject gauge = Child(room, "Barometer", new Vector3(0, 1, 2));
+        gauge.AddComponent<BoxCollider>();
+        barometer = gauge.AddComponent<BarometerView>();
+        pointer = Child(gauge, "Pointer", gauge.transform.position).AddComponent<Image>();
+        barometer.barometerPointer = pointer;
+        barometer.barometerBackground = Child(gauge, "Background", gauge.transform.position).AddComponent<Image>();
+        BarometerSolutionModel solution = Child(gauge, "Solution", Vector3.zero).AddComponent<BarometerSolutionModel>();
+        solution.pointerRotationMin = -10f;
+        solution.pointerRotationMax = 10f;
+        solution.solutionImage = new Sprite();
+        barometer.solutions = new[] { solution };
+        barometer.pointerSpeed = 60f;
+        barometer.pointerFailLockTime = 0.5f;
+        barometer.pointerSuccessLockTime = 0.5f;
+        barometer.interactionDistance = 2f;
+
+        BarometerController gaugeLights = Child(room, "GeneratorLights", Vector3.zero).AddComponent<BarometerController>();
+        gaugeLights.cameraLockPosition = Child(room, "BarometerCamera", new Vector3(0, 1, 1));
+        generatorLights = Enumerable.Range(0, 3).Select(i => Child(gaugeLights.gameObject, "Light" + i, Vector3.zero)).ToArray();
+        foreach (GameObject light in generatorLights) light.SetActive(false);
+        gaugeLights.generatorLights = generatorLights;
+
+        GameObject machine = Child(room, "Generator", new Vector3(2, 0, 2));
+        machine.AddComponent<PhotonView>();
+        machine.AddComponent<AudioSource>();
+        generator = machine.AddComponent<GeneratorController>();
+        generator.generatorHummingLoop = AudioClip.Create("hum", 44100, 1, 44100, false);
+        generator.generatorWarmingUpSound = AudioClip.Create("warmup", 88200, 1, 44100, false);
+        generator.generatorOnLoop = AudioClip.Create("running", 44100, 1, 44100, false);
+        generator.doorsOpenedOnPowerTurnedOn = new[] { powerDoor };
+
+        GameObject handle = Child(machine, "Crank", new Vector3(2, 1, 2));
+        handle.AddComponent<BoxCollider>();
+        crank = handle.AddComponent<GeneratorHandleController>();
+        crank.animator = handle.AddComponent<Animator>();
+        crank.animationDuration = 1f;
+        crank.interactionDistance = 2f;
+
+        GameObject lamp = Child(machine, "Lamp", Vector3.zero);
+        lamp.SetActive(false);
+        blinker = lamp.AddComponent<GeneratorRedBlinkingLight>();
+        blinker.spotLight = Child(lamp, "Spot", Vector3.zero).AddComponent<Light>();
+        blinker.pointLight = Child(lamp, "Point", Vector3.zero).AddComponent<Light>();
+        blinker.redColor = Color.red;
+        blinker.greenColor = Color.green;
+        blinker.maxIntensity = 3f;
+        blinker.maxRange = 5f;
+        lamp.SetActive(true);
+    }
+
+    static DoorView Door(GameObject parent, string name)
+    {
+        GameObject go = Child(parent, name, Vector3.zero);
+        go.AddComponent<PhotonView>();
+        go.AddComponent<Animator>();
+        DoorView door = go.AddComponent<DoorView>();
+        door.doorIsLocked = true;
+        return door;
+    }
+
+    float PointerAngle()
+    {
+        float z = pointer.rectTransform.localRotation.eulerAngles.z;
+        return z > 180f ? z - 360f : z;
+    }
+
+    /// <summary>Waits out the pointer's lock, then presses Interact with the swinging pointer inside
+    /// (or well outside) the target range.</summary>
+    void SkillShot(bool inRange)
+    {
+        EngineLoop.RunFor(0.6f);
+        for (int i = 0; i < 600 && (inRange ? Mathf.Abs(PointerAngle()) > 7f : PointerAngle() > -30f); i++)
+        {
+            EngineLoop.Frame();
+        }
+        Press(KeyCode.E);
+    }
+
+    /// <summary>The generator job up to power: barometer completed (by event here), crank used.</summary>
+    void PowerOn()
+    {
+        EventManager.TriggerEvent(ChessPuzzleEventTypes.GENERATOR_BAROMETER_COMPLETED);
+        Use(crank);
+    }
+
+    [Fact]
+    public void AreaFBarometerHitsLightTheGeneratorAndTheCrankRestoresPower()
+    {
+        Scene();
+        BuildGeneratorRoom();
+        GameObject snow = new GameObject("Snow");
+        snow.AddComponent<ParticleSystem>();
+        SnowParticleController snowController = snow.AddComponent<SnowParticleController>();
+        snowController.windZone = snow.AddComponent<WindZone>();
+        Listen("CHESS_PUZZLE_GENERATOR_TURNED_ON", "INTERACTION_DOOR_UNLOCK", "optionsIsPlayerMinigame", "playerTogglePlayerMovement");
+        EngineLoop.Frame();
+        Assert.False(crank.IsInteractable());
+        Assert.Equal(Color.red, blinker.spotLight.color);
+
+        Use(barometer);
+        Assert.False(barometer.IsInteractable());
+        Assert.Equal(new object[] { true }, Heard("optionsIsPlayerMinigame").Last());
+        Assert.Equal(new object[] { false }, Heard("playerTogglePlayerMovement").Last());
+
+        SkillShot(true);
+        Assert.True(generatorLights[0].activeSelf);
+        SkillShot(false);
+        Assert.False(generatorLights[0].activeSelf);
+        Assert.Contains(AudioSource.PlayedAtPoint, p => p.clip == SoundEffectTypes.instance.GENERATOR_BAROMETER_FAIL);
+        SkillShot(true);
+        SkillShot(true);
+        Assert.False(crank.IsInteractable());
+        SkillShot(true);
+
+        Assert.All(generatorLights, l => Assert.True(l.activeSelf));
+        Assert.Equal(new object[] { false }, Heard("optionsIsPlayerMinigame").Last());
+        Assert.Equal(new object[] { true }, Heard("playerTogglePlayerMovement").Last());
+        Assert.False(barometer.IsInteractable());
+        Assert.Equal("hum", generator.GetComponent<AudioSource>().clip.name);
+        Assert.True(crank.IsInteractable());
+
+        Use(crank);
+        Assert.False(crank.IsInteractable());
+        Assert.Single(Heard("CHESS_PUZZLE_GENERATOR_TURNED_ON"));
+        Assert.True(SentToPartner("ToggleGeneratorRPC"));
+        Assert.Equal(new object[] { powerDoor.photonView.viewID, true }, Heard("INTERACTION_DOOR_UNLOCK").Single());
+        Assert.False(powerDoor.doorIsLocked);
+        Assert.Equal(10f, snowController.windZone.windMain);
+        Assert.Equal(Color.green, blinker.spotLight.color);
+        Assert.Equal(3f, blinker.spotLight.intensity);
+        Assert.Equal("warmup", generator.GetComponent<AudioSource>().clip.name);
+
+        EngineLoop.RunFor(2.1f);
+        Assert.Equal("running", generator.GetComponent<AudioSource>().clip.name);
+        Assert.True(generator.GetComponent<AudioSource>().isPlaying);
+        Assert.Equal(new[] { "Play", "Stop" }, crank.animator.TriggerHistory);
+    }
+
+    // ---- film projector ----
+
+    [Fact]
+    public void AreaFReelInSlotCrankedAndPlayedRunsTheFilmOnce()
+    {
+        Scene();
+        BuildGeneratorRoom();
+        GameObject hand = Child(player, "RightHand", new Vector3(0.3f, 1f, 0.5f));
+        PlayerController body = player.AddComponent<PlayerController>();
+        body.rightHand = hand.AddComponent<PlayerRightHand>();
+        body.playerModel = Child(player, "Model", Vector3.zero);
+
+        GameObject projector = new GameObject("Projector");
+        GameObject reelObject = Child(null, "FilmReel", new Vector3(-3, 1, 0));
+        reelObject.AddComponent<MeshRenderer>();
+        reelObject.AddComponent<Rigidbody>().isKinematic = true;
+        reelObject.AddComponent<FilmRollView>();
+        FilmRollPickUp reel = reelObject.AddComponent<FilmRollPickUp>();
+        GameObject slotObject = Child(projector, "ReelSlot", new Vector3(0, 1.5f, 0));
+        slotObject.AddComponent<PhotonView>();
+        FilmRollSlotView slot = slotObject.AddComponent<FilmRollSlotView>();
+
+        GameObject handle = Child(projector, "ProjectorCrank", new Vector3(0.5f, 1, 0));
+        handle.AddComponent<BoxCollider>();
+        handle.AddComponent<PhotonView>();
+        ProjectorHandleController projectorCrank = handle.AddComponent<ProjectorHandleController>();
+        projectorCrank.animator = handle.AddComponent<Animator>();
+        projectorCrank.animationDuration = 0.5f;
+        FilmProjectorPlayButtonView play = Child(projector, "PlayButton", Vector3.zero).AddComponent<FilmProjectorPlayButtonView>();
+        projector.AddComponent<PhotonView>();
+        projector.AddComponent<VideoProjectorController>();
+        projector.AddComponent<AudioSource>();
+        FilmProjectorView lamp = projector.AddComponent<FilmProjectorView>();
+        lamp.projectorLight = Child(projector, "Beam", Vector3.zero).AddComponent<Light>();
+        lamp.projectorStartSound = AudioClip.Create("start", 44100, 1, 44100, false);
+        lamp.projectorPlayingSound = AudioClip.Create("playing", 44100, 1, 44100, false);
+        lamp.projectorShutdownSound = AudioClip.Create("shutdown", 44100, 1, 44100, false);
+        FilmScreenVideoView screen = new GameObject("Screen").AddComponent<FilmScreenVideoView>();
+        screen.videoScreen = screen.gameObject.AddComponent<RawImage>();
+        screen.imageSequence = Enumerable.Range(0, 40).Select(i => new Texture2D(4, 4)).ToArray();
+        screen.fps = 100f;
+        Listen("CHESS_PUZZLE_PLAY_FILM_PROJECTOR", "CHESS_PUZZLE_STOP_FILM_PROJECTOR");
+        EngineLoop.Frame();
+
+        Use(reel);
+        Assert.Same(hand.transform, reel.transform.parent);
+        slot.OnPointedAt();
+        Use(slot);
+        Assert.Same(slot.transform, reel.transform.parent);
+        Assert.False(slot.IsInteractable());
+        Assert.True(SentToPartner("PlacePickupInSlotRPC"));
+        Assert.False(projectorCrank.IsInteractable());
+        play.OnInteraction(playerViewId);
+        EngineLoop.Frame();
+        Assert.Empty(Heard("CHESS_PUZZLE_PLAY_FILM_PROJECTOR"));
+
+        PowerOn();
+        Quaternion before = reel.transform.localRotation;
+        Use(projectorCrank);
+        EngineLoop.RunFor(0.3f);
+        Assert.True(reel.transform.localEulerAngles.x > 300f, "the reel winds back while the crank turns");
+        EngineLoop.RunFor(0.3f);
+        Quaternion wound = reel.transform.localRotation;
+        EngineLoop.RunFor(0.3f);
+        Assert.True(Same(wound, reel.transform.localRotation));
+        Assert.False(Same(before, wound));
+        Assert.Equal(new[] { "Play", "Stop" }, projectorCrank.animator.TriggerHistory);
+        Assert.False(projectorCrank.IsInteractable());
+
+        Use(play);
+        Assert.Single(Heard("CHESS_PUZZLE_PLAY_FILM_PROJECTOR"));
+        Assert.True(lamp.projectorLight.gameObject.activeSelf);
+        Assert.True(screen.videoScreen.enabled);
+        Assert.Same(screen.imageSequence[0], screen.videoScreen.texture);
+        Assert.False(Same(wound, reel.transform.localRotation));
+        Use(play);
+        Assert.Single(Heard("CHESS_PUZZLE_PLAY_FILM_PROJECTOR"));
+
+        EngineLoop.RunFor(1f);
+        Assert.Contains(screen.videoScreen.texture, screen.imageSequence.Skip(5));
+        EngineLoop.RunFor(1.6f);
+        Assert.Equal("playing", projector.GetComponent<AudioSource>().clip.name);
+        Assert.True(screen.videoScreen.enabled);
+        EngineLoop.RunFor(2.5f);
+        Assert.Equal("shutdown", projector.GetComponent<AudioSource>().clip.name);
+        Assert.False(screen.videoScreen.enabled);
+        Assert.Single(Heard("CHESS_PUZZLE_STOP_FILM_PROJECTOR"));
+        Assert.False(lamp.projectorLight.gameObject.activeSelf);
+        Quaternion stopped = reel.transform.localRotation;
+        EngineLoop.Frames(10);
+        Assert.True(Same(stopped, reel.transform.localRotation));
+        Assert.True(projectorCrank.IsInteractable());
+    }
+}
