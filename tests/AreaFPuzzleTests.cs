@@ -352,4 +352,181 @@ public class AreaFPuzzleTests : GameTest
         Assert.True(Same(stopped, reel.transform.localRotation));
         Assert.True(projectorCrank.IsInteractable());
     }
+
+    // ---- chess ----
+
+    ChessBoardTileView[,] tiles;
+    ChessPuzzleController chess;
+    RookView rook;
+    PawnView pawn;
+    KingView king;
+
+    /// <summary>A 4x4 board (rows and columns from 1): white rook at 4,1; black pawn at 1,3 and
+    /// black king at 1,4. The solution: rook to 1,1; pawn to 2,3; rook takes the king on 1,4.</summary>
+    void BuildChess(int totalMoves, int checkBelow)
+    {
+        GameObject boardObject = new GameObject("ChessBoard");
+        ChessBoardRowView[] rows = new ChessBoardRowView[4];
+        tiles = new ChessBoardTileView[5, 5];
+        for (int r = 1; r <= 4; r++)
+        {
+            rows[r - 1] = Child(boardObject, "Row" + r, Vector3.zero).AddComponent<ChessBoardRowView>();
+            rows[r - 1].tiles = new ChessBoardTileView[4];
+            for (int c = 1; c <= 4; c++)
+            {
+                GameObject tile = Child(rows[r - 1].gameObject, "Tile" + r + c, new Vector3(c, 0, -r));
+                tile.AddComponent<MeshRenderer>();
+                tile.AddComponent<BoxCollider>();
+                ChessBoardTileView view = tile.AddComponent<ChessBoardTileView>();
+                view.row = r;
+                view.column = c;
+                view.highlightedColor = Color.green;
+                view.attackColor = Color.red;
+                view.solutionPiece = new ChessPiece[3];
+                tiles[r, c] = rows[r - 1].tiles[c - 1] = view;
+            }
+        }
+        boardObject.AddComponent<ChessBoardController>().rows = rows;
+        rook = Piece<RookView>(4, 1, ChessPiece.Side.WHITE);
+        pawn = Piece<PawnView>(1, 3, ChessPiece.Side.BLACK);
+        king = Piece<KingView>(1, 4, ChessPiece.Side.BLACK);
+        Solution(1, 1, rook, rook, null);
+        Solution(1, 3, pawn, null, null);
+        Solution(2, 3, null, pawn, pawn);
+        Solution(1, 4, king, king, rook);
+
+        GameObject puzzle = new GameObject("ChessPuzzle");
+        puzzle.AddComponent<PhotonView>();
+        chess = puzzle.AddComponent<ChessPuzzleController>();
+        chess.puzzleType = PuzzleTypes.CHESS;
+        chess.puzzleTimeInSeconds = 20f;
+        chess.totalChessMoves = totalMoves;
+        chess.checkSolutionMovesLeft = checkBelow;
+        chess.doorsOpenOnComplete = new[] { Door(puzzle, "ExitDoor") };
+    }
+
+    T Piece<T>(int row, int column, ChessPiece.Side side) where T : ChessPiece
+    {
+        GameObject go = Child(null, typeof(T).Name, new Vector3(column, 3, -row));
+        go.AddComponent<MeshRenderer>();
+        go.AddComponent<AudioSource>();
+        T piece = go.AddComponent<T>();
+        piece.side = side;
+        tiles[row, column].currentPiece = piece;
+        return piece;
+    }
+
+    void Solution(int row, int column, params ChessPiece[] afterEachMove)
+    {
+        tiles[row, column].solutionPiece = afterEachMove;
+    }
+
+    void Move(ChessPiece piece, int row, int column)
+    {
+        Use(piece);
+        Use(tiles[row, column]);
+        EngineLoop.RunFor(1.5f);
+    }
+
+    PuzzleChessSlabView ChessSlab()
+    {
+        PuzzleChessSlabView slab = new GameObject("ChessSlab").AddComponent<PuzzleChessSlabView>();
+        slab.puzzle = PuzzleTypes.CHESS;
+        return slab;
+    }
+
+    [Fact]
+    public void AreaFChessUnderFrostIsSolvedAfterAWrongMoveResetsTheBoard()
+    {
+        Scene();
+        BuildGeneratorRoom();
+        BuildChess(3, 3);
+        PuzzleChessSlabView slab = ChessSlab();
+        GameObject snow = new GameObject("Snow");
+        ParticleSystem particles = snow.AddComponent<ParticleSystem>();
+        snow.AddComponent<SnowParticleController>().windZone = snow.AddComponent<WindZone>();
+        ChessPuzzleLightBoxView lightBoxArea = new GameObject("LightBoxArea").AddComponent<ChessPuzzleLightBoxView>();
+        lightBoxArea.lightBox = new GameObject("LightBox");
+        ChessPuzzleDisableChessPuzzleSystems exit = new GameObject("ExitHall").AddComponent<ChessPuzzleDisableChessPuzzleSystems>();
+        exit.doorToClose = chess.doorsOpenOnComplete[0];
+        FrostEffect frost = player.GetComponentInChildren<FrostEffect>();
+        Listen("PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE", "PUZZLE_EVENT_PLAYER_FAILS", "ACHIEVEMENT_UNLOCKED",
+            "PUZZLE_EVENT_PUZZLE_PERFECT_PLAY_STATUS", "gotStartGameOverTimer", "INTERACTION_DOOR_LOCK");
+        EngineLoop.Frame();
+
+        Enter(slab);
+        EngineLoop.Frame();
+        Assert.Equal(new object[] { 20f, PuzzleTypes.CHESS }, Heard("gotStartGameOverTimer").Single());
+        Assert.Equal("Froze to Death", ((GameOverModel)ModelManager.instance.GetModel(GameOverModel.ID)).GetCauseOfDeath());
+        Assert.False(rook.IsInteractable());
+        PowerOn();
+        Assert.True(rook.IsInteractable());
+        Assert.False(pawn.IsInteractable());
+        Enter(lightBoxArea);
+        Assert.False(lightBoxArea.lightBox.activeSelf);
+
+        Move(rook, 2, 1);
+        Assert.Equal(new object[] { PuzzleTypes.CHESS }, Heard("PUZZLE_EVENT_PLAYER_FAILS").Single());
+        Assert.Same(rook, tiles[4, 1].currentPiece);
+        Assert.Null(tiles[2, 1].currentPiece);
+        Assert.True(rook.IsInteractable());
+        Assert.Equal(new Vector3(1, 0.5f, -4), rook.transform.position);
+
+        Move(rook, 1, 1);
+        Assert.True(pawn.IsInteractable());
+        Use(pawn);
+        Assert.True(tiles[3, 3].IsInteractable());
+        Use(tiles[2, 3]);
+        EngineLoop.RunFor(1f);
+        Use(rook);
+        Assert.True(tiles[1, 2].IsInteractable());
+        Assert.Equal(Color.red, tiles[1, 4].GetComponent<Renderer>().material.color);
+        Assert.False(tiles[2, 2].IsInteractable());
+        Use(tiles[1, 4]);
+        EngineLoop.RunFor(2f);
+
+        Assert.Equal(new object[] { PuzzleTypes.CHESS }, Heard("PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE").Single());
+        Assert.True(SentToPartner("OnSolutionCorrectRPC"));
+        Assert.False(chess.doorsOpenOnComplete[0].doorIsLocked);
+        Assert.Equal(new[] { "CHESS_PUZZLE_ROAM" }, Achievements());
+        Assert.Equal(new object[] { false, false }, Heard("PUZZLE_EVENT_PUZZLE_PERFECT_PLAY_STATUS").Single());
+        Assert.False(rook.IsInteractable());
+        Assert.True(king.transform.position.y < 0f);
+        Assert.InRange(frost.frostAmount, 0.2f, 0.5f);
+        Assert.True(particles.emission.enabled);
+
+        Enter(lightBoxArea, "OnTriggerExit");
+        Assert.True(lightBoxArea.lightBox.activeSelf);
+        Enter(exit);
+        Assert.Equal(new object[] { chess.doorsOpenOnComplete[0].photonView.viewID, true }, Heard("INTERACTION_DOOR_LOCK").Single());
+        Assert.False(particles.emission.enabled);
+        EngineLoop.RunFor(2f);
+        Assert.Equal(0f, frost.frostAmount);
+    }
+
+    [Fact]
+    public void AreaFChessBoardIsCheckedOnlyWhenTheMoveBudgetRunsOutAndThenResets()
+    {
+        Scene();
+        BuildGeneratorRoom();
+        BuildChess(3, 1);
+        PuzzleChessSlabView slab = ChessSlab();
+        Listen("PUZZLE_EVENT_PLAYER_FAILS", "PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE");
+        EngineLoop.Frame();
+        Enter(slab);
+        PowerOn();
+
+        Move(rook, 3, 1);
+        Move(pawn, 3, 3);
+        Assert.Empty(Heard("PUZZLE_EVENT_PLAYER_FAILS"));
+        Move(rook, 3, 2);
+
+        Assert.Single(Heard("PUZZLE_EVENT_PLAYER_FAILS"));
+        Assert.Empty(Heard("PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE"));
+        Assert.Same(rook, tiles[4, 1].currentPiece);
+        Assert.Same(pawn, tiles[1, 3].currentPiece);
+        Assert.Null(tiles[3, 2].currentPiece);
+        Assert.True(rook.IsInteractable());
+        Assert.False(pawn.IsInteractable());
+    }
 }
