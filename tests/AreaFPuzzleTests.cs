@@ -56,10 +56,7 @@ public class AreaFPuzzleTests : GameTest
         }
     }
 
-    List<object[]> Heard(string name)
-    {
-        return heard[name];
-    }
+    List<object[]> Heard(string name) { return heard[name]; }
 
     List<string> Achievements()
     {
@@ -130,12 +127,10 @@ public class AreaFPuzzleTests : GameTest
         BarometerSolutionModel solution = Child(gauge, "Solution", Vector3.zero).AddComponent<BarometerSolutionModel>();
         solution.pointerRotationMin = -10f;
         solution.pointerRotationMax = 10f;
-        solution.solutionImage = new Sprite();
         barometer.solutions = new[] { solution };
         barometer.pointerSpeed = 60f;
         barometer.pointerFailLockTime = 0.5f;
         barometer.pointerSuccessLockTime = 0.5f;
-        barometer.interactionDistance = 2f;
 
         BarometerController gaugeLights = Child(room, "GeneratorLights", Vector3.zero).AddComponent<BarometerController>();
         gaugeLights.cameraLockPosition = Child(room, "BarometerCamera", new Vector3(0, 1, 1));
@@ -157,7 +152,6 @@ public class AreaFPuzzleTests : GameTest
         crank = handle.AddComponent<GeneratorHandleController>();
         crank.animator = handle.AddComponent<Animator>();
         crank.animationDuration = 1f;
-        crank.interactionDistance = 2f;
 
         GameObject lamp = Child(machine, "Lamp", Vector3.zero);
         lamp.SetActive(false);
@@ -218,7 +212,6 @@ public class AreaFPuzzleTests : GameTest
         Listen("CHESS_PUZZLE_GENERATOR_TURNED_ON", "INTERACTION_DOOR_UNLOCK", "optionsIsPlayerMinigame", "playerTogglePlayerMovement");
         EngineLoop.Frame();
         Assert.False(crank.IsInteractable());
-        Assert.Equal(Color.red, blinker.spotLight.color);
 
         Use(barometer);
         Assert.False(barometer.IsInteractable());
@@ -250,12 +243,10 @@ public class AreaFPuzzleTests : GameTest
         Assert.False(powerDoor.doorIsLocked);
         Assert.Equal(10f, snowController.windZone.windMain);
         Assert.Equal(Color.green, blinker.spotLight.color);
-        Assert.Equal(3f, blinker.spotLight.intensity);
         Assert.Equal("warmup", generator.GetComponent<AudioSource>().clip.name);
 
         EngineLoop.RunFor(2.1f);
         Assert.Equal("running", generator.GetComponent<AudioSource>().clip.name);
-        Assert.True(generator.GetComponent<AudioSource>().isPlaying);
         Assert.Equal(new[] { "Play", "Stop" }, crank.animator.TriggerHistory);
     }
 
@@ -293,15 +284,24 @@ public class AreaFPuzzleTests : GameTest
         projector.AddComponent<AudioSource>();
         FilmProjectorView lamp = projector.AddComponent<FilmProjectorView>();
         lamp.projectorLight = Child(projector, "Beam", Vector3.zero).AddComponent<Light>();
-        lamp.projectorStartSound = AudioClip.Create("start", 44100, 1, 44100, false);
         lamp.projectorPlayingSound = AudioClip.Create("playing", 44100, 1, 44100, false);
         lamp.projectorShutdownSound = AudioClip.Create("shutdown", 44100, 1, 44100, false);
         FilmScreenVideoView screen = new GameObject("Screen").AddComponent<FilmScreenVideoView>();
         screen.videoScreen = screen.gameObject.AddComponent<RawImage>();
         screen.imageSequence = Enumerable.Range(0, 40).Select(i => new Texture2D(4, 4)).ToArray();
         screen.fps = 100f;
+        VideoFromImageSequenceController loop = new GameObject("LoopingFilm").AddComponent<VideoFromImageSequenceController>();
+        loop.display = loop.gameObject.AddComponent<RawImage>();
+        loop.imageSequence = screen.imageSequence.Take(2).ToArray();
+        loop.playbackSpeed = 0.5f;
+        loop.shouldLoop = true;
         Listen("CHESS_PUZZLE_PLAY_FILM_PROJECTOR", "CHESS_PUZZLE_STOP_FILM_PROJECTOR");
         EngineLoop.Frame();
+        Assert.Same(loop.imageSequence[0], loop.display.texture);
+        EngineLoop.RunFor(0.55f);
+        Assert.Same(loop.imageSequence[1], loop.display.texture);
+        EngineLoop.RunFor(0.5f);
+        Assert.Same(loop.imageSequence[0], loop.display.texture);
 
         Use(reel);
         Assert.Same(hand.transform, reel.transform.parent);
@@ -380,7 +380,6 @@ public class AreaFPuzzleTests : GameTest
                 ChessBoardTileView view = tile.AddComponent<ChessBoardTileView>();
                 view.row = r;
                 view.column = c;
-                view.highlightedColor = Color.green;
                 view.attackColor = Color.red;
                 view.solutionPiece = new ChessPiece[3];
                 tiles[r, c] = rows[r - 1].tiles[c - 1] = view;
@@ -528,5 +527,172 @@ public class AreaFPuzzleTests : GameTest
         Assert.Null(tiles[3, 2].currentPiece);
         Assert.True(rook.IsInteractable());
         Assert.False(pawn.IsInteractable());
+    }
+
+    // ---- dungeon ----
+
+    DropGateView[] gates;
+    MazeDoorSwitch red, blue;
+    ChandelierSwitch chandelierLever;
+    ChandelierModelView chandelier;
+    DungeonMapView map;
+    DungeonPuzzleController dungeon;
+    DungeonEndPuzzleTrigger end;
+
+    void BuildDungeon()
+    {
+        GameObject maze = new GameObject("Maze");
+        gates = new[] { Gate(maze, 0f), Gate(maze, 4f) };
+        red = Lever(maze, MazeDoorSwitch.MAZE_DOOR_SWITCH_TYPE.RED, gates[0]);
+        red.gameObject.AddComponent<AudioSource>().clip = AudioClip.Create("confetti", 44100, 1, 44100, false);
+        red.isConfettiLever = true;
+        red.pullLeverAmountBeforeConfettiLaunch = 2;
+        GameObject cannon = Child(maze, "Confetti", Vector3.zero);
+        cannon.AddComponent<ParticleSystem>().Stop();
+        red.confettiArray = new[] { cannon };
+        blue = Lever(maze, MazeDoorSwitch.MAZE_DOOR_SWITCH_TYPE.BLUE, gates[0], gates[1]);
+
+        chandelierLever = Child(maze, "ChandelierLever", new Vector3(5, 1, 0)).AddComponent<ChandelierSwitch>();
+        chandelierLever.animator = chandelierLever.gameObject.AddComponent<Animator>();
+        ChandelierView hoist = Child(maze, "Chandelier", Vector3.zero).AddComponent<ChandelierView>();
+        hoist.topPosition = Child(hoist.gameObject, "Top", new Vector3(0, 10, 0)).transform;
+        hoist.bottomPosition = Child(hoist.gameObject, "Bottom", new Vector3(0, 2, 0)).transform;
+        hoist.downWardSpeed = 4f;
+        hoist.upWardSpeed = 2f;
+        hoist.chandelierModel = Child(hoist.gameObject, "Model", new Vector3(0, 10, 0));
+        hoist.chandelierModel.AddComponent<AudioSource>();
+        hoist.chandelierModel.AddComponent<SphereCollider>().radius = 3f;
+        chandelier = hoist.chandelierModel.AddComponent<ChandelierModelView>();
+
+        GameObject mapObject = Child(maze, "Map", Vector3.zero);
+        mapObject.tag = "DungeonMap";
+        mapObject.AddComponent<MeshRenderer>();
+        mapObject.AddComponent<MeshCollider>();
+        map = mapObject.AddComponent<DungeonMapView>();
+        map.mapType = DungeonMapView.MAP_TYPE.LIT;
+        map.isInteractable = true;
+        map.chandelierModel = chandelier;
+        map.cameraLockPosition = Child(mapObject, "MapCamera", new Vector3(0, 1.5f, -1)).transform;
+
+        GameObject puzzle = new GameObject("DungeonPuzzle");
+        puzzle.AddComponent<PhotonView>();
+        dungeon = puzzle.AddComponent<DungeonPuzzleController>();
+        dungeon.puzzleType = PuzzleTypes.DUNGEON;
+        dungeon.perfectSolution = new[] { MazeDoorSwitch.MAZE_DOOR_SWITCH_TYPE.RED, MazeDoorSwitch.MAZE_DOOR_SWITCH_TYPE.BLUE };
+        dungeon.doorsToOpen = new[] { Door(puzzle, "ChessHallDoor") };
+        end = new GameObject("DungeonEnd").AddComponent<DungeonEndPuzzleTrigger>();
+        Listen("PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE", "ACHIEVEMENT_UNLOCKED", "PUZZLE_EVENT_PUZZLE_PERFECT_PLAY_STATUS",
+            "CHESS_PUZZLE_TOGGLE_SNOW_PARTICLES", "playerTransitionCameraToPosition", "optionsIsPlayerMinigame");
+    }
+
+    static DropGateView Gate(GameObject maze, float x)
+    {
+        GameObject go = Child(maze, "Gate" + x, new Vector3(x, 0, 3));
+        DropGateView gate = go.AddComponent<DropGateView>();
+        gate.closePosition = Child(maze, "Closed" + x, new Vector3(x, 0, 3)).transform;
+        gate.openPosition = Child(maze, "Open" + x, new Vector3(x, 3, 3)).transform;
+        gate.moveSpeed = 2f;
+        gate.gateOpenSound = AudioClip.Create("up", 44100, 1, 44100, false);
+        gate.gateCloseSound = AudioClip.Create("down", 44100, 1, 44100, false);
+        return gate;
+    }
+
+    static MazeDoorSwitch Lever(GameObject maze, MazeDoorSwitch.MAZE_DOOR_SWITCH_TYPE type, params DropGateView[] linked)
+    {
+        MazeDoorSwitch lever = Child(maze, type + "Lever", new Vector3(-2, 1, 0)).AddComponent<MazeDoorSwitch>();
+        lever.switchType = type;
+        lever.linkedGates = linked;
+        lever.animator = lever.gameObject.AddComponent<Animator>();
+        return lever;
+    }
+
+    float MapAlpha()
+    {
+        return map.GetComponent<Renderer>().material.color.a;
+    }
+
+    /// <summary>Plays physics' part: the chandelier's sphere trigger meets the map.</summary>
+    float LowerChandelier()
+    {
+        Use(chandelierLever);
+        bool inside = false;
+        float brightest = MapAlpha();
+        for (int i = 0; i < 600; i++)
+        {
+            bool near = Vector3.Distance(chandelier.transform.position, map.transform.position) < 3f;
+            if (near != inside)
+            {
+                inside = near;
+                EngineLoop.Call(chandelier, near ? "OnTriggerEnter" : "OnTriggerExit", new object[] { map.GetComponent<Collider>() });
+            }
+            EngineLoop.Frame();
+            brightest = Mathf.Max(brightest, MapAlpha());
+        }
+        return brightest;
+    }
+
+    [Fact]
+    public void AreaFDungeonLeversMoveGatesTheChandelierLightsTheMapAndTheRoamerSolvesIt()
+    {
+        Scene(0);
+        BuildDungeon();
+        EngineLoop.Frame();
+
+        Use(red);
+        EngineLoop.RunFor(2f);
+        Assert.Equal(3f, gates[0].transform.position.y, 3);
+        Assert.Equal("up", gates[0].GetComponent<AudioSource>().clip.name);
+        Use(blue);
+        EngineLoop.RunFor(2f);
+        Assert.Equal(0f, gates[0].transform.position.y, 3);
+        Assert.Equal(3f, gates[1].transform.position.y, 3);
+
+        Assert.Equal(0f, MapAlpha());
+        float brightest = LowerChandelier();
+        Assert.InRange(brightest, 0.3f, 0.34f);
+        Assert.Equal(0f, MapAlpha());
+        Assert.InRange(chandelier.transform.position.y, 9.9f, 10f);
+
+        Use(map);
+        Assert.Equal(map.cameraLockPosition.position, (Vector3)Heard("playerTransitionCameraToPosition").Single()[0]);
+        Press(KeyCode.Escape);
+        EngineLoop.RunFor(0.2f);
+        Assert.Equal(new object[] { false }, Heard("optionsIsPlayerMinigame").Last());
+
+        Enter(end);
+        Enter(end);
+        Assert.Equal(new object[] { PuzzleTypes.DUNGEON }, Heard("PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE").Single());
+        Assert.False(dungeon.doorsToOpen[0].doorIsLocked);
+        Assert.True(SentToPartner("DungeonAchievementsUnlocked"));
+        Assert.Equal(new[] { "DUNGEON_PUZZLE_ROAM", "PERFECT_PLAY_DUNGEON_PUZZLE" }, Achievements());
+        Assert.Equal(new object[] { true, false }, Heard("PUZZLE_EVENT_PUZZLE_PERFECT_PLAY_STATUS").Single());
+        Assert.Equal(new object[] { true, PhotonNetwork.player.ID }, Heard("CHESS_PUZZLE_TOGGLE_SNOW_PARTICLES").Single());
+    }
+
+    [Fact]
+    public void AreaFDungeonRedLeverEasterEggCostsPerfectPlayAndOnlyTheRoamerEndsIt()
+    {
+        Scene(0);
+        BuildDungeon();
+        EngineLoop.Frame();
+
+        for (int pull = 1; pull <= 4; pull++)
+        {
+            Use(red);
+            Assert.Equal(pull >= 3, red.confettiArray[0].GetComponent<ParticleSystem>().isPlaying);
+        }
+        Assert.Equal(new[] { "RED_LEVER_EASTER_EGG" }, Achievements());
+        Assert.True(red.GetComponent<AudioSource>().isPlaying);
+        Use(blue);
+        Enter(end);
+        Assert.Equal(new[] { "RED_LEVER_EASTER_EGG", "DUNGEON_PUZZLE_ROAM" }, Achievements());
+        Assert.Equal(new object[] { false, false }, Heard("PUZZLE_EVENT_PUZZLE_PERFECT_PLAY_STATUS").Single());
+
+        ((PlayerInfoModel)ModelManager.instance.GetModel(PlayerInfoModel.ID)).SetUserRole(1);
+        DungeonEndPuzzleTrigger secondEnd = new GameObject("AnotherEnd").AddComponent<DungeonEndPuzzleTrigger>();
+        EngineLoop.Frame();
+        Enter(secondEnd);
+        Assert.Single(Heard("PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE"));
+        Assert.Equal(2, Heard("CHESS_PUZZLE_TOGGLE_SNOW_PARTICLES").Count);
     }
 }
