@@ -38,15 +38,15 @@ public class InGameOptionsController : MonoBehaviour
 		EventManager.StartListening("MENU_INPUT_TYPE_ON_MOUSE_AND_KEYBOARD_ENABLED", OnMouseAndKeyboardEnabled);
 		EventManager.StartListening("gameGameStarted", OnGameStarted);
 		EventManager.StartListening("gamePlayVideo", OnVideoPlay);
-		// A Windows_Gamepad configuration starts as MOUSE_AND_KEYBOARD and anything else as
-		// GAMEPAD. Input-type events overwrite this later.
+		// A Windows_Gamepad configuration starts as GAMEPAD and anything else as
+		// MOUSE_AND_KEYBOARD. Input-type events overwrite this later.
 		if (InputManager.GetInputConfiguration(PlayerID.One).name == "Windows_Gamepad")
 		{
-			currentInputType = InputTypes.MOUSE_AND_KEYBOARD;
+			currentInputType = InputTypes.GAMEPAD;
 		}
 		else
 		{
-			currentInputType = InputTypes.GAMEPAD;
+			currentInputType = InputTypes.MOUSE_AND_KEYBOARD;
 		}
 	}
 	private void OnDestroy()

@@ -226,8 +226,21 @@ public class PlayerFootsteps : MonoBehaviour
             }
         }
 
-        // Water above speed 2 returns here, so the walk branch below, whose range also lies above
-        // 2, never plays.
+        // The run band lies inside the walk band (above 2), so it is tested first; a played step
+        // blocks the walk branch below.
+        if (controller.isGrounded)
+        {
+            if (controller.velocity.magnitude < 7)
+            {
+                if (controller.velocity.magnitude > 5)
+                {
+                    if (hit.gameObject.tag == "Water" && step == true)
+                    {
+                        RunInWater();
+                    }
+                }
+            }
+        }
         if (controller.isGrounded)
         {
             if (controller.velocity.magnitude > 2)
@@ -238,19 +251,6 @@ public class PlayerFootsteps : MonoBehaviour
                     {
                         WalkInWater();
                         return;
-                    }
-                }
-            }
-        }
-        if (controller.isGrounded)
-        {
-            if (controller.velocity.magnitude < 7)
-            {
-                if (controller.velocity.magnitude > 5)
-                {
-                    if (hit.gameObject.tag == "Water" && step == true)
-                    {
-                        RunInWater();
                     }
                 }
             }

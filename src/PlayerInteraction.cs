@@ -84,6 +84,7 @@ public class PlayerInteraction : Photon.MonoBehaviour
                     lastDetectedObject.GetComponent<IInteractable>().OnPointedAtLeave();
                 }
                 lastDetectedObject = raycastHit.transform.gameObject;
+                playerCanInteract = false;
 
                 detectedObject = raycastHit.collider.GetComponent<IInteractable>();
 
