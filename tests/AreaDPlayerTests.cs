@@ -1,16 +1,146 @@
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area D: the player in the game scene (fade and teleport, interaction, pickups, movement).</summary>
+/// <summary>Area D: the player in the game scene (fade and teleport, looking at and using things,
+/// pickups and slots, doors, movement).</summary>
 public class AreaDPlayerTests : GameTest
 {
-    /// <summary>The game scene UI's black screen with the fader on it.</summary>
+    /// <summary>The game scene's managers object: the hub, the one-shot audio and its clips.</summary>
+    internal static void Managers()
+    {
+        GameObject managers = Hub().gameObject;
+        managers.AddComponent<OneShotAudioManager>();
+        SoundEffectTypes sounds = managers.AddComponent<SoundEffectTypes>();
+        foreach (FieldInfo field in typeof(SoundEffectTypes).GetFields())
+        {
+            if (field.FieldType == typeof(AudioClip)) field.SetValue(sounds, AudioClip.Create(field.Name, 4410, 1, 44100, false));
+        }
+    }
+
+    /// <summary>This client in a two-player room, as the master or as the joining client.</summary>
+    internal static void InRoom(bool master)
+    {
+        PhotonNetwork.ConnectUsingSettings("1.9.1");
+        EngineLoop.Frames(3);
+        if (master)
+        {
+            PhotonNetwork.CreateRoom("Castle", new RoomOptions { MaxPlayers = 2 }, null);
+            EngineLoop.Frames(3);
+            PhotonStandIn.AddRemotePlayer("Partner");
+        }
+        else
+        {
+            PhotonStandIn.AddRoom("Castle", new RoomOptions { MaxPlayers = 2 }, "Host");
+            PhotonNetwork.JoinRoom("Castle");
+            EngineLoop.Frames(3);
+        }
+    }
+
+    /// <summary>What the "Player" prefab holds; as a prefab the local-only parts start disabled.</summary>
+    internal static GameObject PlayerRig(bool asPrefab)
+    {
+        GameObject player = new GameObject("Player");
+        player.tag = "Player";
+        player.AddComponent<PhotonView>();
+        player.AddComponent<CharacterController>();
+        player.AddComponent<Animator>();
+        player.AddComponent<AudioSource>();
+        player.AddComponent<PlayerFootsteps>();
+        GameObject cameraObject = new GameObject("Camera");
+        cameraObject.transform.SetParent(player.transform, false);
+        cameraObject.transform.localPosition = new Vector3(0f, 1.5f, 0f);
+        Camera camera = cameraObject.AddComponent<Camera>();
+        AudioListener listener = cameraObject.AddComponent<AudioListener>();
+        cameraObject.AddComponent<UnityEngine.Video.VideoPlayer>();
+        GameObject right = new GameObject("RightHand");
+        right.transform.SetParent(cameraObject.transform, false);
+        right.AddComponent<PhotonView>();
+        PlayerRightHand rightHand = right.AddComponent<PlayerRightHand>();
+        GameObject left = new GameObject("LeftHand");
+        left.transform.SetParent(cameraObject.transform, false);
+        PlayerLeftHand leftHand = left.AddComponent<PlayerLeftHand>();
+        MouseControls look = player.AddComponent<MouseControls>();
+        PlayerMovement movement = player.AddComponent<PlayerMovement>();
+        PlayerInteraction interaction = player.AddComponent<PlayerInteraction>();
+        interaction.maxInteractionDistance = 5f;
+        interaction.camera = camera;
+        PlayerController controller = player.AddComponent<PlayerController>();
+        controller.rightHand = rightHand;
+        controller.leftHand = leftHand;
+        controller.playerModel = new GameObject("Body");
+        controller.playerModel.transform.SetParent(player.transform, false);
+        foreach (Behaviour part in new Behaviour[] { camera, listener, look, movement, interaction, controller, leftHand })
+        {
+            part.enabled = !asPrefab;
+        }
+        return player;
+    }
+
     static ScreenFadeController Fader()
     {
         ScreenFadeController fader = new GameObject("FadeScreen").AddComponent<ScreenFadeController>();
         fader.fadeCanvasGroup = fader.gameObject.AddComponent<CanvasGroup>();
         fader.fadeSpeed = 4f;
         return fader;
+    }
+
+    static T Placed<T>(string name, Vector3 position) where T : Component
+    {
+        GameObject thing = new GameObject(name);
+        thing.transform.position = position;
+        thing.AddComponent<BoxCollider>();
+        return thing.AddComponent<T>();
+    }
+
+    static DoorView Door(Vector3 position, bool locked)
+    {
+        GameObject door = new GameObject("Door");
+        door.transform.position = position;
+        door.AddComponent<BoxCollider>();
+        door.AddComponent<PhotonView>();
+        door.AddComponent<Animator>();
+        DoorView view = door.AddComponent<DoorView>();
+        view.doorIsLocked = locked;
+        view.interactDistance = 3f;
+        return view;
+    }
+
+    static FilmRollPickUp Reel(Vector3 position)
+    {
+        GameObject reel = new GameObject("FilmRoll");
+        reel.transform.position = position;
+        reel.AddComponent<BoxCollider>();
+        reel.AddComponent<PhotonView>();
+        reel.AddComponent<Rigidbody>().isKinematic = true;
+        reel.AddComponent<MeshRenderer>();
+        reel.AddComponent<FilmRollView>();
+        FilmRollPickUp pickup = reel.AddComponent<FilmRollPickUp>();
+        pickup.interactionDistance = 3f;
+        return pickup;
+    }
+
+    static void LookAt(GameObject player, Vector3 point)
+    {
+        Camera camera = player.GetComponentInChildren<Camera>();
+        camera.transform.rotation = Quaternion.LookRotation(point - camera.transform.position);
+        EngineLoop.Frame();
+    }
+
+    static void Interact()
+    {
+        EngineLoop.PressKey(KeyCode.E);
+        EngineLoop.Frame();
+        EngineLoop.ReleaseKey(KeyCode.E);
+        EngineLoop.Frame();
+    }
+
+    static List<object[]> Heard(string eventName)
+    {
+        List<object[]> heard = new List<object[]>();
+        EventManager.StartListening(eventName, args => heard.Add(args));
+        return heard;
     }
 
     [Fact]
@@ -36,5 +166,120 @@ public class AreaDPlayerTests : GameTest
         Assert.True(fader.fadeCanvasGroup.alpha > 0.5f);
         EngineLoop.RunFor(0.3f);
         Assert.Equal(0f, fader.fadeCanvasGroup.alpha);
+    }
+
+    [Fact]
+    public void LookingAtADoorShowsTheCrosshairAndInteractOpensAndClosesIt()
+    {
+        Managers();
+        InRoom(true);
+        CrosshairManager crosshair = new GameObject("Crosshair").AddComponent<CrosshairManager>();
+        crosshair.crossHair = crosshair.gameObject.AddComponent<UnityEngine.UI.Image>();
+        crosshair.crosshairSprites = new Sprite[0];
+        GameObject player = PlayerRig(false);
+        DoorView door = Door(new Vector3(0f, 1.5f, 2f), false);
+        List<object[]> looking = Heard(InteractionEventTypes.LOOKING_AT_INTERACTABLE);
+        EngineLoop.Frame();
+        EventManager.TriggerEvent(GameEventTypes.GAME_STARTED);
+
+        LookAt(player, door.transform.position);
+        Assert.True(crosshair.crossHair.enabled);
+        Assert.Equal(true, looking[looking.Count - 1][0]);
+        Assert.Equal("Open", door.GetUseIndicator());
+        Interact();
+        Assert.Equal(new[] { "Open" }, door.GetComponent<Animator>().TriggerHistory);
+        Assert.Equal("Close", door.GetUseIndicator());
+        Interact();
+        Assert.Equal(new[] { "Open", "Close" }, door.GetComponent<Animator>().TriggerHistory);
+
+        LookAt(player, new Vector3(0f, 1.5f, -5f));
+        Assert.Equal(false, looking[looking.Count - 1][0]);
+    }
+
+    [Fact]
+    public void DoorsLockUnlockByEventAndCloseOnTriggerEntry()
+    {
+        Managers();
+        InRoom(true);
+        GameObject player = PlayerRig(false);
+        DoorView door = Door(new Vector3(0f, 1.5f, 2f), true);
+        CloseDoorOnTrigger trigger = Placed<CloseDoorOnTrigger>("PuzzleRoomEntry", new Vector3(20f, 0f, 0f));
+        trigger.doorsToClose = new[] { door };
+        Animator animator = door.GetComponent<Animator>();
+        EngineLoop.Frame();
+
+        LookAt(player, door.transform.position);
+        Interact();
+        Assert.Empty(animator.TriggerHistory);
+        Assert.Contains(AudioSource.PlayedAtPoint, p => p.clip == SoundEffectTypes.instance.DOOR_LOCKED);
+
+        EventManager.TriggerEvent(InteractionEventTypes.DOOR_UNLOCK, door.photonView.viewID, true);
+        Assert.Equal(new[] { "Open" }, animator.TriggerHistory);
+        Assert.False(door.doorIsLocked);
+
+        EngineLoop.Call(trigger, "OnTriggerEnter", new object[] { player.GetComponent<CharacterController>() });
+        EngineLoop.Call(trigger, "OnTriggerEnter", new object[] { player.GetComponent<CharacterController>() });
+        Assert.Equal(new[] { "Open", "Close" }, animator.TriggerHistory);
+        Assert.True(door.doorIsLocked);
+    }
+
+    [Fact]
+    public void PickUpAReelCarryItAndPlaceItInItsSlot()
+    {
+        Managers();
+        InRoom(true);
+        GameObject player = PlayerRig(false);
+        FilmRollPickUp reel = Reel(new Vector3(-1f, 1.5f, 2f));
+        FilmRollSlotView slot = Placed<FilmRollSlotView>("ProjectorSlot", new Vector3(1f, 1.5f, 2f));
+        slot.gameObject.AddComponent<PhotonView>();
+        List<object[]> placed = Heard("CHESS_PUZZLE_FILM_ROLL_PLACED");
+        EngineLoop.Frame();
+
+        LookAt(player, reel.transform.position);
+        Interact();
+        PlayerRightHand hand = player.GetComponentInChildren<PlayerRightHand>();
+        Assert.Same(reel, hand.GetPickup());
+        Assert.Same(hand.transform, reel.transform.parent);
+        Assert.True(reel.isPickedUp());
+
+        LookAt(player, slot.transform.position);
+        Assert.Equal(slot.transform.position, reel.transform.position);
+        Interact();
+        Assert.False(hand.HasPickup());
+        Assert.Same(slot.transform, reel.transform.parent);
+        Assert.Single(placed);
+        Assert.True(slot.SlotIsTaken());
+        Assert.False(slot.IsInteractable());
+    }
+
+    [Fact]
+    public void InteractAtNothingDropsTheHeldItemAndAnUnusableThingIsNotUsed()
+    {
+        Managers();
+        InRoom(true);
+        GameObject player = PlayerRig(false);
+        DoorView door = Door(new Vector3(0f, 1.5f, 2f), false);
+        FilmRollPickUp reel = Reel(new Vector3(0f, 1.5f, 1f));
+        reel.gameObject.SetActive(false);
+        EngineLoop.Frame();
+        LookAt(player, door.transform.position);
+
+        // The reel is dropped, and stays unusable until it has gone back to its place.
+        reel.gameObject.SetActive(true);
+        reel.OnItemDropped();
+        EngineLoop.Frame();
+        Interact();
+        Assert.False(reel.isPickedUp());
+        Assert.Empty(door.GetComponent<Animator>().TriggerHistory);
+
+        EngineLoop.RunFor(2f);
+        LookAt(player, new Vector3(0f, 1.5f, -5f));
+        LookAt(player, reel.transform.position);
+        Interact();
+        Assert.True(reel.isPickedUp());
+        LookAt(player, new Vector3(0f, 1.5f, -5f));
+        Interact();
+        Assert.False(reel.isPickedUp());
+        Assert.Null(reel.transform.parent);
     }
 }
