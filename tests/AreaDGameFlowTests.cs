@@ -1,0 +1,178 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using UnityEngine.Video;
+using Xunit;
+
+/// <summary>A puzzle of the game scene as the game-over timer sees it (the puzzles are areas E to G).</summary>
+public class AreaDTimedPuzzle : BasePuzzleController
+{
+    protected override void RegisterListeners() { }
+    protected override void RemoveListeners() { }
+    protected override void StartPuzzle(GameObject playerThatTriggeredIt) { causeOfDeath = "Frozen"; }
+    protected override void OnPuzzleFail() { }
+    protected override void OnPuzzleSolved() { }
+    protected override void CheckSolution() { }
+}
+
+/// <summary>Area D: starting the game scene together, the intro film, the game-over timer, the game-over
+/// scene and retry, the pause menu, notifications, checkpoints and the escape ending.</summary>
+public class AreaDGameFlowTests : GameTest
+{
+    GameSceneController scene;
+    SpawnController spawner;
+    SpawnPointView[] points;
+    DoorView door;
+    IntroVideoController intro;
+
+    /// <summary>What the game scene holds for starting: the scene controller, the spawner with the
+    /// checkpoint-one spawn points and door, the intro film, and the "Player" prefab.</summary>
+    void GameScene(bool playVideo)
+    {
+        AreaDPlayerTests.Managers();
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+        GameObject sceneObject = new GameObject("GameScene");
+        sceneObject.AddComponent<PhotonView>();
+        scene = sceneObject.AddComponent<GameSceneController>();
+        scene.waitingForPlayerCamera = new GameObject("WaitingCamera").AddComponent<Camera>();
+
+        points = new SpawnPointView[2];
+        for (int role = 0; role < 2; role++)
+        {
+            points[role] = new GameObject("Spawn" + role).AddComponent<SpawnPointView>();
+            points[role].playerRole = (SpawnPointView.PLAYER_ROLE)role;
+            points[role].checkpoint = SpawnPointView.CHECKPOINTS.ONE;
+            points[role].transform.position = new Vector3(role * 10f, 0f, 3f);
+        }
+        door = new GameObject("HallDoor").AddComponent<PhotonView>().gameObject.AddComponent<DoorView>();
+        door.gameObject.AddComponent<Animator>();
+        door.doorIsLocked = true;
+        GameObject spawnObject = new GameObject("Spawner");
+        spawnObject.AddComponent<PhotonView>();
+        spawner = spawnObject.AddComponent<SpawnController>();
+        spawner.spawnPoints = new[] { new SpawnPointModel { spawnPoints = points } };
+        spawner.checkpointModel = new[] { new CheckpointModel { checkpoint = SpawnPointView.CHECKPOINTS.ONE, doorsToOpen = new[] { door }, puzzlesThatNeedSolution = new[] { PuzzleTypes.EYES } } };
+        spawner.meshAreas = new DynamicMeshArea[0];
+        spawner.playVideoOnSpawn = playVideo;
+
+        GameObject introObject = new GameObject("Intro");
+        introObject.AddComponent<PhotonView>();
+        intro = introObject.AddComponent<IntroVideoController>();
+        intro.videoClip = new VideoClip(30);
+        intro.videoAudioSource = introObject.AddComponent<AudioSource>();
+        intro.videoAudioClip = AudioClip.Create("IntroSound", 44100 * 30, 1, 44100, false);
+        intro.skipButton = new GameObject("SkipButton");
+        new GameObject("Label").AddComponent<Text>().transform.SetParent(intro.skipButton.transform, false);
+        intro.skipButton.SetActive(false);
+
+        Resources.Register("Player", AreaDPlayerTests.PlayerRig(true));
+    }
+
+    /// <summary>The partner's game scene has loaded: its ready message reaches the master.</summary>
+    void PartnerReady()
+    {
+        PhotonStandIn.ReceiveRpc(scene.photonView.viewID, "SendReadyStatusToMaster");
+        EngineLoop.Frame();
+    }
+
+    static List<object[]> Heard(string eventName)
+    {
+        List<object[]> heard = new List<object[]>();
+        EventManager.StartListening(eventName, args => heard.Add(args));
+        return heard;
+    }
+
+    static GameOverModel GameOverState()
+    {
+        return (GameOverModel)ModelManager.instance.GetModel(GameOverModel.ID);
+    }
+
+    [Fact]
+    public void BothReadySpawnsThePlayerAtItsRolesPointOpensTheDoorsAndStartsTheGame()
+    {
+        ((PlayerInfoModel)ModelManager.instance.GetModel(PlayerInfoModel.ID)).SetUserRole(1);
+        AreaDPlayerTests.InRoom(true);
+        GameScene(false);
+        List<object[]> solutions = Heard("calculatePuzzleSolution");
+        List<object[]> controls = Heard(PlayerEventTypes.TOGGLE_PLAYER_CONTROLS);
+        EngineLoop.Frames(3);
+        Assert.Contains(PhotonStandIn.SentToOthers, r => r.MethodName == "SendReadyStatusToClient");
+        Assert.Null(Object.FindObjectOfType<PlayerController>());
+
+        PartnerReady();
+        PlayerController player = Object.FindObjectOfType<PlayerController>();
+        Assert.NotNull(player);
+        Assert.Equal(points[1].transform.position, player.transform.position);
+        Assert.True(player.enabled && player.GetComponent<PlayerMovement>().enabled && player.GetComponentInChildren<Camera>().enabled);
+        Assert.True(player.GetComponent<PhotonView>().isMine);
+        Assert.False(door.doorIsLocked);
+        Assert.Equal(new[] { "Open" }, door.GetComponent<Animator>().TriggerHistory);
+        Assert.Equal(PuzzleTypes.EYES, solutions[0][0]);
+        Assert.True(scene.waitingForPlayerCamera == null);
+        Assert.Empty(controls);
+        EngineLoop.RunFor(0.6f);
+        Assert.Equal(true, controls[0][0]);
+    }
+
+    [Fact]
+    public void IntroFilmPlaysOnAFirstStartAndBothSkipVotesStartTheGame()
+    {
+        AreaDPlayerTests.InRoom(false);
+        GameScene(true);
+        List<object[]> started = Heard(GameEventTypes.GAME_STARTED);
+        EngineLoop.Frames(3);
+        Assert.Contains(PhotonStandIn.SentToOthers, r => r.MethodName == "SendReadyStatusToMaster");
+        PhotonStandIn.ReceiveRpc(scene.photonView.viewID, "SendReadyStatusToClient");
+        EngineLoop.Frame();
+
+        VideoPlayer film = Object.FindObjectOfType<PlayerController>().GetComponentInChildren<VideoPlayer>();
+        Assert.True(film.isPlaying);
+        Assert.True(intro.videoAudioSource.isPlaying);
+        Assert.False(intro.skipButton.activeSelf);
+        EngineLoop.RunFor(3.1f);
+        Assert.True(intro.skipButton.activeSelf);
+
+        intro.SkipVideo();
+        intro.SkipVideo();
+        Assert.Equal("SKIP 1/2", intro.skipButton.GetComponentInChildren<Text>().text);
+        Assert.Empty(started);
+        PhotonStandIn.ReceiveRpc(intro.GetComponent<PhotonView>().viewID, "RequestForSkip");
+        Assert.Single(started);
+        Assert.False(film.enabled);
+        Assert.False(intro.skipButton.activeSelf);
+        EngineLoop.RunFor(30f);
+        Assert.Single(started);
+    }
+
+    [Fact]
+    public void AStartedPuzzlesTimeRunningOutEndsTheGameLostAndSolvingStopsIt()
+    {
+        AreaDPlayerTests.InRoom(true);
+        Hub();
+        GameObject sceneObject = new GameObject("GameScene");
+        sceneObject.AddComponent<PhotonView>();
+        sceneObject.AddComponent<GameSceneController>().waitingForPlayerCamera = new GameObject("WaitingCamera").AddComponent<Camera>();
+        new GameObject("Timer").AddComponent<PhotonView>().gameObject.AddComponent<TimeBasedGameOver>();
+        AreaDTimedPuzzle chess = new GameObject("Chess").AddComponent<AreaDTimedPuzzle>();
+        chess.puzzleType = PuzzleTypes.CHESS;
+        List<object[]> gameOver = Heard(GameEventTypes.GAME_OVER);
+        EngineLoop.Frame();
+
+        EventManager.TriggerEvent(PuzzleEventTypes.PLAYER_STEPPED_ON_START_PUZZLE_SLAB, PuzzleTypes.CHESS, new GameObject("Player"));
+        EventManager.TriggerEvent(GameOverTimerEventTypes.START_GAMEOVER_TIMER, 2f, PuzzleTypes.CHESS);
+        EventManager.TriggerEvent(PuzzleEventTypes.PLAYER_SOLVED_PUZZLE, PuzzleTypes.CHESS);
+        EngineLoop.RunFor(3f);
+        Assert.Empty(gameOver);
+
+        EventManager.TriggerEvent(GameOverTimerEventTypes.START_GAMEOVER_TIMER, 2f, PuzzleTypes.CHESS);
+        EngineLoop.RunFor(1.5f);
+        Assert.Empty(gameOver);
+        EngineLoop.RunFor(1f);
+        Assert.Equal(new object[] { false, "Frozen" }, gameOver[0]);
+        Assert.Contains(PhotonStandIn.SentToOthers, r => r.MethodName == "GameOverRPC" && (bool)r.Args[0] == false);
+        Assert.Equal((int)LoadingController.Scenes.GAME_OVER, SceneManager.GetActiveScene().buildIndex);
+        Assert.False(GameOverState().PlayerWonGame());
+    }
+}
