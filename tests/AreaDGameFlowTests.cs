@@ -175,4 +175,105 @@ public class AreaDGameFlowTests : GameTest
         Assert.Equal((int)LoadingController.Scenes.GAME_OVER, SceneManager.GetActiveScene().buildIndex);
         Assert.False(GameOverState().PlayerWonGame());
     }
+
+    /// <summary>The game scene's pause menu: the options menu (hidden) and its in-game opener.</summary>
+    static InGameOptionsController PauseMenu(out OptionController options)
+    {
+        SceneManager.RegisterScene((int)LoadingController.Scenes.GAME_SCENE, "Game", () => Hub());
+        LoadingController.LoadScene(LoadingController.Scenes.GAME_SCENE);
+        EngineLoop.Frame();
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+        MenuSoundManager sounds = new GameObject("MenuSounds").AddComponent<MenuSoundManager>();
+        sounds.menuSFXSsource = sounds.gameObject.AddComponent<AudioSource>();
+        sounds.BUTTON_CLICKED = AudioClip.Create("Click", 4410, 1, 44100, false);
+        sounds.musicDisabledScenes = new LoadingController.Scenes[0];
+
+        // The opener comes first, so it hears a key in a frame before the open menu does.
+        GameObject holder = new GameObject("InGameOptions");
+        holder.SetActive(false);
+        InGameOptionsController pause = holder.AddComponent<InGameOptionsController>();
+        GameObject menu = new GameObject("OptionsMenu");
+        menu.SetActive(false);
+        options = menu.AddComponent<OptionController>();
+        GameObject[] parts = new GameObject[13];
+        for (int i = 0; i < parts.Length; i++)
+        {
+            parts[i] = new GameObject("MenuPart" + i);
+            parts[i].transform.SetParent(menu.transform, false);
+        }
+        options.gameOptionsPanel = parts[0]; options.audioOptionsPanel = parts[1]; options.graphicsOptionsPanel = parts[2];
+        options.keybindingsPanel = parts[3]; options.leaveGamePanel = parts[4]; options.gameOptionsBackButton = parts[5];
+        options.audioOptionsBackButton = parts[6]; options.graphicsOptionsBackButton = parts[7]; options.keybindingsBackButton = parts[8];
+        options.leaveGameBackButton = parts[9]; options.exitMenuButton = parts[10]; options.leaveGameButton = parts[11];
+        options.optimiseSettings = parts[12];
+        parts[4].SetActive(false);
+        new GameObject("Label").AddComponent<Text>().transform.SetParent(parts[10].transform, false);
+        options.fpsCounter = menu.AddComponent<Text>();
+        options.changeEscInScenes = new[] { LoadingController.Scenes.GAME_SCENE };
+
+        pause.optionsMenuSelector = menu;
+        pause.activeInTheseScenes = new[] { LoadingController.Scenes.GAME_SCENE };
+        holder.SetActive(true);
+        return pause;
+    }
+
+    static void Press(KeyCode key)
+    {
+        EngineLoop.PressKey(key);
+        EngineLoop.Frame();
+        EngineLoop.ReleaseKey(key);
+        EngineLoop.Frame();
+    }
+
+    [Fact]
+    public void EscapeOpensThePauseMenuOutsideMinigamesAndTheIntroReturnToGameAndLeaveTheGame()
+    {
+        AreaDPlayerTests.InRoom(true);
+        OptionController options;
+        InGameOptionsController pause = PauseMenu(out options);
+        GameObject sceneObject = new GameObject("GameScene");
+        sceneObject.AddComponent<PhotonView>();
+        sceneObject.AddComponent<GameSceneController>();
+        List<object[]> controls = Heard(PlayerEventTypes.TOGGLE_PLAYER_CONTROLS);
+        EngineLoop.Frame();
+
+        Press(KeyCode.Escape);
+        Assert.False(options.gameObject.activeSelf);
+        EventManager.TriggerEvent(GameEventTypes.GAME_STARTED);
+        EventManager.TriggerEvent(OptionEventTypes.IS_PLAYER_MINIGAME, true);
+        Press(KeyCode.Escape);
+        Assert.False(options.gameObject.activeSelf);
+        EventManager.TriggerEvent(OptionEventTypes.IS_PLAYER_MINIGAME, false);
+        EngineLoop.RunFor(0.6f);
+
+        Press(KeyCode.Escape);
+        Assert.True(options.gameObject.activeSelf);
+        Assert.Equal(false, controls[controls.Count - 1][0]);
+        Assert.Equal("Return to Game", options.exitMenuButton.GetComponentInChildren<Text>().text);
+        Press(KeyCode.Escape);
+        Assert.False(options.gameObject.activeSelf);
+        Assert.Equal(true, controls[controls.Count - 1][0]);
+
+        Press(KeyCode.Escape);
+        options.LeaveGame();
+        Assert.True(options.leaveGamePanel.activeSelf);
+        options.ExitGame();
+        EngineLoop.Frame();
+        Assert.False(PhotonNetwork.inRoom);
+        Assert.Equal((int)LoadingController.Scenes.MAIN_MENU, SceneManager.GetActiveScene().buildIndex);
+    }
+
+    [Fact]
+    public void AGamepadAtStartOpensThePauseMenuWithCancel()
+    {
+        TeamUtility.IO.InputManager.GetInputConfiguration(TeamUtility.IO.PlayerID.One);
+        Press(KeyCode.JoystickButton0);
+        OptionController options;
+        PauseMenu(out options);
+        EngineLoop.Frame();
+        EventManager.TriggerEvent(GameEventTypes.GAME_STARTED);
+
+        Press(KeyCode.JoystickButton1);
+        Assert.True(options.gameObject.activeSelf);
+    }
 }
