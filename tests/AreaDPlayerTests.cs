@@ -282,4 +282,74 @@ public class AreaDPlayerTests : GameTest
         Assert.False(reel.isPickedUp());
         Assert.Null(reel.transform.parent);
     }
+
+    [Fact]
+    public void WalkJumpCrouchLookAndRunningStepsInWater()
+    {
+        Managers();
+        InRoom(true);
+        GameObject floor = new GameObject("Pool");
+        floor.tag = "Water";
+        floor.transform.position = new Vector3(0f, -0.5f, 0f);
+        floor.transform.localScale = new Vector3(100f, 1f, 100f);
+        floor.AddComponent<BoxCollider>();
+        GameObject player = PlayerRig(false);
+        player.transform.position = new Vector3(0f, 1.5f, 0f);
+        PlayerMovement movement = player.GetComponent<PlayerMovement>();
+        movement.speed = 6f;
+        PlayerFootsteps footsteps = player.GetComponent<PlayerFootsteps>();
+        footsteps.water = new[] { AudioClip.Create("Splash", 4410, 1, 44100, false) };
+        CharacterController body = player.GetComponent<CharacterController>();
+        Animator animator = player.GetComponent<Animator>();
+        EngineLoop.Frame();
+        EventManager.TriggerEvent(GameEventTypes.ALL_PLAYERS_READY);
+        EventManager.TriggerEvent(PlayerEventTypes.TOGGLE_PLAYER_CONTROLS, true);
+        EngineLoop.RunFor(1f);
+        Assert.True(body.isGrounded);
+        Assert.Equal(0f, player.transform.position.y, 3);
+
+        // Walking through the water at 6 is in the running band: a step every 0.25 s, not 0.45 s.
+        EngineLoop.PressKey(KeyCode.W);
+        AudioSource steps = player.GetComponent<AudioSource>();
+        int stepCount = 0;
+        bool wasPlaying = false;
+        for (int frame = 0; frame < 120; frame++)
+        {
+            EngineLoop.Frame();
+            if (steps.isPlaying && !wasPlaying) stepCount++;
+            wasPlaying = steps.isPlaying;
+        }
+        EngineLoop.ReleaseKey(KeyCode.W);
+        Assert.InRange(player.transform.position.z, 11f, 13f);
+        Assert.InRange(stepCount, 7, 9);
+        WalkingAnimationSMB walking = new WalkingAnimationSMB();
+        EngineLoop.PressKey(KeyCode.D);
+        EngineLoop.Frame();
+        walking.OnStateUpdate(animator, new AnimatorStateInfo(), 0);
+        Assert.True(animator.GetFloat("Horizontal") > 0f);
+        EngineLoop.ReleaseKey(KeyCode.D);
+
+        EngineLoop.PressKey(KeyCode.Space);
+        EngineLoop.Frames(3);
+        EngineLoop.ReleaseKey(KeyCode.Space);
+        Assert.False(body.isGrounded);
+        Assert.True(animator.GetBool("Jumping"));
+        EngineLoop.RunFor(1.5f);
+        Assert.True(body.isGrounded);
+        Assert.False(animator.GetBool("Jumping"));
+
+        EngineLoop.PressKey(KeyCode.LeftControl);
+        EngineLoop.Frames(2);
+        Assert.True(animator.GetBool("Crouching"));
+        Assert.Equal(1.5f, body.height);
+        EngineLoop.ReleaseKey(KeyCode.LeftControl);
+        EngineLoop.Frames(2);
+        Assert.False(animator.GetBool("Crouching"));
+        Assert.Equal(2f, body.height);
+
+        EngineLoop.SetAxis("Mouse X", 1f);
+        EngineLoop.Frames(30);
+        EngineLoop.SetAxis("Mouse X", 0f);
+        Assert.True(player.transform.eulerAngles.y > 5f);
+    }
 }
