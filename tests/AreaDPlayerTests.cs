@@ -352,4 +352,40 @@ public class AreaDPlayerTests : GameTest
         EngineLoop.SetAxis("Mouse X", 0f);
         Assert.True(player.transform.eulerAngles.y > 5f);
     }
+
+    [Fact]
+    public void UsingABookInspectsItUpCloseAndEscapePutsItBack()
+    {
+        Managers();
+        InRoom(true);
+        GameObject player = PlayerRig(false);
+        InspectableBookView book = Placed<InspectableBookView>("Diary", new Vector3(0f, 1.5f, 2f));
+        book.interactionDistance = 3f;
+        book.bookObject = new GameObject("DiaryModel");
+        book.bookObject.transform.position = book.transform.position;
+        book.cameraLockPosition = new GameObject("ReadingView").transform;
+        book.cameraLockPosition.position = new Vector3(0f, 2f, 1f);
+        book.bookInspectTransform = new GameObject("ReadingSpot").transform;
+        book.bookInspectTransform.position = new Vector3(0f, 1.8f, 1.5f);
+        List<object[]> minigame = Heard(OptionEventTypes.IS_PLAYER_MINIGAME);
+        EngineLoop.Frame();
+        EventManager.TriggerEvent(PlayerEventTypes.TOGGLE_PLAYER_CONTROLS, true);
+
+        LookAt(player, book.transform.position);
+        Interact();
+        Assert.Equal(book.bookInspectTransform.position, book.bookObject.transform.position);
+        Assert.Equal(book.cameraLockPosition.position, player.GetComponentInChildren<Camera>().transform.position);
+        Assert.Equal(true, minigame[0][0]);
+        EngineLoop.PressKey(KeyCode.W);
+        EngineLoop.Frames(10);
+        EngineLoop.ReleaseKey(KeyCode.W);
+        Assert.Equal(0f, player.transform.position.z);
+
+        EngineLoop.PressKey(KeyCode.Escape);
+        EngineLoop.Frame();
+        EngineLoop.ReleaseKey(KeyCode.Escape);
+        Assert.Equal(book.transform.position, book.bookObject.transform.position);
+        Assert.Equal(false, minigame[1][0]);
+        Assert.True(book.GetComponent<BoxCollider>().enabled);
+    }
 }
