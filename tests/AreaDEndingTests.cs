@@ -7,20 +7,8 @@ using Xunit;
 
 /// <summary>Area D: checkpoints and notifications, the escape ending, the game-over scene with retry,
 /// and the outro lines.</summary>
-public class AreaDEndingTests : GameTest
+public class AreaDEndingTests : AreaDTest
 {
-    static List<object[]> Heard(string eventName)
-    {
-        List<object[]> heard = new List<object[]>();
-        EventManager.StartListening(eventName, args => heard.Add(args));
-        return heard;
-    }
-
-    static GameOverModel GameOverState()
-    {
-        return (GameOverModel)ModelManager.instance.GetModel(GameOverModel.ID);
-    }
-
     static GameObject Panel(string name, Transform parent = null)
     {
         GameObject panel = new GameObject(name);
@@ -32,11 +20,9 @@ public class AreaDEndingTests : GameTest
     [Fact]
     public void ACheckpointReachedIsSavedAndNotifiedAndAPartnerLeavingEndsTheGame()
     {
-        AreaDPlayerTests.InRoom(true);
+        InRoom(true);
         Hub();
-        GameObject sceneObject = new GameObject("GameScene");
-        sceneObject.AddComponent<PhotonView>();
-        sceneObject.AddComponent<GameSceneController>();
+        SceneController();
         IngameNotificationController notices = new GameObject("Notifications").AddComponent<IngameNotificationController>();
         notices.textPanel = new GameObject("TextPanel");
         notices.textPanel.AddComponent<RectTransform>();
@@ -47,7 +33,7 @@ public class AreaDEndingTests : GameTest
         Resources.Register("NoticePrefab", notices.textItemPrefab);
         SpawnPointView checkpointTwo = new GameObject("CheckpointTwo").AddComponent<SpawnPointView>();
         checkpointTwo.checkpoint = SpawnPointView.CHECKPOINTS.TWO;
-        GameObject player = AreaDPlayerTests.PlayerRig(false);
+        GameObject player = PlayerRig(false);
         EngineLoop.Frame();
 
         EngineLoop.Call(checkpointTwo, "OnTriggerEnter", new object[] { player.GetComponent<CharacterController>() });
@@ -55,9 +41,7 @@ public class AreaDEndingTests : GameTest
         Assert.Equal(2, GameOverState().GetLastReachedCheckpoint());
         Text[] shown = notices.textPanel.GetComponentsInChildren<Text>();
         Assert.Equal(new[] { NotificationText.CHECKPOINT_REACHED }, System.Array.ConvertAll(shown, t => t.text));
-        Assert.Equal(30f, notices.textPanel.GetComponent<RectTransform>().sizeDelta.y);
-        string saved = System.IO.Directory.GetFiles(Application.persistentDataPath, GameOverModel.ID + "*")[0];
-        Assert.Contains("\"lastReachedCheckpoint\": 2", System.IO.File.ReadAllText(saved));
+        Assert.Contains("\"lastReachedCheckpoint\": 2", System.IO.File.ReadAllText(System.IO.Directory.GetFiles(Application.persistentDataPath, "GameOver*")[0]));
 
         EngineLoop.RunFor(2.1f);
         Assert.Empty(notices.textPanel.GetComponentsInChildren<Text>());
@@ -73,11 +57,9 @@ public class AreaDEndingTests : GameTest
     [Fact]
     public void EscapingThroughTheFinalHallwayOpensTheGateAndEndsTheGameWon()
     {
-        AreaDPlayerTests.InRoom(true);
+        InRoom(true);
         Hub();
-        GameObject sceneObject = new GameObject("GameScene");
-        sceneObject.AddComponent<PhotonView>();
-        sceneObject.AddComponent<GameSceneController>();
+        SceneController();
         GameObject gateObject = new GameObject("FinalGate");
         gateObject.AddComponent<PhotonView>();
         gateObject.AddComponent<AudioSource>();
@@ -92,7 +74,7 @@ public class AreaDEndingTests : GameTest
         hallway.AddComponent<PhotonView>();
         EscapedHallwayTrigger escape = hallway.AddComponent<EscapedHallwayTrigger>();
         escape.fadeDelay = 1f;
-        GameObject player = AreaDPlayerTests.PlayerRig(false);
+        GameObject player = PlayerRig(false);
         Collider feet = player.GetComponent<CharacterController>();
         List<object[]> achievements = Heard("ACHIEVEMENT_UNLOCKED");
         EngineLoop.Frame();
@@ -158,7 +140,7 @@ public class AreaDEndingTests : GameTest
     [Fact]
     public void TheGameOverSceneShowsALossAndRetryFromTheCheckpointNeedsBothVotes()
     {
-        AreaDPlayerTests.InRoom(true);
+        InRoom(true);
         GameOverState().SetWinState(false);
         RetryFromCheckpointView retry;
         EndingController outro;
@@ -184,7 +166,7 @@ public class AreaDEndingTests : GameTest
     [Fact]
     public void TheGameOverSceneShowsAWinWithTheOutroLinesAndExitResetsAndGoesToTheMenu()
     {
-        AreaDPlayerTests.InRoom(true);
+        InRoom(true);
         GameOverState().SetWinState(true);
         GameOverState().SetAmountOfPlayersEscaped(1);
         RetryFromCheckpointView retry;

@@ -19,7 +19,7 @@ public class AreaDTimedPuzzle : BasePuzzleController
 
 /// <summary>Area D: starting the game scene together, the intro film, the game-over timer, the game-over
 /// scene and retry, the pause menu, notifications, checkpoints and the escape ending.</summary>
-public class AreaDGameFlowTests : GameTest
+public class AreaDGameFlowTests : AreaDTest
 {
     GameSceneController scene;
     SpawnController spawner;
@@ -31,12 +31,9 @@ public class AreaDGameFlowTests : GameTest
     /// checkpoint-one spawn points and door, the intro film, and the "Player" prefab.</summary>
     void GameScene(bool playVideo)
     {
-        AreaDPlayerTests.Managers();
+        Managers();
         new GameObject("EventSystem").AddComponent<EventSystem>();
-        GameObject sceneObject = new GameObject("GameScene");
-        sceneObject.AddComponent<PhotonView>();
-        scene = sceneObject.AddComponent<GameSceneController>();
-        scene.waitingForPlayerCamera = new GameObject("WaitingCamera").AddComponent<Camera>();
+        scene = SceneController();
 
         points = new SpawnPointView[2];
         for (int role = 0; role < 2; role++)
@@ -67,7 +64,7 @@ public class AreaDGameFlowTests : GameTest
         new GameObject("Label").AddComponent<Text>().transform.SetParent(intro.skipButton.transform, false);
         intro.skipButton.SetActive(false);
 
-        Resources.Register("Player", AreaDPlayerTests.PlayerRig(true));
+        Resources.Register("Player", PlayerRig(true));
     }
 
     /// <summary>The partner's game scene has loaded: its ready message reaches the master.</summary>
@@ -77,23 +74,11 @@ public class AreaDGameFlowTests : GameTest
         EngineLoop.Frame();
     }
 
-    static List<object[]> Heard(string eventName)
-    {
-        List<object[]> heard = new List<object[]>();
-        EventManager.StartListening(eventName, args => heard.Add(args));
-        return heard;
-    }
-
-    static GameOverModel GameOverState()
-    {
-        return (GameOverModel)ModelManager.instance.GetModel(GameOverModel.ID);
-    }
-
     [Fact]
     public void BothReadySpawnsThePlayerAtItsRolesPointOpensTheDoorsAndStartsTheGame()
     {
         ((PlayerInfoModel)ModelManager.instance.GetModel(PlayerInfoModel.ID)).SetUserRole(1);
-        AreaDPlayerTests.InRoom(true);
+        InRoom(true);
         GameScene(false);
         List<object[]> solutions = Heard("calculatePuzzleSolution");
         List<object[]> controls = Heard(PlayerEventTypes.TOGGLE_PLAYER_CONTROLS);
@@ -119,7 +104,7 @@ public class AreaDGameFlowTests : GameTest
     [Fact]
     public void IntroFilmPlaysOnAFirstStartAndBothSkipVotesStartTheGame()
     {
-        AreaDPlayerTests.InRoom(false);
+        InRoom(false);
         GameScene(true);
         List<object[]> started = Heard(GameEventTypes.GAME_STARTED);
         EngineLoop.Frames(3);
@@ -149,11 +134,9 @@ public class AreaDGameFlowTests : GameTest
     [Fact]
     public void AStartedPuzzlesTimeRunningOutEndsTheGameLostAndSolvingStopsIt()
     {
-        AreaDPlayerTests.InRoom(true);
+        InRoom(true);
         Hub();
-        GameObject sceneObject = new GameObject("GameScene");
-        sceneObject.AddComponent<PhotonView>();
-        sceneObject.AddComponent<GameSceneController>().waitingForPlayerCamera = new GameObject("WaitingCamera").AddComponent<Camera>();
+        SceneController();
         new GameObject("Timer").AddComponent<PhotonView>().gameObject.AddComponent<TimeBasedGameOver>();
         AreaDTimedPuzzle chess = new GameObject("Chess").AddComponent<AreaDTimedPuzzle>();
         chess.puzzleType = PuzzleTypes.CHESS;
@@ -195,19 +178,15 @@ public class AreaDGameFlowTests : GameTest
         GameObject menu = new GameObject("OptionsMenu");
         menu.SetActive(false);
         options = menu.AddComponent<OptionController>();
-        GameObject[] parts = new GameObject[13];
-        for (int i = 0; i < parts.Length; i++)
+        foreach (System.Reflection.FieldInfo field in typeof(OptionController).GetFields())
         {
-            parts[i] = new GameObject("MenuPart" + i);
-            parts[i].transform.SetParent(menu.transform, false);
+            if (field.FieldType != typeof(GameObject)) continue;
+            GameObject part = new GameObject(field.Name);
+            part.transform.SetParent(menu.transform, false);
+            field.SetValue(options, part);
         }
-        options.gameOptionsPanel = parts[0]; options.audioOptionsPanel = parts[1]; options.graphicsOptionsPanel = parts[2];
-        options.keybindingsPanel = parts[3]; options.leaveGamePanel = parts[4]; options.gameOptionsBackButton = parts[5];
-        options.audioOptionsBackButton = parts[6]; options.graphicsOptionsBackButton = parts[7]; options.keybindingsBackButton = parts[8];
-        options.leaveGameBackButton = parts[9]; options.exitMenuButton = parts[10]; options.leaveGameButton = parts[11];
-        options.optimiseSettings = parts[12];
-        parts[4].SetActive(false);
-        new GameObject("Label").AddComponent<Text>().transform.SetParent(parts[10].transform, false);
+        options.leaveGamePanel.SetActive(false);
+        new GameObject("Label").AddComponent<Text>().transform.SetParent(options.exitMenuButton.transform, false);
         options.fpsCounter = menu.AddComponent<Text>();
         options.changeEscInScenes = new[] { LoadingController.Scenes.GAME_SCENE };
 
@@ -217,23 +196,13 @@ public class AreaDGameFlowTests : GameTest
         return pause;
     }
 
-    static void Press(KeyCode key)
-    {
-        EngineLoop.PressKey(key);
-        EngineLoop.Frame();
-        EngineLoop.ReleaseKey(key);
-        EngineLoop.Frame();
-    }
-
     [Fact]
     public void EscapeOpensThePauseMenuOutsideMinigamesAndTheIntroReturnToGameAndLeaveTheGame()
     {
-        AreaDPlayerTests.InRoom(true);
+        InRoom(true);
         OptionController options;
         InGameOptionsController pause = PauseMenu(out options);
-        GameObject sceneObject = new GameObject("GameScene");
-        sceneObject.AddComponent<PhotonView>();
-        sceneObject.AddComponent<GameSceneController>();
+        SceneController();
         List<object[]> controls = Heard(PlayerEventTypes.TOGGLE_PLAYER_CONTROLS);
         EngineLoop.Frame();
 

@@ -3,12 +3,11 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area D: the player in the game scene (fade and teleport, looking at and using things,
-/// pickups and slots, doors, movement).</summary>
-public class AreaDPlayerTests : GameTest
+/// <summary>Area D: what the game scene holds for the player, and the tests' shared steps.</summary>
+public abstract class AreaDTest : GameTest
 {
     /// <summary>The game scene's managers object: the hub, the one-shot audio and its clips.</summary>
-    internal static void Managers()
+    protected static void Managers()
     {
         GameObject managers = Hub().gameObject;
         managers.AddComponent<OneShotAudioManager>();
@@ -20,7 +19,7 @@ public class AreaDPlayerTests : GameTest
     }
 
     /// <summary>This client in a two-player room, as the master or as the joining client.</summary>
-    internal static void InRoom(bool master)
+    protected static void InRoom(bool master)
     {
         PhotonNetwork.ConnectUsingSettings("1.9.1");
         EngineLoop.Frames(3);
@@ -39,7 +38,7 @@ public class AreaDPlayerTests : GameTest
     }
 
     /// <summary>What the "Player" prefab holds; as a prefab the local-only parts start disabled.</summary>
-    internal static GameObject PlayerRig(bool asPrefab)
+    protected static GameObject PlayerRig(bool asPrefab)
     {
         GameObject player = new GameObject("Player");
         player.tag = "Player";
@@ -78,7 +77,7 @@ public class AreaDPlayerTests : GameTest
         return player;
     }
 
-    static ScreenFadeController Fader()
+    protected static ScreenFadeController Fader()
     {
         ScreenFadeController fader = new GameObject("FadeScreen").AddComponent<ScreenFadeController>();
         fader.fadeCanvasGroup = fader.gameObject.AddComponent<CanvasGroup>();
@@ -86,7 +85,7 @@ public class AreaDPlayerTests : GameTest
         return fader;
     }
 
-    static T Placed<T>(string name, Vector3 position) where T : Component
+    protected static T Placed<T>(string name, Vector3 position) where T : Component
     {
         GameObject thing = new GameObject(name);
         thing.transform.position = position;
@@ -94,7 +93,7 @@ public class AreaDPlayerTests : GameTest
         return thing.AddComponent<T>();
     }
 
-    static DoorView Door(Vector3 position, bool locked)
+    protected static DoorView Door(Vector3 position, bool locked)
     {
         GameObject door = new GameObject("Door");
         door.transform.position = position;
@@ -107,7 +106,7 @@ public class AreaDPlayerTests : GameTest
         return view;
     }
 
-    static FilmRollPickUp Reel(Vector3 position)
+    protected static FilmRollPickUp Reel(Vector3 position)
     {
         GameObject reel = new GameObject("FilmRoll");
         reel.transform.position = position;
@@ -121,28 +120,48 @@ public class AreaDPlayerTests : GameTest
         return pickup;
     }
 
-    static void LookAt(GameObject player, Vector3 point)
+    protected static void LookAt(GameObject player, Vector3 point)
     {
         Camera camera = player.GetComponentInChildren<Camera>();
         camera.transform.rotation = Quaternion.LookRotation(point - camera.transform.position);
         EngineLoop.Frame();
     }
 
-    static void Interact()
-    {
-        EngineLoop.PressKey(KeyCode.E);
-        EngineLoop.Frame();
-        EngineLoop.ReleaseKey(KeyCode.E);
-        EngineLoop.Frame();
-    }
-
-    static List<object[]> Heard(string eventName)
+    protected static List<object[]> Heard(string eventName)
     {
         List<object[]> heard = new List<object[]>();
         EventManager.StartListening(eventName, args => heard.Add(args));
         return heard;
     }
 
+    protected static GameOverModel GameOverState()
+    {
+        return (GameOverModel)ModelManager.instance.GetModel(GameOverModel.ID);
+    }
+
+    /// <summary>The game scene's controller, waiting for the partner.</summary>
+    protected static GameSceneController SceneController()
+    {
+        GameObject scene = new GameObject("GameScene");
+        scene.AddComponent<PhotonView>();
+        GameSceneController controller = scene.AddComponent<GameSceneController>();
+        controller.waitingForPlayerCamera = new GameObject("WaitingCamera").AddComponent<Camera>();
+        return controller;
+    }
+
+    protected static void Press(KeyCode key)
+    {
+        EngineLoop.PressKey(key);
+        EngineLoop.Frame();
+        EngineLoop.ReleaseKey(key);
+        EngineLoop.Frame();
+    }
+}
+
+/// <summary>Area D: the player (fade and teleport, using things, pickups and slots, doors, inspecting,
+/// movement).</summary>
+public class AreaDPlayerTests : AreaDTest
+{
     [Fact]
     public void TeleportFadesOutMovesThePlayerWhileBlackAndFadesBackIn()
     {
@@ -169,7 +188,7 @@ public class AreaDPlayerTests : GameTest
     }
 
     [Fact]
-    public void LookingAtADoorShowsTheCrosshairAndInteractOpensAndClosesIt()
+    public void LookAtALockedDoorUnlockItUseItAndEnteringAPuzzleRoomClosesAndLocksIt()
     {
         Managers();
         InRoom(true);
@@ -177,7 +196,10 @@ public class AreaDPlayerTests : GameTest
         crosshair.crossHair = crosshair.gameObject.AddComponent<UnityEngine.UI.Image>();
         crosshair.crosshairSprites = new Sprite[0];
         GameObject player = PlayerRig(false);
-        DoorView door = Door(new Vector3(0f, 1.5f, 2f), false);
+        DoorView door = Door(new Vector3(0f, 1.5f, 2f), true);
+        Animator animator = door.GetComponent<Animator>();
+        CloseDoorOnTrigger trigger = Placed<CloseDoorOnTrigger>("PuzzleRoomEntry", new Vector3(20f, 0f, 0f));
+        trigger.doorsToClose = new[] { door };
         List<object[]> looking = Heard(InteractionEventTypes.LOOKING_AT_INTERACTABLE);
         EngineLoop.Frame();
         EventManager.TriggerEvent(GameEventTypes.GAME_STARTED);
@@ -185,42 +207,24 @@ public class AreaDPlayerTests : GameTest
         LookAt(player, door.transform.position);
         Assert.True(crosshair.crossHair.enabled);
         Assert.Equal(true, looking[looking.Count - 1][0]);
-        Assert.Equal("Open", door.GetUseIndicator());
-        Interact();
-        Assert.Equal(new[] { "Open" }, door.GetComponent<Animator>().TriggerHistory);
-        Assert.Equal("Close", door.GetUseIndicator());
-        Interact();
-        Assert.Equal(new[] { "Open", "Close" }, door.GetComponent<Animator>().TriggerHistory);
-
-        LookAt(player, new Vector3(0f, 1.5f, -5f));
-        Assert.Equal(false, looking[looking.Count - 1][0]);
-    }
-
-    [Fact]
-    public void DoorsLockUnlockByEventAndCloseOnTriggerEntry()
-    {
-        Managers();
-        InRoom(true);
-        GameObject player = PlayerRig(false);
-        DoorView door = Door(new Vector3(0f, 1.5f, 2f), true);
-        CloseDoorOnTrigger trigger = Placed<CloseDoorOnTrigger>("PuzzleRoomEntry", new Vector3(20f, 0f, 0f));
-        trigger.doorsToClose = new[] { door };
-        Animator animator = door.GetComponent<Animator>();
-        EngineLoop.Frame();
-
-        LookAt(player, door.transform.position);
-        Interact();
+        Press(KeyCode.E);
         Assert.Empty(animator.TriggerHistory);
         Assert.Contains(AudioSource.PlayedAtPoint, p => p.clip == SoundEffectTypes.instance.DOOR_LOCKED);
 
-        EventManager.TriggerEvent(InteractionEventTypes.DOOR_UNLOCK, door.photonView.viewID, true);
-        Assert.Equal(new[] { "Open" }, animator.TriggerHistory);
+        EventManager.TriggerEvent(InteractionEventTypes.DOOR_UNLOCK, door.photonView.viewID, false);
         Assert.False(door.doorIsLocked);
+        Assert.Equal("Open", door.GetUseIndicator());
+        Press(KeyCode.E);
+        Assert.Equal(new[] { "Close", "Open" }, animator.TriggerHistory);
+        Assert.Equal("Close", door.GetUseIndicator());
 
-        EngineLoop.Call(trigger, "OnTriggerEnter", new object[] { player.GetComponent<CharacterController>() });
-        EngineLoop.Call(trigger, "OnTriggerEnter", new object[] { player.GetComponent<CharacterController>() });
-        Assert.Equal(new[] { "Open", "Close" }, animator.TriggerHistory);
+        Collider body = player.GetComponent<CharacterController>();
+        EngineLoop.Call(trigger, "OnTriggerEnter", new object[] { body });
+        EngineLoop.Call(trigger, "OnTriggerEnter", new object[] { body });
+        Assert.Equal(new[] { "Close", "Open", "Close" }, animator.TriggerHistory);
         Assert.True(door.doorIsLocked);
+        LookAt(player, new Vector3(0f, 1.5f, -5f));
+        Assert.Equal(false, looking[looking.Count - 1][0]);
     }
 
     [Fact]
@@ -236,7 +240,7 @@ public class AreaDPlayerTests : GameTest
         EngineLoop.Frame();
 
         LookAt(player, reel.transform.position);
-        Interact();
+        Press(KeyCode.E);
         PlayerRightHand hand = player.GetComponentInChildren<PlayerRightHand>();
         Assert.Same(reel, hand.GetPickup());
         Assert.Same(hand.transform, reel.transform.parent);
@@ -244,7 +248,7 @@ public class AreaDPlayerTests : GameTest
 
         LookAt(player, slot.transform.position);
         Assert.Equal(slot.transform.position, reel.transform.position);
-        Interact();
+        Press(KeyCode.E);
         Assert.False(hand.HasPickup());
         Assert.Same(slot.transform, reel.transform.parent);
         Assert.Single(placed);
@@ -268,17 +272,17 @@ public class AreaDPlayerTests : GameTest
         reel.gameObject.SetActive(true);
         reel.OnItemDropped();
         EngineLoop.Frame();
-        Interact();
+        Press(KeyCode.E);
         Assert.False(reel.isPickedUp());
         Assert.Empty(door.GetComponent<Animator>().TriggerHistory);
 
         EngineLoop.RunFor(2f);
         LookAt(player, new Vector3(0f, 1.5f, -5f));
         LookAt(player, reel.transform.position);
-        Interact();
+        Press(KeyCode.E);
         Assert.True(reel.isPickedUp());
         LookAt(player, new Vector3(0f, 1.5f, -5f));
-        Interact();
+        Press(KeyCode.E);
         Assert.False(reel.isPickedUp());
         Assert.Null(reel.transform.parent);
     }
@@ -372,7 +376,7 @@ public class AreaDPlayerTests : GameTest
         EventManager.TriggerEvent(PlayerEventTypes.TOGGLE_PLAYER_CONTROLS, true);
 
         LookAt(player, book.transform.position);
-        Interact();
+        Press(KeyCode.E);
         Assert.Equal(book.bookInspectTransform.position, book.bookObject.transform.position);
         Assert.Equal(book.cameraLockPosition.position, player.GetComponentInChildren<Camera>().transform.position);
         Assert.Equal(true, minigame[0][0]);
