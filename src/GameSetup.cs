@@ -109,7 +109,7 @@ public class GameSetup : PunBehaviour {
         {
             checkPointSelectButton.options.Add(new Dropdown.OptionData { text = "Resume at Chess"});
         }
-        if(progressModel.GetCheckpoint()==3 || !PhotonNetwork.isMasterClient)
+        else if(progressModel.GetCheckpoint()==3 || !PhotonNetwork.isMasterClient)
         {
             checkPointSelectButton.options.Add(new Dropdown.OptionData { text = "Resume at Chess"});
             checkPointSelectButton.options.Add(new Dropdown.OptionData { text = "Resume at Spike"});

@@ -16,6 +16,9 @@ public class PhotonConnectionTracker : Photon.PunBehaviour
     [Header("In What scenes should the player be returned to Main Menu on DC")]
     public Scenes[] activeScenes;
 
+    [Header("Address pinged to learn whether the internet is there")]
+    public string pingAddress = "8.8.8.8";
+
     private bool connectedToInternet;
     private bool connectedToPhotonMaster;
     private bool connectedToPhotonLobby;
@@ -66,7 +69,7 @@ public class PhotonConnectionTracker : Photon.PunBehaviour
         while (true)
         {
             // Ping a currently online server.
-            Ping testPing = new Ping("8.8.8.8");
+            Ping testPing = new Ping(pingAddress);
 
             // In case the time taken exeeds the wait time for the connection to the server, the loop is BROKEN.
             timeTaken = 0.0f;

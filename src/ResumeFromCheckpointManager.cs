@@ -62,7 +62,7 @@ public class ResumeFromCheckpointManager : PunBehaviour {
         {
             checkPointSelector.options.Add(new Dropdown.OptionData { text = "Resume at Chess" });
         }
-        if (progressModel.GetCheckpoint() == 3 || !PhotonNetwork.isMasterClient)
+        else if (progressModel.GetCheckpoint() == 3 || !PhotonNetwork.isMasterClient)
         {
             checkPointSelector.options.Add(new Dropdown.OptionData { text = "Resume at Chess" });
             checkPointSelector.options.Add(new Dropdown.OptionData { text = "Resume at Spike" });

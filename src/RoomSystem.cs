@@ -90,7 +90,10 @@ public class RoomSystem : Photon.PunBehaviour
 
                 countingDown = false;
                 //This is call for an RPC call from the master to all the players, including themselves
-                photonView.RPC("LaunchGame", PhotonTargets.All);
+                if (PhotonNetwork.isMasterClient)
+                {
+                    photonView.RPC("LaunchGame", PhotonTargets.All);
+                }
             }
         }
     }
