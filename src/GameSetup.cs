@@ -105,11 +105,11 @@ public class GameSetup : PunBehaviour {
         checkPointSelectButton.options.Add(new Dropdown.OptionData { text = "Play From Start"});
 
         // Based on user progression check if levels need to be unlocked
-        if (progressModel.GetCheckpoint()==2)
+        if (progressModel.GetCheckpoint()==2 && PhotonNetwork.isMasterClient)
         {
             checkPointSelectButton.options.Add(new Dropdown.OptionData { text = "Resume at Chess"});
         }
-        else if(progressModel.GetCheckpoint()==3 || !PhotonNetwork.isMasterClient)
+        if(progressModel.GetCheckpoint()==3 || !PhotonNetwork.isMasterClient)
         {
             checkPointSelectButton.options.Add(new Dropdown.OptionData { text = "Resume at Chess"});
             checkPointSelectButton.options.Add(new Dropdown.OptionData { text = "Resume at Spike"});

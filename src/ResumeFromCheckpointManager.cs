@@ -58,11 +58,11 @@ public class ResumeFromCheckpointManager : PunBehaviour {
         checkPointSelector.options.Clear();
         checkPointSelector.options.Add(new Dropdown.OptionData { text = "Play From Start" });
 
-        if (progressModel.GetCheckpoint() == 2)
+        if (progressModel.GetCheckpoint() == 2 && PhotonNetwork.isMasterClient)
         {
             checkPointSelector.options.Add(new Dropdown.OptionData { text = "Resume at Chess" });
         }
-        else if (progressModel.GetCheckpoint() == 3 || !PhotonNetwork.isMasterClient)
+        if (progressModel.GetCheckpoint() == 3 || !PhotonNetwork.isMasterClient)
         {
             checkPointSelector.options.Add(new Dropdown.OptionData { text = "Resume at Chess" });
             checkPointSelector.options.Add(new Dropdown.OptionData { text = "Resume at Spike" });

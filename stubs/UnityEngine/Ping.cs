@@ -1,9 +1,10 @@
 // Stand-in for the game engine's Ping: it really sends an ICMP echo to its address (System.Net's Ping,
-// in the background) and is done when the answer comes, or when the send fails or times out after
-// TimeoutMs; time is then the round trip in milliseconds, or -1 for a failure. Point it at this
-// machine (127.0.0.1) in tests and the example.
+// on a thread of its own, so a busy thread pool cannot hold it up) and is done when the answer comes;
+// as in the engine, a ping that gets no answer (the send fails or times out after TimeoutMs) never
+// becomes done. time is the round trip in milliseconds once done. Point it at this machine (127.0.0.1)
+// in tests and the example.
 using System.Net.NetworkInformation;
-using System.Threading.Tasks;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -17,26 +18,26 @@ namespace UnityEngine
 
         public Ping(string address)
         {
-            Task.Run(() => Send(address));
+            new Thread(() => Send(address)) { IsBackground = true }.Start();
         }
 
-        async Task Send(string address)
+        void Send(string address)
         {
             try
             {
                 using (var sender = new System.Net.NetworkInformation.Ping())
                 {
-                    var reply = await sender.SendPingAsync(address, TimeoutMs);
-                    if (reply.Status == IPStatus.Success) roundTrip = (int)reply.RoundtripTime;
+                    var reply = sender.Send(address, TimeoutMs);
+                    if (reply.Status == IPStatus.Success)
+                    {
+                        roundTrip = (int)reply.RoundtripTime;
+                        done = true;
+                    }
                 }
             }
             catch (System.Exception)
             {
                 roundTrip = -1;
-            }
-            finally
-            {
-                done = true;
             }
         }
 
@@ -45,7 +46,7 @@ namespace UnityEngine
             get { return done; }
         }
 
-        /// <summary>The round trip in milliseconds once done; -1 before that or on failure.</summary>
+        /// <summary>The round trip in milliseconds once done; -1 before that.</summary>
         public int time
         {
             get { return done ? roundTrip : -1; }
