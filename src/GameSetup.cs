@@ -105,7 +105,7 @@ public class GameSetup : PunBehaviour {
         checkPointSelectButton.options.Add(new Dropdown.OptionData { text = "Play From Start"});
 
         // Based on user progression check if levels need to be unlocked
-        if (progressModel.GetCheckpoint()==2)
+        if (progressModel.GetCheckpoint()==2 && PhotonNetwork.isMasterClient)
         {
             checkPointSelectButton.options.Add(new Dropdown.OptionData { text = "Resume at Chess"});
         }

@@ -58,7 +58,7 @@ public class ResumeFromCheckpointManager : PunBehaviour {
         checkPointSelector.options.Clear();
         checkPointSelector.options.Add(new Dropdown.OptionData { text = "Play From Start" });
 
-        if (progressModel.GetCheckpoint() == 2)
+        if (progressModel.GetCheckpoint() == 2 && PhotonNetwork.isMasterClient)
         {
             checkPointSelector.options.Add(new Dropdown.OptionData { text = "Resume at Chess" });
         }
