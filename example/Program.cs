@@ -78,6 +78,8 @@ public static class Program
         managers.AddComponent<SteamManager>();
         managers.AddComponent<SteamAchievementUnlockerController>();
         managers.AddComponent<SteamUserStatusController>();
+        managers.AddComponent<SteamAcceptInviteController>();
+        managers.AddComponent<VivoxVoiceController>();
         managers.SetActive(true);
 
         EventSystem eventSystem = new GameObject("EventSystem").AddComponent<EventSystem>();
