@@ -18,25 +18,6 @@ public abstract class AreaDTest : GameTest
         }
     }
 
-    /// <summary>This client in a two-player room, as the master or as the joining client.</summary>
-    protected static void InRoom(bool master)
-    {
-        PhotonNetwork.ConnectUsingSettings("1.9.1");
-        EngineLoop.Frames(3);
-        if (master)
-        {
-            PhotonNetwork.CreateRoom("Castle", new RoomOptions { MaxPlayers = 2 }, null);
-            EngineLoop.Frames(3);
-            PhotonStandIn.AddRemotePlayer("Partner");
-        }
-        else
-        {
-            PhotonStandIn.AddRoom("Castle", new RoomOptions { MaxPlayers = 2 }, "Host");
-            PhotonNetwork.JoinRoom("Castle");
-            EngineLoop.Frames(3);
-        }
-    }
-
     /// <summary>What the "Player" prefab holds; as a prefab the local-only parts start disabled.</summary>
     protected static GameObject PlayerRig(bool asPrefab)
     {

@@ -37,20 +37,7 @@ public class AreaEPuzzleTests : GameTest
             clip.SetValue(sounds, Clip(clip.Name, 0.5f));
         }
         (ModelManager.instance.GetModel("PlayerInfoModel") as PlayerInfoModel).SetUserRole(role);
-        PhotonNetwork.ConnectUsingSettings("1.9.1");
-        EngineLoop.Frames(5);
-        if (master)
-        {
-            PhotonNetwork.CreateRoom("Crypt", new RoomOptions { MaxPlayers = 2 }, null);
-            EngineLoop.Frames(5);
-            PhotonStandIn.AddRemotePlayer("Partner");
-        }
-        else
-        {
-            PhotonStandIn.AddRoom("Crypt", new RoomOptions { MaxPlayers = 2 }, "Host");
-            PhotonNetwork.JoinRoom("Crypt");
-            EngineLoop.Frames(5);
-        }
+        InRoom(master);
         foreach (string name in new[] { "ACHIEVEMENT_UNLOCKED", GameEventTypes.GAME_OVER, PuzzleEventTypes.PLAYER_SOLVED_PUZZLE,
             PuzzleEventTypes.PLAYER_FAILS, PuzzleEventTypes.PLAYER_STEPPED_ON_START_PUZZLE_SLAB, PuzzleEventTypes.PUZZLE_PERFECT_PLAY_STATUS,
             WaterEventTypes.WATER_PUZZLE_STARTED, InteractionEventTypes.DOOR_LOCK })

@@ -29,11 +29,7 @@ public class AreaFPuzzleTests : GameTest
         sounds.AddComponent<OneShotAudioManager>();
         ((PlayerInfoModel)ModelManager.instance.GetModel(PlayerInfoModel.ID)).SetUserRole(role);
 
-        PhotonNetwork.ConnectUsingSettings("1.9.1");
-        EngineLoop.Frames(3);
-        PhotonNetwork.CreateRoom("crypt", new RoomOptions { MaxPlayers = 2 }, null);
-        EngineLoop.Frames(3);
-        PhotonStandIn.AddRemotePlayer("Partner");
+        InRoom(true);
 
         player = new GameObject("Player");
         player.tag = "Player";

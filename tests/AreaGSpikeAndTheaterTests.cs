@@ -44,20 +44,7 @@ public class AreaGSpikeAndTheaterTests : GameTest
         {
             field.SetValue(sounds, Clip(field.Name));
         }
-        PhotonNetwork.ConnectUsingSettings("1");
-        EngineLoop.Frames(2);
-        if (master)
-        {
-            PhotonNetwork.CreateRoom("Crypt", new RoomOptions { MaxPlayers = 2 }, null);
-            EngineLoop.Frames(2);
-            PhotonStandIn.AddRemotePlayer("Partner");
-        }
-        else
-        {
-            PhotonStandIn.AddRoom("Crypt", new RoomOptions { MaxPlayers = 2 }, "Host");
-            PhotonNetwork.JoinRoom("Crypt");
-            EngineLoop.Frames(2);
-        }
+        InRoom(master);
         Assert.True(PhotonNetwork.inRoom);
     }
 

@@ -21,6 +21,25 @@ public abstract class GameTest : IDisposable
         return new GameObject("Managers").AddComponent<EventManager>();
     }
 
+    /// <summary>This client in a two-player room, as the master (the partner joins it) or as the joining client.</summary>
+    protected static void InRoom(bool master)
+    {
+        PhotonNetwork.ConnectUsingSettings("1.9.1");
+        EngineLoop.Frames(3);
+        if (master)
+        {
+            PhotonNetwork.CreateRoom("Castle", new RoomOptions { MaxPlayers = 2 }, null);
+            EngineLoop.Frames(3);
+            PhotonStandIn.AddRemotePlayer("Partner");
+        }
+        else
+        {
+            PhotonStandIn.AddRoom("Castle", new RoomOptions { MaxPlayers = 2 }, "Host");
+            PhotonNetwork.JoinRoom("Castle");
+            EngineLoop.Frames(3);
+        }
+    }
+
     public virtual void Dispose()
     {
         Exception e = EngineLoop.Exceptions.Count > 0 ? EngineLoop.Exceptions[0] : null;
