@@ -108,11 +108,6 @@ namespace UnityEngine
             }
         }
 
-        public static IEnumerable<MonoBehaviour> AllBehaviours()
-        {
-            return Live();
-        }
-
         /// <summary>Destroys every object and clears time, input, scenes, logs and the other stand-ins.</summary>
         public static void Reset()
         {

@@ -37,12 +37,6 @@ namespace UnityEngine.SceneManagement
         {
             return buildIndex >= 0;
         }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            int index = buildIndex;
-            return EngineLoop.SceneObjects().Where(g => g.transform.parent == null && g.Scene.buildIndex == index).ToArray();
-        }
     }
 
     public static class SceneManager
@@ -67,11 +61,6 @@ namespace UnityEngine.SceneManagement
             return names.TryGetValue(buildIndex, out n) ? n : "Scene" + buildIndex;
         }
 
-        public static int sceneCountInBuildSettings
-        {
-            get { return names.Count == 0 ? 0 : names.Keys.Max() + 1; }
-        }
-
         public static Scene GetActiveScene()
         {
             return EngineLoop.ActiveScene;
@@ -85,18 +74,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName)
         {
             LoadScene(IndexOf(sceneName));
-        }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex)
-        {
-            LoadScene(sceneBuildIndex);
-            pendingOperation = new AsyncOperation();
-            return pendingOperation;
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            return LoadSceneAsync(IndexOf(sceneName));
         }
 
         static int IndexOf(string sceneName)
