@@ -57,10 +57,10 @@ public class CreatingRoomSystem : Photon.PunBehaviour
         countDown = false;
     }
 
-    //Triggers when we fail to join the room for some reason
-    public override void OnPhotonJoinRoomFailed(object[] codeAndMsg)
+    //Triggers when the server refuses to create the room for some reason
+    public override void OnPhotonCreateRoomFailed(object[] codeAndMsg)
     {
-        base.OnPhotonJoinRoomFailed(codeAndMsg);
+        base.OnPhotonCreateRoomFailed(codeAndMsg);
         MessageModel.instance.SetButtonState(true);
         MessageModel.instance.SetCurrentMessage("Failed to create room");
 

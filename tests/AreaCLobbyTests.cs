@@ -361,7 +361,7 @@ public class AreaCLobbyTests : GameTest
     }
 
     [Fact]
-    public void RoomCreationRefusesABlankOrTakenNameAndTimesOutWhenTheServerRefuses()
+    public void RoomCreationRefusesABlankOrTakenNameAndSaysWhenTheServerRefuses()
     {
         Lobby lobby = ConnectedLobby();
         PhotonStandIn.AddRoom("Cellar", Listed(Languages.DUTCH, ""), "Ada");
@@ -373,12 +373,9 @@ public class AreaCLobbyTests : GameTest
         Assert.Equal(MessageModel.NAME_ALREADY_USED, lobby.MessageShown());
         Assert.False(PhotonNetwork.inRoom);
 
-        // Only the server knows this name: no answer comes but the timeout.
+        // Only the server knows this name: its refusal is shown a few frames later, long before the timeout.
         lobby.message.CloseMessagePanel();
         CreateRoom(lobby, "Hidden", "");
-        Assert.True(lobby.creation.creatingRoomMessage.activeSelf);
-        Assert.Null(lobby.MessageShown());
-        EngineLoop.RunFor(10f);
         Assert.Equal(MessageModel.FAILED_TO_CREATE_ROOM, lobby.MessageShown());
         Assert.False(lobby.matchmaking.createRoomPanel.activeSelf);
         Assert.False(PhotonNetwork.inRoom);
