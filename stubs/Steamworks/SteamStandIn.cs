@@ -55,7 +55,6 @@ namespace Steamworks
         internal static readonly HashSet<string> achieved = new HashSet<string>();
         internal static readonly Dictionary<int, Image> images = new Dictionary<int, Image>();
         internal static bool failNextLobbyJoin;
-        internal static bool failNextLobbyCreate;
 
         private static readonly HashSet<string> storedAchievements = new HashSet<string>();
         private static readonly List<OverlayCall> overlayCalls = new List<OverlayCall>();
@@ -123,9 +122,8 @@ namespace Steamworks
             });
         }
 
-        // The next JoinLobby answers with an error response; the next CreateLobby fails.
+        // The next JoinLobby answers with an error response.
         public static void FailNextLobbyJoin() { failNextLobbyJoin = true; }
-        public static void FailNextLobbyCreate() { failNextLobbyCreate = true; }
 
         // --- Internals used by the Steamworks stand-in ---
 
@@ -296,7 +294,6 @@ namespace Steamworks
             calls.Clear();
             ready.Clear();
             failNextLobbyJoin = false;
-            failNextLobbyCreate = false;
             initialized = false;
             StoreStatsCalls = 0;
             lastLobby = 0;

@@ -106,15 +106,7 @@ namespace UnityEngine
     /// <summary>The engine calls these while the state they sit on is active; here a test calls them.</summary>
     public abstract class StateMachineBehaviour : Object
     {
-        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-        {
-        }
-
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
-        {
-        }
-
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
         {
         }
     }

@@ -59,18 +59,6 @@ namespace UnityEngine
         }
     }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool allowSceneActivation = true;
-
-        public bool isDone { get; internal set; }
-
-        public float progress
-        {
-            get { return isDone ? 1f : 0.9f; }
-        }
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
@@ -106,8 +94,6 @@ namespace UnityEngine
             if (waitingOn is WaitForSeconds) return Time.time >= resumeAt - 1e-5f;
             Coroutine inner = waitingOn as Coroutine;
             if (inner != null) return inner.done;
-            AsyncOperation op = waitingOn as AsyncOperation;
-            if (op != null) return op.isDone;
             return true;
         }
 

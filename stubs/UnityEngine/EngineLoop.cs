@@ -298,11 +298,6 @@ namespace UnityEngine
             invokes.RemoveAll(i => i.target == (object)mb && (method == null || i.method == method));
         }
 
-        internal static bool IsInvoking(MonoBehaviour mb, string method)
-        {
-            return invokes.Any(i => i.target == (object)mb && (method == null || i.method == method));
-        }
-
         static void RunInvokes()
         {
             foreach (InvokeEntry e in invokes.OrderBy(i => i.due).ToList())

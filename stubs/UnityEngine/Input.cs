@@ -51,12 +51,6 @@ namespace UnityEngine
             mousePosition = Vector3.zero;
         }
 
-        /// <summary>The keys held this frame (scans and device detection in the input library read it).</summary>
-        public static IEnumerable<KeyCode> HeldKeys
-        {
-            get { return held; }
-        }
-
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }

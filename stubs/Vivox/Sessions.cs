@@ -324,7 +324,6 @@ namespace VivoxUnity
         private readonly ChannelSession channel;
         private bool localMute;
         private int localVolumeAdjustment;
-        private bool speechDetected;
 
         public Participant(ChannelSession channel, AccountId account, bool isSelf)
         {
@@ -337,16 +336,8 @@ namespace VivoxUnity
         public IChannelSession ParentChannelSession { get { return channel; } }
         public bool IsSelf { get; private set; }
 
-        public bool SpeechDetected
-        {
-            get { return speechDetected; }
-            internal set
-            {
-                if (speechDetected == value) return;
-                speechDetected = value;
-                channel.ParticipantUpdated(Account.Name, "SpeechDetected");
-            }
-        }
+        // No audio reaches the stand-in, so nobody is heard speaking.
+        public bool SpeechDetected { get; private set; }
 
         public bool LocalMute
         {

@@ -75,31 +75,6 @@ namespace VivoxUnity
             }
         }
 
-        public static void RemoveRemoteParticipant(string channelName, string accountName)
-        {
-            var channel = Channel(channelName);
-            if (!channel.remotes.Remove(accountName)) return;
-            foreach (var session in channel.sessions)
-            {
-                var s = session;
-                s.Login.Client.Post(() => s.RemoveParticipant(accountName));
-            }
-        }
-
-        // A member of the named channel starts or stops speaking, as the sessions in it see on a later frame.
-        public static void SetSpeechDetected(string channelName, string accountName, bool speaking)
-        {
-            foreach (var session in Channel(channelName).sessions)
-            {
-                var s = session;
-                s.Login.Client.Post(() =>
-                {
-                    var participant = s.FindParticipant(accountName);
-                    if (participant != null) participant.SpeechDetected = speaking;
-                });
-            }
-        }
-
         // --- Internals used by the VivoxUnity stand-in ---
 
         internal static string TakeLoginFailure()

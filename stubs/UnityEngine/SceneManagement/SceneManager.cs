@@ -27,16 +27,6 @@ namespace UnityEngine.SceneManagement
             get { return sceneName ?? SceneManager.NameOf(buildIndex); }
             internal set { sceneName = value; }
         }
-
-        public bool isLoaded
-        {
-            get { return true; }
-        }
-
-        public bool IsValid()
-        {
-            return buildIndex >= 0;
-        }
     }
 
     public static class SceneManager
@@ -44,7 +34,6 @@ namespace UnityEngine.SceneManagement
         static readonly Dictionary<int, string> names = new Dictionary<int, string>();
         static readonly Dictionary<int, Action> builders = new Dictionary<int, Action>();
         static int? pending;
-        static AsyncOperation pendingOperation;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
@@ -95,15 +84,12 @@ namespace UnityEngine.SceneManagement
             Time.LevelLoaded();
             Action build;
             if (builders.TryGetValue(index, out build)) build();
-            if (pendingOperation != null) pendingOperation.isDone = true;
-            pendingOperation = null;
             if (sceneLoaded != null) sceneLoaded(EngineLoop.ActiveScene, LoadSceneMode.Single);
         }
 
         internal static void Reset()
         {
             pending = null;
-            pendingOperation = null;
             sceneLoaded = null;
             names.Clear();
             builders.Clear();
