@@ -39,6 +39,7 @@ public class GameSetup : PunBehaviour {
     {
         if(PhotonNetwork.isMasterClient)
         {
+            playerModel.SetUserRole((int)playerRole);
             photonView.RPC("SwitchRoles", PhotonTargets.Others, (int)playerRole);
         }
     }

@@ -322,9 +322,11 @@ public class AreaCLobbyTests : GameTest
     public void JoiningAListedRoomWithAPasswordAsksForItAndRejectsAWrongOne()
     {
         Lobby lobby = ConnectedLobby();
+        PhotonStandIn.AddRoom("Cellar", Listed(Languages.DUTCH, ""), "Ada");
         PhotonStandIn.AddRoom("Attic", Listed(Languages.GERMAN, "owl"), "Bo");
         EngineLoop.RunFor(2.5f);
-        lobby.Items()[0].GetComponent<Button>().onClick.Invoke();
+        lobby.Items()[1].GetComponent<Button>().onClick.Invoke();
+        EngineLoop.Frames(2);
         Assert.True(lobby.matchmaking.inputPasswordPanel.activeSelf);
         Assert.False(PhotonNetwork.inRoom);
 
@@ -501,17 +503,23 @@ public class AreaCLobbyTests : GameTest
     {
         ProgressionModel progress = ModelManager.instance.GetModel(ProgressionModel.ID) as ProgressionModel;
         progress.SetCheckpoint(3);
+        PlayerInfoModel player = ModelManager.instance.GetModel(PlayerInfoModel.ID) as PlayerInfoModel;
+        player.SetUserRole(1);
         Lobby lobby = ConnectedLobby();
         CreateRoom(lobby, "Library", "");
         Dropdown checkpoint = lobby.setup.checkPointSelectButton;
         Assert.Equal(new[] { "Play From Start", "Resume at Chess", "Resume at Spike" }, checkpoint.options.Select(o => o.text));
         Assert.True(checkpoint.interactable && lobby.setup.roleSelectButton.interactable);
 
-        lobby.setup.OnRoleChanged();
-        checkpoint.value = 2;
+        // A host with role 1 saved from an earlier game who does not switch takes role 0; the joiner is told to take 1.
         PhotonStandIn.SentToOthers.Clear();
         PhotonStandIn.AddRemotePlayer("Bo");
-        PlayerInfoModel player = ModelManager.instance.GetModel(PlayerInfoModel.ID) as PlayerInfoModel;
+        Assert.Equal(0, player.GetUserRole());
+        Assert.Equal("SwitchRoles(0)", PhotonStandIn.SentToOthers.Select(r => r.MethodName + "(" + r.Args[0] + ")").First());
+
+        PhotonStandIn.SentToOthers.Clear();
+        lobby.setup.OnRoleChanged();
+        checkpoint.value = 2;
         GameOverModel gameOver = ModelManager.instance.GetModel(GameOverModel.ID) as GameOverModel;
         Assert.Equal(1, player.GetUserRole());
         Assert.Equal(3, gameOver.GetLastReachedCheckpoint());
@@ -524,11 +532,17 @@ public class AreaCLobbyTests : GameTest
     {
         ProgressionModel progress = ModelManager.instance.GetModel(ProgressionModel.ID) as ProgressionModel;
         progress.SetCheckpoint(2);
-        Managers();
-        EngineLoop.Frames(4);
+        Lobby lobby = ConnectedLobby();
         PhotonStandIn.AddRoom("Cellar", Listed(Languages.DUTCH, ""), "Ada");
-        PhotonNetwork.JoinRoom("Cellar");
+        EngineLoop.RunFor(2.5f);
+        lobby.Items()[0].GetComponent<Button>().onClick.Invoke();
         EngineLoop.Frames(2);
+        Assert.True(lobby.matchmaking.roomPanel.activeSelf && !PhotonNetwork.isMasterClient);
+        Dropdown lobbyCheckpoint = lobby.setup.checkPointSelectButton;
+        Assert.Equal(new[] { "Play From Start", "Resume at Chess", "Resume at Spike" }, lobbyCheckpoint.options.Select(o => o.text));
+        PhotonStandIn.ReceiveRpc(lobby.setup.photonView.viewID, "SetCheckPoint", 2);
+        Assert.Equal("Resume at Spike", lobbyCheckpoint.options[lobbyCheckpoint.value].text);
+
         GameObject panel = new GameObject("RoomPanel");
         panel.SetActive(false);
         panel.AddComponent<PhotonView>();

@@ -6,6 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -172,6 +173,11 @@ namespace UnityEngine
                     if (o != null && map.TryGetValue(o, out mapped))
                     {
                         f.SetValue(c, mapped);
+                    }
+                    else if (v is UnityEventBase)
+                    {
+                        // Each instance has its own event: listeners added in code stay with the original.
+                        f.SetValue(c, Activator.CreateInstance(v.GetType()));
                     }
                     else if (v is Array && typeof(Object).IsAssignableFrom(v.GetType().GetElementType()))
                     {
