@@ -6,6 +6,7 @@ public class CrosshairManager : MonoBehaviour
     private bool lookingAtSomething;
     public Image crossHair;
     public Sprite[] crosshairSprites;
+    public Text useIndicator;
 
     private void Start()
     {
@@ -29,6 +30,10 @@ public class CrosshairManager : MonoBehaviour
 
     private void UpdateCrosshair(object[] state)
     {
+        // The prompt follows every event, so a changed action text shows at once; an empty one shows none.
+        string action = (bool)state[0] ? state[1] as string : null;
+        useIndicator.text = string.IsNullOrEmpty(action) ? "" : string.Format(GameTexts.INTERACTION, GetInteractKey(), action);
+
         // Repeated events with an unchanged state are ignored so the animation does not restart.
         if (lookingAtSomething == (bool)state[0])
         {
@@ -47,6 +52,12 @@ public class CrosshairManager : MonoBehaviour
         {
             StartCoroutine("AnimateCrosshairOut");
         }
+    }
+
+    private string GetInteractKey()
+    {
+        var keyBindingModel = ModelManager.instance.GetModel("KeyBindingModel") as KeyBindingModel;
+        return keyBindingModel.GetSpecificInteractKey(TeamUtility.IO.InputManager.PlayerOneConfiguration.name);
     }
 
     IEnumerator AnimateCrosshairIn()

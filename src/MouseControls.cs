@@ -44,6 +44,7 @@ public class MouseControls : MonoBehaviour
         optionsModel = ModelManager.instance.GetModel("OptionsModel") as OptionsModel;
         
         camera.fieldOfView = optionsModel.GetFieldOfView();
+        targetDirection = Quaternion.Euler(transform.localRotation.eulerAngles);
     }
 
     private void OnDestroy()

@@ -132,6 +132,6 @@ public class PlayerInteraction : Photon.MonoBehaviour
 
     void ShowInteractionIndicator(string text)
     {
-        EventManager.TriggerEvent("INTERACTION_LOOKING_AT_INTERACTABLE", new object[] { true });
+        EventManager.TriggerEvent("INTERACTION_LOOKING_AT_INTERACTABLE", new object[] { true, text });
     }
 }

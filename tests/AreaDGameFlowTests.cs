@@ -6,17 +6,6 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
 
-/// <summary>A puzzle of the game scene as the game-over timer sees it (the puzzles are areas E to G).</summary>
-public class AreaDTimedPuzzle : BasePuzzleController
-{
-    protected override void RegisterListeners() { }
-    protected override void RemoveListeners() { }
-    protected override void StartPuzzle(GameObject playerThatTriggeredIt) { causeOfDeath = "Frozen"; }
-    protected override void OnPuzzleFail() { }
-    protected override void OnPuzzleSolved() { }
-    protected override void CheckSolution() { }
-}
-
 /// <summary>Area D: starting the game scene together, the intro film, the game-over timer, the game-over
 /// scene and retry, the pause menu, notifications, checkpoints and the escape ending.</summary>
 public class AreaDGameFlowTests : AreaDTest
@@ -80,6 +69,7 @@ public class AreaDGameFlowTests : AreaDTest
         ((PlayerInfoModel)ModelManager.instance.GetModel(PlayerInfoModel.ID)).SetUserRole(1);
         InRoom(true);
         GameScene(false);
+        points[1].transform.rotation = Quaternion.Euler(0f, 135f, 0f);
         List<object[]> solutions = Heard("calculatePuzzleSolution");
         List<object[]> controls = Heard(PlayerEventTypes.TOGGLE_PLAYER_CONTROLS);
         EngineLoop.Frames(3);
@@ -99,6 +89,8 @@ public class AreaDGameFlowTests : AreaDTest
         Assert.Empty(controls);
         EngineLoop.RunFor(0.6f);
         Assert.Equal(true, controls[0][0]);
+        EngineLoop.Frame();
+        Assert.Equal(135f, player.transform.rotation.eulerAngles.y, 3);
     }
 
     [Fact]
@@ -138,22 +130,36 @@ public class AreaDGameFlowTests : AreaDTest
         Hub();
         SceneController();
         new GameObject("Timer").AddComponent<PhotonView>().gameObject.AddComponent<TimeBasedGameOver>();
-        AreaDTimedPuzzle chess = new GameObject("Chess").AddComponent<AreaDTimedPuzzle>();
-        chess.puzzleType = PuzzleTypes.CHESS;
+        GameObject player = new GameObject("Player");
+        player.AddComponent<PhotonView>();
+        List<object[]> expired = Heard(GameOverTimerEventTypes.GAMEOVER_TIMER_EXPIRED);
         List<object[]> gameOver = Heard(GameEventTypes.GAME_OVER);
-        EngineLoop.Frame();
 
-        EventManager.TriggerEvent(PuzzleEventTypes.PLAYER_STEPPED_ON_START_PUZZLE_SLAB, PuzzleTypes.CHESS, new GameObject("Player"));
-        EventManager.TriggerEvent(GameOverTimerEventTypes.START_GAMEOVER_TIMER, 2f, PuzzleTypes.CHESS);
-        EventManager.TriggerEvent(PuzzleEventTypes.PLAYER_SOLVED_PUZZLE, PuzzleTypes.CHESS);
-        EngineLoop.RunFor(3f);
-        Assert.Empty(gameOver);
-
-        EventManager.TriggerEvent(GameOverTimerEventTypes.START_GAMEOVER_TIMER, 2f, PuzzleTypes.CHESS);
-        EngineLoop.RunFor(1.5f);
-        Assert.Empty(gameOver);
+        // The chess puzzle started from its slab starts the timer with its own time limit.
+        ChessPuzzleController chess = null;
+        for (int attempt = 0; attempt < 2; attempt++)
+        {
+            if (chess != null) Object.Destroy(chess.gameObject);
+            chess = new GameObject("Chess").AddComponent<PhotonView>().gameObject.AddComponent<ChessPuzzleController>();
+            chess.puzzleType = PuzzleTypes.CHESS;
+            chess.puzzleTimeInSeconds = 2f;
+            chess.doorsOpenOnComplete = new DoorView[0];
+            EngineLoop.Frame();
+            EventManager.TriggerEvent(PuzzleEventTypes.PLAYER_STEPPED_ON_START_PUZZLE_SLAB, PuzzleTypes.CHESS, player);
+            EngineLoop.RunFor(1.5f);
+            Assert.Empty(gameOver);
+            if (attempt == 0)
+            {
+                // Solved in time: the timer stops.
+                EventManager.TriggerEvent(ChessPuzzleEventTypes.CHESS_SOLUTION_CORRECT);
+                EngineLoop.RunFor(3f);
+                Assert.Empty(expired);
+                Assert.Empty(gameOver);
+            }
+        }
         EngineLoop.RunFor(1f);
-        Assert.Equal(new object[] { false, "Frozen" }, gameOver[0]);
+        Assert.Equal(false, gameOver[0][0]);
+        Assert.Equal("Froze to Death", GameOverState().GetCauseOfDeath());
         Assert.Contains(PhotonStandIn.SentToOthers, r => r.MethodName == "GameOverRPC" && (bool)r.Args[0] == false);
         Assert.Equal((int)LoadingController.Scenes.GAME_OVER, SceneManager.GetActiveScene().buildIndex);
         Assert.False(GameOverState().PlayerWonGame());

@@ -42,6 +42,9 @@ public abstract class AreaDTest : GameTest
         left.transform.SetParent(cameraObject.transform, false);
         PlayerLeftHand leftHand = left.AddComponent<PlayerLeftHand>();
         MouseControls look = player.AddComponent<MouseControls>();
+        // First person: the camera keeps its place at 1.5 m (offset plus the controller's height) and faces forward.
+        look.LookAt = false;
+        look.OffsetPosition = new Vector3(0f, -0.5f, 0f);
         PlayerMovement movement = player.AddComponent<PlayerMovement>();
         PlayerInteraction interaction = player.AddComponent<PlayerInteraction>();
         interaction.maxInteractionDistance = 5f;
@@ -176,6 +179,7 @@ public class AreaDPlayerTests : AreaDTest
         CrosshairManager crosshair = new GameObject("Crosshair").AddComponent<CrosshairManager>();
         crosshair.crossHair = crosshair.gameObject.AddComponent<UnityEngine.UI.Image>();
         crosshair.crosshairSprites = new Sprite[0];
+        crosshair.useIndicator = new GameObject("UseIndicator").AddComponent<UnityEngine.UI.Text>();
         GameObject player = PlayerRig(false);
         DoorView door = Door(new Vector3(0f, 1.5f, 2f), true);
         Animator animator = door.GetComponent<Animator>();
@@ -188,6 +192,7 @@ public class AreaDPlayerTests : AreaDTest
         LookAt(player, door.transform.position);
         Assert.True(crosshair.crossHair.enabled);
         Assert.Equal(true, looking[looking.Count - 1][0]);
+        Assert.Equal("Press E to Open", crosshair.useIndicator.text);
         Press(KeyCode.E);
         Assert.Empty(animator.TriggerHistory);
         Assert.Contains(AudioSource.PlayedAtPoint, p => p.clip == SoundEffectTypes.instance.DOOR_LOCKED);
@@ -197,7 +202,7 @@ public class AreaDPlayerTests : AreaDTest
         Assert.Equal("Open", door.GetUseIndicator());
         Press(KeyCode.E);
         Assert.Equal(new[] { "Close", "Open" }, animator.TriggerHistory);
-        Assert.Equal("Close", door.GetUseIndicator());
+        Assert.Equal("Press E to Close", crosshair.useIndicator.text);
 
         Collider body = player.GetComponent<CharacterController>();
         EngineLoop.Call(trigger, "OnTriggerEnter", new object[] { body });
@@ -206,6 +211,7 @@ public class AreaDPlayerTests : AreaDTest
         Assert.True(door.doorIsLocked);
         LookAt(player, new Vector3(0f, 1.5f, -5f));
         Assert.Equal(false, looking[looking.Count - 1][0]);
+        Assert.Equal("", crosshair.useIndicator.text);
     }
 
     [Fact]
