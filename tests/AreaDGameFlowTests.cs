@@ -136,11 +136,9 @@ public class AreaDGameFlowTests : AreaDTest
         List<object[]> gameOver = Heard(GameEventTypes.GAME_OVER);
 
         // The chess puzzle started from its slab starts the timer with its own time limit.
-        ChessPuzzleController chess = null;
-        for (int attempt = 0; attempt < 2; attempt++)
+        ChessPuzzleController StartChess()
         {
-            if (chess != null) Object.Destroy(chess.gameObject);
-            chess = new GameObject("Chess").AddComponent<PhotonView>().gameObject.AddComponent<ChessPuzzleController>();
+            ChessPuzzleController chess = new GameObject("Chess").AddComponent<PhotonView>().gameObject.AddComponent<ChessPuzzleController>();
             chess.puzzleType = PuzzleTypes.CHESS;
             chess.puzzleTimeInSeconds = 2f;
             chess.doorsOpenOnComplete = new DoorView[0];
@@ -148,15 +146,18 @@ public class AreaDGameFlowTests : AreaDTest
             EventManager.TriggerEvent(PuzzleEventTypes.PLAYER_STEPPED_ON_START_PUZZLE_SLAB, PuzzleTypes.CHESS, player);
             EngineLoop.RunFor(1.5f);
             Assert.Empty(gameOver);
-            if (attempt == 0)
-            {
-                // Solved in time: the timer stops.
-                EventManager.TriggerEvent(ChessPuzzleEventTypes.CHESS_SOLUTION_CORRECT);
-                EngineLoop.RunFor(3f);
-                Assert.Empty(expired);
-                Assert.Empty(gameOver);
-            }
+            return chess;
         }
+
+        // Solved in time: the timer stops.
+        ChessPuzzleController solved = StartChess();
+        EventManager.TriggerEvent(ChessPuzzleEventTypes.CHESS_SOLUTION_CORRECT);
+        EngineLoop.RunFor(3f);
+        Assert.Empty(expired);
+        Assert.Empty(gameOver);
+
+        Object.Destroy(solved.gameObject);
+        StartChess();
         EngineLoop.RunFor(1f);
         Assert.Equal(false, gameOver[0][0]);
         Assert.Equal("Froze to Death", GameOverState().GetCauseOfDeath());
