@@ -116,6 +116,7 @@ public class GameSetup : PunBehaviour {
             checkPointSelectButton.options.Add(new Dropdown.OptionData { text = "Resume at Spike"});
         }
 
+        checkPointSelectButton.onValueChanged.RemoveAllListeners();
         checkPointSelectButton.onValueChanged.AddListener(delegate
         {
             gameOverModel.SetlastReachedCheckpoint(checkPointSelectButton.value+1);

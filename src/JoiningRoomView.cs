@@ -20,10 +20,9 @@ public class JoiningRoomView : Photon.PunBehaviour
      private UnityEngine.EventSystems.EventSystem eventSystem;
 
      /// <summary>
-     /// Setup is in Awake, so the countdown runs only once per object; re-enabling does not restart
-     /// it.
+     /// Setup is in OnEnable, so each showing of the view starts the message and countdown afresh.
      /// </summary>
-     void Awake()
+     void OnEnable()
      {
           // An object named exactly "EventSystem" must exist in the scene.
           this.eventSystem = GameObject.Find("EventSystem").GetComponent<UnityEngine.EventSystems.EventSystem>();

@@ -68,6 +68,7 @@ public class ResumeFromCheckpointManager : PunBehaviour {
             checkPointSelector.options.Add(new Dropdown.OptionData { text = "Resume at Spike" });
         }
 
+        checkPointSelector.onValueChanged.RemoveAllListeners();
         checkPointSelector.onValueChanged.AddListener(delegate
         {
             gameOverModel.SetlastReachedCheckpoint(checkPointSelector.value+1);

@@ -47,6 +47,7 @@ public class ServerList : MonoBehaviour
         panel.GetComponent<RectTransform>().sizeDelta = new Vector2(panel.GetComponent<RectTransform>().sizeDelta.x, 0);
 
         serverListStatus.text = "Searching for Games!";
+        CancelInvoke("DisplayNoGameFound");
 
         int id = 0;
 

@@ -348,6 +348,36 @@ public class AreaCLobbyTests : GameTest
     }
 
     [Fact]
+    public void TheJoiningViewStartsAfreshEachTimeItIsShown()
+    {
+        Lobby lobby = ConnectedLobby();
+        PhotonStandIn.AddRoom("Cellar", Listed(Languages.DUTCH, ""), "Ada");
+        JoiningRoomView view = lobby.lobby.joiningRoomPanel.AddComponent<JoiningRoomView>();
+        view.messageTextfield = Child<Text>(lobby.lobby.joiningRoomPanel, "Message");
+        view.closeButton = Child<Button>(lobby.lobby.joiningRoomPanel, "Retry").gameObject;
+        view.createRoom = lobby.matchmaking.lobbyFirstSelected;
+
+        lobby.lobby.joiningRoomPanel.SetActive(true);
+        PhotonNetwork.JoinRoom("Nowhere");
+        EngineLoop.Frames(2);
+        Assert.Equal("Failed to join room", view.messageTextfield.text);
+        view.RetryButton();
+        Assert.False(lobby.lobby.joiningRoomPanel.activeSelf);
+
+        lobby.lobby.joiningRoomPanel.SetActive(true);
+        Assert.Equal("Joining room", view.messageTextfield.text);
+        Assert.False(view.closeButton.activeSelf);
+        EngineLoop.RunFor(10.5f);
+        Assert.True(view.closeButton.activeSelf);
+        view.RetryButton();
+        lobby.lobby.joiningRoomPanel.SetActive(true);
+        PhotonNetwork.JoinRoom("Cellar");
+        EngineLoop.Frames(2);
+        Assert.True(PhotonNetwork.inRoom);
+        Assert.False(lobby.lobby.joiningRoomPanel.activeSelf);
+    }
+
+    [Fact]
     public void CreatingARoomListsItWithLanguageAndPasswordAndOpensTheRoomScreen()
     {
         Lobby lobby = ConnectedLobby();
