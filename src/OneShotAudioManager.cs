@@ -41,7 +41,7 @@ public class OneShotAudioManager : MonoBehaviour
     {
         // The instance comes from a Resources prefab at this path and is parented if a parent is
         // given; the clip is set but not played.
-        var test = (GameObject) Instantiate(Resources.Load("/Prefabs/AudioSourcePrefab"), position, Quaternion.identity);
+        var test = (GameObject) Instantiate(Resources.Load("Prefabs/AudioSourcePrefab"), position, Quaternion.identity);
 
         if (parentObject != null)
             test.transform.parent = parentObject.transform;

@@ -178,6 +178,14 @@ public class AreaISoundTests : GameTest
         Assert.Equal(0.6f, flatSource.volume);
         EventManager.TriggerEvent("soundPLAY_2D_AUDIO", new object[] { null });
         Assert.Same(clips.PUZZLE_SOLVED, flatSource.clip);
+
+        // A source from the Resources prefab at a point under a parent, its clip set but not played.
+        var prefab = new GameObject("AudioSourcePrefab");
+        prefab.AddComponent<AudioSource>();
+        Resources.Register("Prefabs/AudioSourcePrefab", prefab);
+        AudioSource made = OneShotAudioManager.instance.CreateAudioSourceOnLocation(clips.LIT_TORCH, new Vector3(3f, 0f, 1f), torch.gameObject);
+        Assert.Same(torch.transform, made.transform.parent);
+        Assert.Equal((new Vector3(3f, 0f, 1f), clips.LIT_TORCH, false), (made.transform.position, made.clip, made.isPlaying));
     }
 
     [Fact]
