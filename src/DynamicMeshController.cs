@@ -133,13 +133,13 @@ public class DynamicMeshController : MonoBehaviour
                 bool isLast = i == 0;
                 
                 // Null, already-matching and ignore-tagged objects are skipped. If the final index
-                // is skipped, completion fires immediately, otherwise it fires from the last
-                // coroutine.
+                // is skipped, completion fires after the delay it would have had, so it follows the
+                // pending objects; otherwise it fires from the last coroutine.
                 if(model.linearMeshList[i] == null || model.linearMeshList[i].activeSelf == enable || model.linearMeshList[i].tag == ignoreObjectTag)
                 {
                     if (isLast)
                     {
-                        OnMeshAreaToggleCompleted(model, enable);    
+                        StartCoroutine(ToggleCompletedDelayed(model, enable, (startingIndex - i) * interval));
                     }
                 }
                 else
@@ -160,7 +160,7 @@ public class DynamicMeshController : MonoBehaviour
                 {
                     if (isLast)
                     {
-                        OnMeshAreaToggleCompleted(model, enable);
+                        StartCoroutine(ToggleCompletedDelayed(model, enable, (i - startingIndex) * interval));
                     }
                 }
                 else
@@ -184,6 +184,12 @@ public class DynamicMeshController : MonoBehaviour
         {
             OnMeshAreaToggleCompleted(model, enable);
         }
+    }
+
+    private IEnumerator ToggleCompletedDelayed(DynamicMeshModel model, bool enable, float delay)
+    {
+        yield return new WaitForSeconds(delay);
+        OnMeshAreaToggleCompleted(model, enable);
     }
 
     private void OnMeshAreaToggleCompleted(DynamicMeshModel model, bool enable)

@@ -468,6 +468,16 @@ public class AreaILevelTests : GameTest
         Assert.All(eyes, m => Assert.False(m.activeSelf));
         Assert.Equal(DynamicMeshModel.MeshState.ENABLED, entranceModel.GetMeshState());
         Assert.Equal(DynamicMeshModel.MeshState.DISABLED, eyesModel.GetMeshState());
+
+        // The area's last mesh is already shown; a second toggle comes while the others are on their way.
+        eyes[2].SetActive(true);
+        AreaIScene.Touch(AreaTrigger(DynamicMeshArea.EYES_PUZZLE), AreaIScene.Player(true));
+        EngineLoop.Frame(0.05f);
+        Assert.Equal(DynamicMeshModel.MeshState.ENABLING, eyesModel.GetMeshState());
+        AreaIScene.Touch(AreaTrigger(DynamicMeshArea.EYES_PUZZLE), AreaIScene.Player(true));
+        EngineLoop.RunFor(1f);
+        Assert.All(eyes, m => Assert.True(m.activeSelf));
+        Assert.Equal(DynamicMeshModel.MeshState.ENABLED, eyesModel.GetMeshState());
     }
 
     [Fact]
