@@ -49,8 +49,8 @@ public class WalkingZombieController : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // Hides the model on arrival; the 0.01 threshold counts as reached.
-        if (playerModel.GetActive() && agent.remainingDistance < 0.01f)
+        // Hides the model on arrival once the path is found; the 0.01 threshold counts as reached.
+        if (playerModel.GetActive() && !agent.pathPending && agent.remainingDistance < 0.01f)
             playerModel.SetActive(false);
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for the game engine's navigation: there is no navigation mesh, so a NavMeshAgent walks
 // straight at its destination, speed * deltaTime each frame (before the scripts' Update), while its
-// object is active and it is enabled and not stopped, and halts stoppingDistance short of it.
+// object is active and it is enabled and not stopped, and halts stoppingDistance short of it. As in
+// the engine, the path is not there at once: it is pending through the next frame's scripts.
 // NavMeshObstacle is a plain component (obstacles do not bend the agents' way here).
 using System.Collections.Generic;
 
@@ -13,6 +14,7 @@ namespace UnityEngine.AI
         public bool isStopped;
 
         bool hasPath;
+        int pathFoundFrame;
         Vector3 target;
 
         static NavMeshAgent()
@@ -27,16 +29,22 @@ namespace UnityEngine.AI
             set { SetDestination(value); }
         }
 
-        /// <summary>The straight distance left to the destination; 0 without one.</summary>
+        /// <summary>The straight distance left to the destination; 0 without one or while its path is pending.</summary>
         public float remainingDistance
         {
-            get { return hasPath ? Vector3.Distance(transform.position, target) : 0f; }
+            get { return hasPath && !pathPending ? Vector3.Distance(transform.position, target) : 0f; }
+        }
+
+        public bool pathPending
+        {
+            get { return Time.frameCount < pathFoundFrame; }
         }
 
         public bool SetDestination(Vector3 target)
         {
             this.target = target;
             hasPath = true;
+            pathFoundFrame = Time.frameCount + 2;
             return true;
         }
 
@@ -55,7 +63,7 @@ namespace UnityEngine.AI
 
         void Step(float dt)
         {
-            if (!hasPath || isStopped) return;
+            if (!hasPath || pathPending || isStopped) return;
             Vector3 position = transform.position;
             float left = Vector3.Distance(position, target) - stoppingDistance;
             if (left <= 0f) return;
