@@ -54,6 +54,8 @@ public class AdvancedSoundOnTriggerUtil : MonoBehaviour
 	private void Start()
 	{
 		options = ModelManager.instance.GetModel("OptionsModel") as OptionsModel;
+		// The sources hold the effects volume from the start, so the clips play on them unscaled.
+		OnSoundFXVolumeChanged(null);
 
 		// pick time to wait before playing
 		this.timeBeforeTrigger = Random.Range(this.minTimeBeforeAudio, this.maxTimeBeforeAudio);
@@ -97,7 +99,7 @@ public class AdvancedSoundOnTriggerUtil : MonoBehaviour
 					this.audioPlayed = true;
 					this.timeBeforeFollowUp = Random.Range(this.minTimeBeforeFollowUpAudio, this.maxTimeBeforeFollowUpAudio);
 					// An empty clip array makes Random.Range(0, 0) return 0 and the index throws.
-					this.randomAudioSource.GetComponent<AudioSource>().PlayOneShot(this.randomAudioClips[Random.Range(0, this.randomAudioClips.Length)], options.GetSoundFXVolume());
+					this.randomAudioSource.GetComponent<AudioSource>().PlayOneShot(this.randomAudioClips[Random.Range(0, this.randomAudioClips.Length)]);
 				}
 			}
 		}
@@ -112,7 +114,7 @@ public class AdvancedSoundOnTriggerUtil : MonoBehaviour
 			if (!isPlaying && timeBeforeFollowUp < 1)
 			{
 				followUpPlayed = true;
-				randomFollowUpAudioSource.GetComponent<AudioSource>().PlayOneShot(followUpAudioClips[Random.Range(0, followUpAudioClips.Length)], options.GetSoundFXVolume());
+				randomFollowUpAudioSource.GetComponent<AudioSource>().PlayOneShot(followUpAudioClips[Random.Range(0, followUpAudioClips.Length)]);
 			}
 		}
 
@@ -152,7 +154,7 @@ public class AdvancedSoundOnTriggerUtil : MonoBehaviour
 		{
 			audioPlayed = true;
 			timeBeforeFollowUp = Random.Range(minTimeBeforeFollowUpAudio, maxTimeBeforeFollowUpAudio);
-			randomAudioSource.GetComponent<AudioSource>().PlayOneShot(randomAudioClips[Random.Range(0, randomAudioClips.Length)], options.GetSoundFXVolume());
+			randomAudioSource.GetComponent<AudioSource>().PlayOneShot(randomAudioClips[Random.Range(0, randomAudioClips.Length)]);
 		}
 
 		// Only the first player entry starts the countdown; later entries do nothing until a reset

@@ -55,6 +55,8 @@ public class MenuSoundManager : MonoBehaviour
         EventManager.StartListening("optionsSFXVolumeChanged", UpdateSFXVolume);
 
         audioOptions = ModelManager.instance.GetModel("OptionsModel") as OptionsModel;
+        // The effects source holds the effects volume from the start; UpdateSFXVolume keeps it current.
+        menuSFXSsource.volume = audioOptions.GetSoundFXVolume() * menuSoundsModifier;
 
         AddSound("menuButtonClicked", BUTTON_CLICKED);
         AddSound("menuKickPlayer", KICK_PLAYER);
@@ -92,7 +94,7 @@ public class MenuSoundManager : MonoBehaviour
         // Unknown IDs are ignored silently, unlike GetSound, which throws for them.
         if (instance.soundDictionary.ContainsKey(ID))
         {
-            instance.menuSFXSsource.PlayOneShot(instance.soundDictionary[ID], instance.audioOptions.GetSoundFXVolume() * instance.menuSoundsModifier);
+            instance.menuSFXSsource.PlayOneShot(instance.soundDictionary[ID]);
         }
     }
 

@@ -181,6 +181,9 @@ public class AreaBOptionsTests : GameTest
         EventManager.StartListening("optionsMicrophoneOptionsUpdated", a => micUpdated = true);
         EngineLoop.Frame();
         menu.AudioOptions();
+        // A one-shot sounds at its source's volume times its own scale.
+        AudioSource clicks = sound.menuSFXSsource;
+        Assert.Equal(0.25f, clicks.volume * clicks.PlayedOneShots.Last().volume);
 
         audio.musicSlider.value = 0.5f;
         audio.soundEffectSlider.value = 0.1f;
@@ -191,7 +194,7 @@ public class AreaBOptionsTests : GameTest
         Assert.Equal(0.7f, voice);
         Assert.True(micUpdated);
         menu.ClosePanel();
-        Assert.Equal(0.1f, sound.menuSFXSsource.PlayedOneShots.Last().volume);
+        Assert.Equal(0.1f, clicks.volume * clicks.PlayedOneShots.Last().volume);
 
         EngineLoop.Reset();
         Microphone.SetDevices("Desk mic", "Headset");

@@ -238,12 +238,14 @@ public class AreaISoundTests : GameTest
 
         AreaIScene.Touch(util, AreaIScene.Player(true));
         Assert.Single(primary.PlayedOneShots);
-        Assert.Equal(0.25f, primary.PlayedOneShots[0].volume);
+        Assert.Equal(0.25f, primary.volume * primary.PlayedOneShots[0].volume);
+        AreaIScene.EffectsSlider(0.5f);
         // The first clip ends after a second; the delay, counted from its start, is not over.
         EngineLoop.RunFor(2.5f);
         Assert.Empty(followUp.PlayedOneShots);
         EngineLoop.RunFor(1.5f);
         Assert.Single(followUp.PlayedOneShots);
+        Assert.Equal(0.5f, followUp.volume * followUp.PlayedOneShots[0].volume);
 
         AreaIScene.Touch(util, AreaIScene.Player(true));
         EngineLoop.RunFor(5f);

@@ -125,7 +125,7 @@ namespace UnityEngine
             if (hasVoice || oneShots.Count > 0) paused = true;
         }
 
-        public void PlayOneShot(AudioClip clip, float volumeScale)
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
         {
             if (clip == null)
             {
