@@ -138,10 +138,10 @@ public class AdvancedSoundOnTriggerUtil : MonoBehaviour
 
 		if(shouldFollowUpReset)
 		{
-			if (followUpPlayed && amountOfTimesFollowUpShouldReset > amountOfTimesFollowUpHasReset)
+			if (followUpPlayed && !audioPlayed && amountOfTimesFollowUpShouldReset > amountOfTimesFollowUpHasReset)
 			{
-				// Clearing followUpPlayed lets the follow-up play again once the primary has
-				// played; this does not wait for a primary reset.
+				// Cleared only once the primary has reset, so the follow-up plays again after the
+				// primary's next play and not on the next steps.
 				followUpPlayed = false;
 				amountOfTimesFollowUpHasReset++;
 			}

@@ -265,6 +265,9 @@ public class AreaISoundTests : GameTest
         util.shouldPrimaryReset = true;
         util.timeBeforeReset = 3f;
         util.amountOfTimesItShouldReset = 1;
+        util.hasFollowUp = true;
+        util.shouldFollowUpReset = true;
+        util.amountOfTimesFollowUpShouldReset = 1;
         EngineLoop.RunFor(5f);
         Assert.Empty(primary.PlayedOneShots);
 
@@ -273,10 +276,14 @@ public class AreaISoundTests : GameTest
         Assert.Empty(primary.PlayedOneShots);
         EngineLoop.RunFor(0.2f);
         Assert.Single(primary.PlayedOneShots);
-        EngineLoop.RunFor(5.2f);
+        // The follow-up comes once after each primary play.
+        EngineLoop.RunFor(1.5f);
+        Assert.Single(followUp.PlayedOneShots);
+        EngineLoop.RunFor(3.7f);
         Assert.Equal(2, primary.PlayedOneShots.Count);
         EngineLoop.RunFor(10f);
         Assert.Equal(2, primary.PlayedOneShots.Count);
+        Assert.Equal(2, followUp.PlayedOneShots.Count);
     }
 }
 
