@@ -118,9 +118,8 @@ public class AudioOptionsController : MonoBehaviour
 		MenuSoundManager.PlayMenuSoundFX("menuButtonClicked");
 		audioOptions.SetMusicVolume(0.25f);
 		audioOptions.SetSoundFXVolume(0.25f);
-		// The default of 1 is above the 0.7 cap, and LoadFromModel shows it as 143 until the
-		// slider handler clamps it.
-		audioOptions.SetVoiceChatVolume(1f);
+		// The default is the 0.7 cap, as in the model's own defaults.
+		audioOptions.SetVoiceChatVolume(0.7f);
 		// Saves before reloading so the UI reflects what is on disk.
 		ModelManager.instance.SaveData();
 		LoadFromModel();

@@ -60,7 +60,7 @@ public class CandleLightFlicker : MonoBehaviour
 		// target.
 		clusterLight.GetComponent<Transform>().localPosition = Vector3.Lerp(originalPosition.localPosition, currentPos, offsetSpeed * Time.deltaTime);
 		yield return new WaitForSeconds(0.01f);
-		clusterLight.GetComponent<Transform>().localPosition = Vector3.Lerp(clusterLight.GetComponent<Transform>().localPosition, originalPosition.localPosition, offsetSpeed * Time.deltaTime);
+		clusterLight.GetComponent<Transform>().localPosition = Vector3.Lerp(clusterLight.GetComponent<Transform>().localPosition, orgPos, offsetSpeed * Time.deltaTime);
 		yield return new WaitForSeconds(0.15f);
 		amountOfFlickers++;
 		StopCoroutine("StartOffSetting");

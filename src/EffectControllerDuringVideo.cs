@@ -19,8 +19,7 @@ public class EffectControllerDuringVideo : MonoBehaviour
         EventManager.StartListening("gameGameStarted", EnableEffects);
 
         // Invoke finds the method by name, so renaming DisableEffectsDelay stops the call. If
-        // gameGameStarted arrives within the first half second, this runs afterwards and leaves
-        // both effects off.
+        // gameGameStarted arrives within the first half second, EnableEffects cancels it.
         Invoke("DisableEffectsDelay", 0.5f);
 
         graphicsModel = ModelManager.instance.GetModel("GraphicsOptionsModel") as GraphicsModel;
@@ -42,6 +41,7 @@ public class EffectControllerDuringVideo : MonoBehaviour
     /// <param name="arg0"></param>
     private void EnableEffects(object[] arg0)
     {
+        CancelInvoke("DisableEffectsDelay");
         // Restores each effect to its stored graphics option rather than simply enabling it.
         ssaoEffect.enabled = graphicsModel.GetSSAO();
         bloomEffect.enabled = graphicsModel.GetBloom();

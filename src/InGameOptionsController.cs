@@ -122,13 +122,14 @@ public class InGameOptionsController : MonoBehaviour
 	private void UpdateMiniGameStatus(object[] state)
 	{
 		// Leaving a minigame clears the flag after 0.5 s, so the same press that ends the minigame
-		// does not also open the menu. Entering a minigame sets it at once.
+		// does not also open the menu. Entering a minigame sets it at once and cancels that clear.
 		if (!(bool)state[0])
 		{
 			Invoke("ChangeMiniGameStatus", 0.5f);
 		}
 		else
 		{
+			CancelInvoke("ChangeMiniGameStatus");
 			inMiniGame = (bool)state[0];
 		}
 	}
