@@ -178,6 +178,14 @@ public class AreaISoundTests : GameTest
         Assert.Equal(0.6f, flatSource.volume);
         EventManager.TriggerEvent("soundPLAY_2D_AUDIO", new object[] { null });
         Assert.Same(clips.PUZZLE_SOLVED, flatSource.clip);
+
+        // A source from the Resources prefab at a point under a parent, its clip set but not played.
+        var prefab = new GameObject("AudioSourcePrefab");
+        prefab.AddComponent<AudioSource>();
+        Resources.Register("Prefabs/AudioSourcePrefab", prefab);
+        AudioSource made = OneShotAudioManager.instance.CreateAudioSourceOnLocation(clips.LIT_TORCH, new Vector3(3f, 0f, 1f), torch.gameObject);
+        Assert.Same(torch.transform, made.transform.parent);
+        Assert.Equal((new Vector3(3f, 0f, 1f), clips.LIT_TORCH, false), (made.transform.position, made.clip, made.isPlaying));
     }
 
     [Fact]
@@ -230,12 +238,14 @@ public class AreaISoundTests : GameTest
 
         AreaIScene.Touch(util, AreaIScene.Player(true));
         Assert.Single(primary.PlayedOneShots);
-        Assert.Equal(0.25f, primary.PlayedOneShots[0].volume);
+        Assert.Equal(0.25f, primary.volume * primary.PlayedOneShots[0].volume);
+        AreaIScene.EffectsSlider(0.5f);
         // The first clip ends after a second; the delay, counted from its start, is not over.
         EngineLoop.RunFor(2.5f);
         Assert.Empty(followUp.PlayedOneShots);
         EngineLoop.RunFor(1.5f);
         Assert.Single(followUp.PlayedOneShots);
+        Assert.Equal(0.5f, followUp.volume * followUp.PlayedOneShots[0].volume);
 
         AreaIScene.Touch(util, AreaIScene.Player(true));
         EngineLoop.RunFor(5f);
@@ -255,6 +265,9 @@ public class AreaISoundTests : GameTest
         util.shouldPrimaryReset = true;
         util.timeBeforeReset = 3f;
         util.amountOfTimesItShouldReset = 1;
+        util.hasFollowUp = true;
+        util.shouldFollowUpReset = true;
+        util.amountOfTimesFollowUpShouldReset = 1;
         EngineLoop.RunFor(5f);
         Assert.Empty(primary.PlayedOneShots);
 
@@ -263,10 +276,14 @@ public class AreaISoundTests : GameTest
         Assert.Empty(primary.PlayedOneShots);
         EngineLoop.RunFor(0.2f);
         Assert.Single(primary.PlayedOneShots);
-        EngineLoop.RunFor(5.2f);
+        // The follow-up comes once after each primary play.
+        EngineLoop.RunFor(1.5f);
+        Assert.Single(followUp.PlayedOneShots);
+        EngineLoop.RunFor(3.7f);
         Assert.Equal(2, primary.PlayedOneShots.Count);
         EngineLoop.RunFor(10f);
         Assert.Equal(2, primary.PlayedOneShots.Count);
+        Assert.Equal(2, followUp.PlayedOneShots.Count);
     }
 }
 
@@ -460,6 +477,16 @@ public class AreaILevelTests : GameTest
         Assert.All(eyes, m => Assert.False(m.activeSelf));
         Assert.Equal(DynamicMeshModel.MeshState.ENABLED, entranceModel.GetMeshState());
         Assert.Equal(DynamicMeshModel.MeshState.DISABLED, eyesModel.GetMeshState());
+
+        // The area's last mesh is already shown; a second toggle comes while the others are on their way.
+        eyes[2].SetActive(true);
+        AreaIScene.Touch(AreaTrigger(DynamicMeshArea.EYES_PUZZLE), AreaIScene.Player(true));
+        EngineLoop.Frame(0.05f);
+        Assert.Equal(DynamicMeshModel.MeshState.ENABLING, eyesModel.GetMeshState());
+        AreaIScene.Touch(AreaTrigger(DynamicMeshArea.EYES_PUZZLE), AreaIScene.Player(true));
+        EngineLoop.RunFor(1f);
+        Assert.All(eyes, m => Assert.True(m.activeSelf));
+        Assert.Equal(DynamicMeshModel.MeshState.ENABLED, eyesModel.GetMeshState());
     }
 
     [Fact]
