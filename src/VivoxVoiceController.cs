@@ -439,9 +439,10 @@ public class VivoxVoiceController : Photon.PunBehaviour
                 loginSession.EndLogin(ar);
             }catch (Exception e){
                 Debug.LogError(DEBUG + e);
-                // On failure the handler is removed, so loginState keeps its last value and stops
-                // tracking this session.
+                // On failure the handler is removed and the session counts as logged out, so the
+                // next Photon connect or reconnect pass logs in again.
                 loginSession.PropertyChanged -= OnLoginSessionPropertyChanged;
+                loginState = LoginState.LoggedOut;
             }
         });
     }
@@ -455,10 +456,9 @@ public class VivoxVoiceController : Photon.PunBehaviour
         if ((loginSession != null) &&
             (loginState != LoginState.LoggedOut && loginState != LoginState.LoggingOut))
         {
-            // Listeners hear about logout before it starts; the handler is removed first, so
-            // USER_LOGGED_OUT is not raised for this path.
+            // Listeners hear about logout before it starts; the handler stays until LoggedOut, so
+            // loginState follows the logout and USER_LOGGED_OUT is raised.
             if(OnUserLoggedOutEvent != null) { OnUserLoggedOutEvent(); }
-            loginSession.PropertyChanged -= OnLoginSessionPropertyChanged;
             
             loginSession.Logout();
         }
@@ -506,8 +506,8 @@ public class VivoxVoiceController : Photon.PunBehaviour
         }
         else // If not logged in, you can't connect to a voice channel
         {
-            // A join requested while still logging in is dropped; ReconnectToVoice rejoins only on
-            // its own pass.
+            // A join requested while still logging in is dropped here; the room's channel is
+            // joined once the login reaches LoggedIn.
             Debug.LogError(DEBUG + "Cannot join a channel when not logged in.");
         }
     }
@@ -557,6 +557,9 @@ public class VivoxVoiceController : Photon.PunBehaviour
                 Debug.Log(DEBUG + "Connected to voice server and logged in.");
                 if(OnUserLoggedInEvent != null) { OnUserLoggedInEvent(); }
                 EventManager.TriggerEvent(VivoxVoiceEventTypes.USER_LOGGED_IN);
+                // A room joined while logging in gets its channel now; a reconnect joins it on its
+                // own pass.
+                if (reconnecting == null && PhotonNetwork.inRoom){ConnectToVivoxVoiceChannel(new object[] {PhotonNetwork.room.Name});}
                 break;
             case LoginState.LoggingOut:
                 Debug.Log(DEBUG + "Logging out");

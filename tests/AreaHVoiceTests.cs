@@ -7,12 +7,14 @@ using Xunit;
 public class AreaHVoiceTests : GameTest
 {
     /// <summary>The persistent managers object with Steam and the Vivox controller, run until the login is answered.</summary>
-    private static OptionsModel LoggedInVoice()
+    private static OptionsModel LoggedInVoice(System.Action whileLoggingIn = null)
     {
         var managers = Hub().gameObject;
         managers.AddComponent<SteamManager>();
         managers.AddComponent<VivoxVoiceController>();
-        EngineLoop.Frames(3);
+        EngineLoop.Frame();
+        whileLoggingIn?.Invoke();
+        EngineLoop.Frames(2);
         var options = ModelManager.instance.GetModel(OptionsModel.ID) as OptionsModel;
         options.SetVoiceChatVolume(0.7f);
         return options;
@@ -36,10 +38,13 @@ public class AreaHVoiceTests : GameTest
     [Fact]
     public void VoiceLogsInAndOpensTheRoomsChannelWithTheOptionsVolumeAndMicrophone()
     {
-        var options = LoggedInVoice();
-        Assert.Equal(LoginState.LoggedIn, VivoxStandIn.LoginSessions.Single().State);
-
-        JoinRoom("Crypt");
+        // The room is joined while the login is still being answered: its channel opens once logged in.
+        PhotonNetwork.ConnectUsingSettings("1.9.1");
+        EngineLoop.Frames(3);
+        var options = LoggedInVoice(() => PhotonNetwork.CreateRoom("Crypt", new RoomOptions { MaxPlayers = 2 }, null));
+        Assert.Contains("Error: [Vivox Voice Controller]: Cannot join a channel when not logged in.", EngineLoop.Log);
+        var session = VivoxStandIn.LoginSessions.Single();
+        Assert.Equal(LoginState.LoggedIn, session.State);
         var partner = PartnerInChannel("Crypt");
         Assert.Equal(ConnectionState.Connected, VivoxStandIn.FindChannelSession("Crypt").AudioState);
         // RoomSystem turns push-to-talk off in the room: the partner is always heard.
@@ -59,18 +64,26 @@ public class AreaHVoiceTests : GameTest
         PhotonNetwork.LeaveRoom();
         EngineLoop.Frames(4);
         Assert.Null(VivoxStandIn.FindChannelSession("Crypt"));
+
+        // Logged out of voice, the next Photon connect logs in again before a room's channel is joined.
+        EventManager.TriggerEvent(VivoxVoiceEventTypes.LOGOUT_VOICE);
+        EngineLoop.Frames(2);
+        Assert.Equal(LoginState.LoggedOut, session.State);
+        PhotonStandIn.LoseConnection();
+        JoinRoom("Attic");
+        Assert.Equal(ConnectionState.Connected, VivoxStandIn.FindChannelSession("Attic").AudioState);
     }
 
     [Fact]
-    public void ARefusedLoginIsLoggedAndNoChannelIsJoined()
+    public void ARefusedLoginIsLoggedAndTheNextPhotonConnectLogsInAgain()
     {
         VivoxStandIn.FailNextLogin();
         LoggedInVoice();
         Assert.Contains(EngineLoop.Log, line => line.StartsWith("Error: [Vivox Voice Controller]: ") && line.Contains("Login failed: refused by the voice service"));
 
         JoinRoom("Crypt");
-        Assert.Contains("Error: [Vivox Voice Controller]: Cannot join a channel when not logged in.", EngineLoop.Log);
-        Assert.Null(VivoxStandIn.FindChannelSession("Crypt"));
+        Assert.Equal(LoginState.LoggedIn, VivoxStandIn.LoginSessions.Single().State);
+        Assert.Equal(ConnectionState.Connected, VivoxStandIn.FindChannelSession("Crypt").AudioState);
     }
 
     /// <summary>What the game scene holds for the walkie-talkie: the audio managers, the voice relay, the walkie-talkie and the local player.</summary>
