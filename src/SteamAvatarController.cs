@@ -25,6 +25,11 @@ public class SteamAvatarController : PunBehaviour
 	private void SetPlayerAvatar()
 	{
 		playerAvatar.texture = fetchedAvatar;
+		// Without an avatar from Steam the empty texture stays and none is sent.
+		if (myAvatar == null)
+		{
+			return;
+		}
 		var data = myAvatar.EncodeToPNG();
 		Texture2D texture2D = new Texture2D(1, 1);
 		texture2D.LoadImage(data);
@@ -59,7 +64,10 @@ public class SteamAvatarController : PunBehaviour
 	{
 		base.OnPhotonPlayerConnected(newPlayer);
 		otherPlayerAvatar.texture = new Texture2D(0, 0);
-		photonView.RPC("SteamRPC_SendAvatarToPlayer", PhotonTargets.Others, myAvatar.EncodeToPNG());
+		if (myAvatar != null)
+		{
+			photonView.RPC("SteamRPC_SendAvatarToPlayer", PhotonTargets.Others, myAvatar.EncodeToPNG());
+		}
 	}
 
 	public override void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)

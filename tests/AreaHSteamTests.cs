@@ -209,18 +209,26 @@ public class AreaHSteamTests : GameTest
         Assert.False(PhotonNetwork.inRoom);
     }
 
-    [Fact]
-    public void BothAvatarsAreShownAndThePartnerIsRecentlyPlayedWith()
+    /// <summary>The lobby's room panel: both avatar images (hidden until in a room) and the recently-played controller.</summary>
+    private static SteamAvatarController RoomPanel()
     {
-        Managers();
         var roomPanel = new GameObject("RoomPanel");
-        var view = roomPanel.AddComponent<PhotonView>();
+        roomPanel.AddComponent<PhotonView>();
         var avatars = roomPanel.AddComponent<SteamAvatarController>();
         avatars.playerAvatar = new GameObject("You").AddComponent<RawImage>();
         avatars.otherPlayerAvatar = new GameObject("Partner").AddComponent<RawImage>();
         avatars.avatars = new[] { avatars.playerAvatar.gameObject, avatars.otherPlayerAvatar.gameObject };
         foreach (var avatar in avatars.avatars) avatar.SetActive(false);
         roomPanel.AddComponent<SteamRecentlyPlayedController>();
+        return avatars;
+    }
+
+    [Fact]
+    public void BothAvatarsAreShownAndThePartnerIsRecentlyPlayedWith()
+    {
+        Managers();
+        var avatars = RoomPanel();
+        var view = avatars.photonView;
         EngineLoop.Frame();
         ConnectToPhoton();
 
@@ -243,6 +251,23 @@ public class AreaHSteamTests : GameTest
         PhotonNetwork.LeaveRoom();
         EngineLoop.Frames(2);
         Assert.False(avatars.avatars.Any(a => a.activeSelf));
+    }
+
+    [Fact]
+    public void WithoutASteamAvatarTheRoomStillShowsTheAvatarsAndThePartners()
+    {
+        Managers();
+        SteamStandIn.RemoveAvatar(SteamStandIn.LocalSteamId);
+        var avatars = RoomPanel();
+        EngineLoop.Frame();
+        ConnectToPhoton();
+
+        PhotonNetwork.CreateRoom("Crypt", new RoomOptions { MaxPlayers = 2 }, null);
+        EngineLoop.Frames(2);
+        Assert.True(avatars.avatars.All(a => a.activeSelf));
+        PhotonStandIn.AddRemotePlayer("Friend");
+        PhotonStandIn.ReceiveRpc(avatars.photonView.viewID, "SteamRPC_SendAvatarToPlayer", new object[] { new Texture2D(32, 32).EncodeToPNG() });
+        Assert.Equal(32, avatars.otherPlayerAvatar.texture.width);
     }
 
     [Fact]

@@ -60,6 +60,7 @@ namespace Steamworks
         private static readonly List<OverlayCall> overlayCalls = new List<OverlayCall>();
         private static readonly List<Lobby> lobbies = new List<Lobby>();
         private static readonly Dictionary<string, int> avatars = new Dictionary<string, int>();
+        private static readonly HashSet<ulong> withoutAvatar = new HashSet<ulong>();
         private static readonly Dictionary<ulong, ApiCall> calls = new Dictionary<ulong, ApiCall>();
         private static readonly List<Action> ready = new List<Action>();
         private static bool initialized;
@@ -121,6 +122,9 @@ namespace Steamworks
                 m_steamIDFriend = new CSteamID(friendId)
             });
         }
+
+        // The user has no avatar: GetMediumFriendAvatar answers 0 for them.
+        public static void RemoveAvatar(ulong user) { withoutAvatar.Add(user); }
 
         // The next JoinLobby answers with an error response.
         public static void FailNextLobbyJoin() { failNextLobbyJoin = true; }
@@ -269,6 +273,10 @@ namespace Steamworks
         // Every user's avatar is a blank (transparent) square of the asked size; one handle per user and size.
         internal static int AvatarImage(ulong user, int size)
         {
+            if (withoutAvatar.Contains(user))
+            {
+                return 0;
+            }
             string key = user + "/" + size;
             int handle;
             if (!avatars.TryGetValue(key, out handle))
@@ -289,6 +297,7 @@ namespace Steamworks
             storedAchievements.Clear();
             images.Clear();
             avatars.Clear();
+            withoutAvatar.Clear();
             overlayCalls.Clear();
             lobbies.Clear();
             calls.Clear();
