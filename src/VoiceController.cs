@@ -26,14 +26,15 @@ public class VoiceController : PunBehaviour
 
     private void OnWalkieTalkiePickup(object[] arg0)
     {
-        walkieTalkiePickedUp = true;
+        // Every player object hears every pickup; only this hand's own counts.
+        if(isMine(arg0)) { walkieTalkiePickedUp = true; }
     }
 
     private void OnWalkieTalkieOpen(object[] arg0)
     {
-        // Talking is only allowed after the pickup event, and the flag is never reset, so dropping
-        // the walkie-talkie does not disable it.
-        if(!walkieTalkiePickedUp) { return; }
+        // Talking is only allowed after this hand's pickup event, and the flag is never reset, so
+        // dropping the walkie-talkie does not disable it; other players' objects ignore the event.
+        if(!walkieTalkiePickedUp || !isMine(arg0)) { return; }
         EventManager.TriggerEvent("VIVOX_LOCAL_WALKIE_TALKIE_OPEN");
         OneShotAudioManager.instance.PlaySound(SoundEffectTypes.instance.WALKIE_TALKIE_TURN_ON, transform.position);
         // Others only, because the local side already raised the local Vivox event above.
@@ -55,7 +56,8 @@ public class VoiceController : PunBehaviour
     private void OnWalkieTalkieClose(object[] arg0)
     {
         // Unlike open, closing is not gated on pickup, so a close before any pickup still notifies
-        // Vivox and the other clients.
+        // Vivox and the other clients; other players' objects ignore the event.
+        if(!isMine(arg0)) { return; }
         EventManager.TriggerEvent("VIVOX_LOCAL_WALKIE_TALKIE_CLOSED");
         OneShotAudioManager.instance.PlaySound(SoundEffectTypes.instance.WALKIE_TALKIE_TURN_OFF, transform.position);
         photonView.RPC("OnWalkieTalkieCloseRPC", PhotonTargets.Others);

@@ -86,8 +86,9 @@ public class AreaHVoiceTests : GameTest
         Assert.Equal(ConnectionState.Connected, VivoxStandIn.FindChannelSession("Crypt").AudioState);
     }
 
-    /// <summary>What the game scene holds for the walkie-talkie: the audio managers, the voice relay, the walkie-talkie and the local player.</summary>
-    private static PlayerController GameScene(out PhotonView voice, out WalkieTalkie walkie)
+    /// <summary>What the game scene holds for the walkie-talkie: the audio managers, the walkie-talkie, the local player
+    /// and the partner's player, each left hand with its voice relay.</summary>
+    private static PlayerController GameScene(out PhotonView voice, out PhotonView partnerVoice, out WalkieTalkie walkie)
     {
         var audio = new GameObject("Audio");
         audio.AddComponent<OneShotAudioManager>();
@@ -95,9 +96,9 @@ public class AreaHVoiceTests : GameTest
         sounds.PICKUP_ITEM = AudioClip.Create("pickup", 4410, 1, 44100, false);
         sounds.WALKIE_TALKIE_TURN_ON = AudioClip.Create("on", 4410, 1, 44100, false);
         sounds.WALKIE_TALKIE_TURN_OFF = AudioClip.Create("off", 4410, 1, 44100, false);
-        var relay = new GameObject("Voice");
-        voice = relay.AddComponent<PhotonView>();
-        relay.AddComponent<VoiceController>();
+        var partnerHand = new GameObject("PartnerLeftHand");
+        partnerVoice = partnerHand.AddComponent<PhotonView>();
+        partnerHand.AddComponent<VoiceController>();
 
         var walkieObject = new GameObject("WalkieTalkie");
         walkieObject.AddComponent<PhotonView>();
@@ -111,8 +112,9 @@ public class AreaHVoiceTests : GameTest
         controller.playerModel = new GameObject("Model");
         var leftHand = new GameObject("LeftHand");
         leftHand.transform.parent = player.transform;
-        leftHand.AddComponent<PhotonView>();
+        voice = leftHand.AddComponent<PhotonView>();
         controller.leftHand = leftHand.AddComponent<PlayerLeftHand>();
+        leftHand.AddComponent<VoiceController>();
         var eyes = new GameObject("Camera");
         eyes.transform.parent = player.transform;
         player.AddComponent<PlayerInteraction>().camera = eyes.AddComponent<Camera>();
@@ -125,9 +127,9 @@ public class AreaHVoiceTests : GameTest
         LoggedInVoice();
         JoinRoom("Crypt");
         var partner = PartnerInChannel("Crypt");
-        PhotonView voice;
+        PhotonView voice, partnerVoice;
         WalkieTalkie walkie;
-        var player = GameScene(out voice, out walkie);
+        var player = GameScene(out voice, out partnerVoice, out walkie);
         var notices = new List<object>();
         EventManager.StartListening(NotificationEventTypes.DISPLAY_TEXT, args => notices.Add(args[0]));
         // RoomSystem.LaunchGame turns push-to-talk on for the game.
@@ -135,19 +137,21 @@ public class AreaHVoiceTests : GameTest
         EngineLoop.Frame();
         Assert.True(partner.LocalMute);
 
-        // The partner holds Push-To-Talk on their walkie-talkie.
-        PhotonStandIn.ReceiveRpc(voice.viewID, "OnWalkieTalkieOpenRPC");
+        // The partner picks up their walkie-talkie and holds Push-To-Talk on it.
+        EventManager.TriggerEvent(PlayerEventTypes.WALKIE_TALKIE_PICKUP, partnerVoice.viewID, false, 2);
+        PhotonStandIn.ReceiveRpc(partnerVoice.viewID, "OnWalkieTalkieOpenRPC");
         Assert.False(partner.LocalMute);
         Assert.Equal(20, partner.LocalVolumeAdjustment);
-        PhotonStandIn.ReceiveRpc(voice.viewID, "OnWalkieTalkieCloseRPC");
+        PhotonStandIn.ReceiveRpc(partnerVoice.viewID, "OnWalkieTalkieCloseRPC");
         Assert.True(partner.LocalMute);
 
-        // Before the pickup this player's Push-To-Talk tells the partner nothing.
+        // Before this player's own pickup their Push-To-Talk tells the partner nothing.
         EngineLoop.PressKey(KeyCode.V);
         EngineLoop.Frame();
         Assert.DoesNotContain(PhotonStandIn.SentToOthers, r => r.MethodName == "OnWalkieTalkieOpenRPC");
         EngineLoop.ReleaseKey(KeyCode.V);
         EngineLoop.Frame();
+        Assert.Equal(new[] { voice.viewID }, PhotonStandIn.SentToOthers.Where(r => r.MethodName == "OnWalkieTalkieCloseRPC").Select(r => r.ViewId));
 
         walkie.OnInteraction(player.GetComponent<PhotonView>().viewID);
         Assert.Same(walkie, player.leftHand.GetPickup());
@@ -157,13 +161,13 @@ public class AreaHVoiceTests : GameTest
         Assert.True(walkie.WalkieTalkieObject.activeSelf);
         Assert.Equal(voice.viewID, PhotonStandIn.SentToOthers.Single(r => r.MethodName == "OnWalkieTalkieOpenRPC").ViewId);
         // While this player talks the partner stays muted, even holding their own button.
-        PhotonStandIn.ReceiveRpc(voice.viewID, "OnWalkieTalkieOpenRPC");
+        PhotonStandIn.ReceiveRpc(partnerVoice.viewID, "OnWalkieTalkieOpenRPC");
         Assert.True(partner.LocalMute);
         EngineLoop.ReleaseKey(KeyCode.V);
         EngineLoop.Frame();
         Assert.False(walkie.WalkieTalkieObject.activeSelf);
         Assert.False(partner.LocalMute);
-        PhotonStandIn.ReceiveRpc(voice.viewID, "OnWalkieTalkieCloseRPC");
+        PhotonStandIn.ReceiveRpc(partnerVoice.viewID, "OnWalkieTalkieCloseRPC");
         Assert.True(partner.LocalMute);
 
         // GameOverSceneController opens voice again.
