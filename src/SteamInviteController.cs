@@ -54,6 +54,15 @@ public class SteamInviteController : PunBehaviour
 	}
 
 	private void OnLobbyCreated(LobbyCreated_t pCallback, bool bIOFailure) {
+		// A failed creation has no lobby to invite to or to name the room by.
+		if (bIOFailure || pCallback.m_eResult != EResult.k_EResultOK)
+		{
+			MessageModel.instance.SetButtonState(true);
+			MessageModel.instance.SetCurrentMessage("Failed to connect to steam services");
+			EventManager.TriggerEvent(SteamEventTypes.CLOSE_INVITE_PANEL, true);
+			EventManager.TriggerEvent("matchmakingMessageStatus", true);
+			return;
+		}
 		m_Lobby = (CSteamID)pCallback.m_ulSteamIDLobby;
 		Debug.Log("STEAM: Lobby Created");
 	}

@@ -114,13 +114,20 @@ public class AreaHSteamTests : GameTest
     }
 
     [Fact]
-    public void AFailedRoomCreationReopensTheInviteButtonWithAMessage()
+    public void AFailedLobbyOrRoomCreationReopensTheInviteButtonWithAMessage()
     {
         Managers();
         SteamInviteAFriendPanelController panel;
         var inviter = InvitePanel(out panel);
         EngineLoop.Frame();
         ConnectToPhoton();
+        SteamStandIn.FailNextLobbyCreate();
+        panel.OpenPanelButton();
+        EngineLoop.Frames(3);
+        Assert.Equal("Failed to connect to steam services", MessageModel.instance.GetCurrentMessage());
+        Assert.False(panel.steamPanel.activeSelf);
+        Assert.True(panel.inviteButtonLobby.activeSelf);
+
         panel.OpenPanelButton();
         EngineLoop.Frames(3);
         PhotonStandIn.AddRoom(SteamStandIn.Lobbies.Single().Id.ToString(), new RoomOptions { MaxPlayers = 2 });

@@ -97,8 +97,9 @@ namespace Steamworks
         public static SteamAPICall_t CreateLobby(ELobbyType eLobbyType, int cMaxMembers)
         {
             SteamStandIn.RequireClient();
-            if (cMaxMembers < 1)
+            if (cMaxMembers < 1 || SteamStandIn.failNextLobbyCreate)
             {
+                SteamStandIn.failNextLobbyCreate = false;
                 return SteamStandIn.StartCall(new LobbyCreated_t { m_eResult = EResult.k_EResultFail });
             }
             var lobby = SteamStandIn.AddLobby(SteamStandIn.LocalSteamId, eLobbyType, cMaxMembers);

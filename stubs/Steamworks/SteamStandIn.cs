@@ -55,6 +55,7 @@ namespace Steamworks
         internal static readonly HashSet<string> achieved = new HashSet<string>();
         internal static readonly Dictionary<int, Image> images = new Dictionary<int, Image>();
         internal static bool failNextLobbyJoin;
+        internal static bool failNextLobbyCreate;
 
         private static readonly HashSet<string> storedAchievements = new HashSet<string>();
         private static readonly List<OverlayCall> overlayCalls = new List<OverlayCall>();
@@ -128,6 +129,9 @@ namespace Steamworks
 
         // The next JoinLobby answers with an error response.
         public static void FailNextLobbyJoin() { failNextLobbyJoin = true; }
+
+        // The next CreateLobby fails (LobbyCreated_t with k_EResultFail and no lobby).
+        public static void FailNextLobbyCreate() { failNextLobbyCreate = true; }
 
         // --- Internals used by the Steamworks stand-in ---
 
@@ -303,6 +307,7 @@ namespace Steamworks
             calls.Clear();
             ready.Clear();
             failNextLobbyJoin = false;
+            failNextLobbyCreate = false;
             initialized = false;
             StoreStatsCalls = 0;
             lastLobby = 0;
