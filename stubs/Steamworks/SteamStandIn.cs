@@ -55,11 +55,13 @@ namespace Steamworks
         internal static readonly HashSet<string> achieved = new HashSet<string>();
         internal static readonly Dictionary<int, Image> images = new Dictionary<int, Image>();
         internal static bool failNextLobbyJoin;
+        internal static bool failNextLobbyCreate;
 
         private static readonly HashSet<string> storedAchievements = new HashSet<string>();
         private static readonly List<OverlayCall> overlayCalls = new List<OverlayCall>();
         private static readonly List<Lobby> lobbies = new List<Lobby>();
         private static readonly Dictionary<string, int> avatars = new Dictionary<string, int>();
+        private static readonly HashSet<ulong> withoutAvatar = new HashSet<ulong>();
         private static readonly Dictionary<ulong, ApiCall> calls = new Dictionary<ulong, ApiCall>();
         private static readonly List<Action> ready = new List<Action>();
         private static bool initialized;
@@ -122,8 +124,14 @@ namespace Steamworks
             });
         }
 
+        // The user has no avatar: GetMediumFriendAvatar answers 0 for them.
+        public static void RemoveAvatar(ulong user) { withoutAvatar.Add(user); }
+
         // The next JoinLobby answers with an error response.
         public static void FailNextLobbyJoin() { failNextLobbyJoin = true; }
+
+        // The next CreateLobby fails (LobbyCreated_t with k_EResultFail and no lobby).
+        public static void FailNextLobbyCreate() { failNextLobbyCreate = true; }
 
         // --- Internals used by the Steamworks stand-in ---
 
@@ -269,6 +277,10 @@ namespace Steamworks
         // Every user's avatar is a blank (transparent) square of the asked size; one handle per user and size.
         internal static int AvatarImage(ulong user, int size)
         {
+            if (withoutAvatar.Contains(user))
+            {
+                return 0;
+            }
             string key = user + "/" + size;
             int handle;
             if (!avatars.TryGetValue(key, out handle))
@@ -289,11 +301,13 @@ namespace Steamworks
             storedAchievements.Clear();
             images.Clear();
             avatars.Clear();
+            withoutAvatar.Clear();
             overlayCalls.Clear();
             lobbies.Clear();
             calls.Clear();
             ready.Clear();
             failNextLobbyJoin = false;
+            failNextLobbyCreate = false;
             initialized = false;
             StoreStatsCalls = 0;
             lastLobby = 0;
