@@ -18,9 +18,14 @@ public class EscapedHallwayTrigger : MonoBehaviour {
     }
     private void OnTriggerEnter(Collider other) {
         if (other.gameObject.tag == "Player") {
-            // Each entry schedules another StartFading, so two entries can run it twice.
-            Invoke("StartFading", fadeDelay);
-            player = other.gameObject;
+            // Only the first player in starts the countdown; StartFading runs once.
+            if (playersInTrigger == 0) {
+                Invoke("StartFading", fadeDelay);
+            }
+            // player is this client's own player while it is inside.
+            if (other.gameObject.GetComponent<PhotonView>().isMine) {
+                player = other.gameObject;
+            }
             playersInTrigger++;
         }
     }
@@ -28,8 +33,9 @@ public class EscapedHallwayTrigger : MonoBehaviour {
     private void OnTriggerExit(Collider other) {
         if (other.gameObject.tag == "Player") {
             playersInTrigger--;
-            // player is cleared on any exit, even while another player is still inside.
-            player = null;
+            if (other.gameObject == player) {
+                player = null;
+            }
             if (playersInTrigger <= 0) {
                 CancelInvoke("StartFading");
             }
@@ -47,8 +53,8 @@ public class EscapedHallwayTrigger : MonoBehaviour {
 
     [PunRPC]
     private void FinalAchievementsUnlocked() {
-        // Each client checks whether the player recorded locally is its own player.
-        if (player.GetComponent<PhotonView>().isMine) {
+        // Each client checks whether its own player is inside.
+        if (player != null) {
             EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", new object[] { "ENDING_ESCAPED_ALONE" });
         } else {
             EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", new object[] { "ENDING_STAYED_BEHIND" });

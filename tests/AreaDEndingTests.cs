@@ -70,10 +70,24 @@ public class AreaDEndingTests : AreaDTest
         gate.moveSpeed = 2f;
         FinalDoorOpenTrigger gateTrigger = new GameObject("GateTrigger").AddComponent<FinalDoorOpenTrigger>();
         gateTrigger.finalGateToOpen = gate;
-        GameObject hallway = new GameObject("EscapedHallway");
-        hallway.AddComponent<PhotonView>();
-        EscapedHallwayTrigger escape = hallway.AddComponent<EscapedHallwayTrigger>();
-        escape.fadeDelay = 1f;
+        // The escape hallway, and a player's feet owned by the given client.
+        EscapedHallwayTrigger Hallway()
+        {
+            GameObject hallway = new GameObject("EscapedHallway");
+            hallway.AddComponent<PhotonView>();
+            EscapedHallwayTrigger trigger = hallway.AddComponent<EscapedHallwayTrigger>();
+            trigger.fadeDelay = 1f;
+            return trigger;
+        }
+        Collider Feet(int ownerId)
+        {
+            GameObject body = new GameObject("Player");
+            body.tag = "Player";
+            body.AddComponent<PhotonView>().TransferOwnership(ownerId);
+            return body.AddComponent<CharacterController>();
+        }
+        int partnerId = PhotonNetwork.otherPlayers[0].ID;
+        EscapedHallwayTrigger escape = Hallway();
         GameObject player = PlayerRig(false);
         Collider feet = player.GetComponent<CharacterController>();
         List<object[]> achievements = Heard("ACHIEVEMENT_UNLOCKED");
@@ -91,11 +105,29 @@ public class AreaDEndingTests : AreaDTest
         EngineLoop.RunFor(1f);
         Assert.Empty(achievements);
 
+        // This player in first, then the partner: one countdown, and both escaped.
         EngineLoop.Call(escape, "OnTriggerEnter", new object[] { feet });
+        EngineLoop.Frame();
+        EngineLoop.Call(escape, "OnTriggerEnter", new object[] { Feet(partnerId) });
         EngineLoop.RunFor(1.2f);
-        Assert.Equal("ENDING_ESCAPED_ALONE", achievements[0][0]);
+        Assert.Equal("ENDING_ESCAPED_ALONE", Assert.Single(achievements)[0]);
+        Assert.Single(PhotonStandIn.SentToOthers, r => r.MethodName == "FinalAchievementsUnlocked");
         Assert.Equal((int)LoadingController.Scenes.GAME_OVER, SceneManager.GetActiveScene().buildIndex);
         Assert.True(GameOverState().PlayerWonGame());
+        Assert.Equal(2, GameOverState().GetAmountOfPlayersEscaped());
+
+        // Both in, then this player steps back out before the delay ends: the partner escaped alone.
+        SceneController();
+        escape = Hallway();
+        feet = Feet(PhotonNetwork.player.ID);
+        EngineLoop.Frame();
+        EngineLoop.Call(escape, "OnTriggerEnter", new object[] { feet });
+        EngineLoop.Call(escape, "OnTriggerEnter", new object[] { Feet(partnerId) });
+        EngineLoop.RunFor(0.5f);
+        EngineLoop.Call(escape, "OnTriggerExit", new object[] { feet });
+        EngineLoop.RunFor(0.7f);
+        Assert.Equal(2, achievements.Count);
+        Assert.Equal("ENDING_STAYED_BEHIND", achievements[1][0]);
         Assert.Equal(1, GameOverState().GetAmountOfPlayersEscaped());
     }
 
