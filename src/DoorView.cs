@@ -131,15 +131,14 @@ public class DoorView : PunBehaviour, IInteractable
 
         OneShotAudioManager.instance.PlaySound(SoundEffectTypes.instance.DOOR_LOCKED, transform.position);
 
-        // With bars, the lock flag is set inside ToggleBarsRPC on every client; without bars it is
-        // set only locally here.
+        // The lock flag is set on every client: inside ToggleBarsRPC with bars, else ToggleLockRPC.
         if (doorHasBars)
         {
             ToggleBars(false);
         }
         else
         {
-            doorIsLocked = true;
+            photonView.RPC("ToggleLockRPC", PhotonTargets.All, photonView.viewID, true);
         }
     }
     
@@ -162,7 +161,7 @@ public class DoorView : PunBehaviour, IInteractable
         }
         else
         {
-            doorIsLocked = false;
+            photonView.RPC("ToggleLockRPC", PhotonTargets.All, photonView.viewID, false);
         }               
     }
 
@@ -237,6 +236,14 @@ public class DoorView : PunBehaviour, IInteractable
     {
         RequestTakeOver();
         photonView.RPC("ToggleBarsRPC", PhotonTargets.All, photonView.viewID, open);
+    }
+
+    [PunRPC]
+    private void ToggleLockRPC(int doorId, bool locked)
+    {
+        if(doorId != photonView.viewID) return;
+
+        doorIsLocked = locked;
     }
 
     private bool isDoorOpen()

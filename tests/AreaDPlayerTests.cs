@@ -209,6 +209,8 @@ public class AreaDPlayerTests : AreaDTest
         EngineLoop.Call(trigger, "OnTriggerEnter", new object[] { body });
         Assert.Equal(new[] { "Close", "Open", "Close" }, animator.TriggerHistory);
         Assert.True(door.doorIsLocked);
+        // The partner's client gets the unlock and the lock of this bar-less door as well.
+        Assert.Equal(new[] { false, true }, PhotonStandIn.SentToOthers.FindAll(r => r.MethodName == "ToggleLockRPC" && r.ViewId == door.photonView.viewID).ConvertAll(r => (bool)r.Args[1]));
         LookAt(player, new Vector3(0f, 1.5f, -5f));
         Assert.Equal(false, looking[looking.Count - 1][0]);
         Assert.Equal("", crosshair.useIndicator.text);
