@@ -344,6 +344,13 @@ public class AreaDPlayerTests : AreaDTest
         EngineLoop.Frames(30);
         EngineLoop.SetAxis("Mouse X", 0f);
         Assert.True(player.transform.eulerAngles.y > 5f);
+
+        // Once the player is gone, a later sound-effect volume change no longer reaches its footsteps.
+        float volume = steps.volume;
+        Object.Destroy(player);
+        EngineLoop.Frame();
+        EventManager.TriggerEvent("optionsSFXVolumeChanged", 0.3f);
+        Assert.Equal(volume, steps.volume);
     }
 
     [Fact]
