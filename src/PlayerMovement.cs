@@ -136,8 +136,8 @@ public class PlayerMovement : MonoBehaviour
             }
         }
 
-        // Releasing the button ends the crouch only when the hold-to-crouch option is off.
-        if (TeamUtility.IO.InputManager.GetButtonUp("Crouch", TeamUtility.IO.PlayerID.One) && !optionsModel.GetHoldToCrouch())
+        // Releasing the button ends the crouch only when the hold-to-crouch option is on.
+        if (TeamUtility.IO.InputManager.GetButtonUp("Crouch", TeamUtility.IO.PlayerID.One) && optionsModel.GetHoldToCrouch())
         {
             actualSpeed = speed;
             playerMoveState.state = PlayerMoveState.States.Idle;

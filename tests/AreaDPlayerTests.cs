@@ -331,10 +331,20 @@ public class AreaDPlayerTests : AreaDTest
         Assert.True(body.isGrounded);
         Assert.False(animator.GetBool("Jumping"));
 
+        // Crouch toggles by default; with hold-to-crouch on, letting go stands up.
         EngineLoop.PressKey(KeyCode.LeftControl);
         EngineLoop.Frames(2);
         Assert.True(animator.GetBool("Crouching"));
         Assert.Equal(1.5f, body.height);
+        EngineLoop.ReleaseKey(KeyCode.LeftControl);
+        EngineLoop.Frames(2);
+        Assert.True(animator.GetBool("Crouching"));
+        Press(KeyCode.LeftControl);
+        Assert.False(animator.GetBool("Crouching"));
+        ((OptionsModel)ModelManager.instance.GetModel("OptionsModel")).SetHoldToCrouch(true);
+        EngineLoop.PressKey(KeyCode.LeftControl);
+        EngineLoop.Frames(2);
+        Assert.True(animator.GetBool("Crouching"));
         EngineLoop.ReleaseKey(KeyCode.LeftControl);
         EngineLoop.Frames(2);
         Assert.False(animator.GetBool("Crouching"));
