@@ -122,9 +122,8 @@ public class PlayerMovement : MonoBehaviour
     {
         if (TeamUtility.IO.InputManager.GetButtonDown("Crouch", TeamUtility.IO.PlayerID.One))
         {
-            // Crouch toggles by comparing speeds; if speed equals crouchSpeed, pressing crouch
-            // always ends a crouch.
-            if (actualSpeed != crouchSpeed)
+            // Crouch toggles on the move state, as speed may equal crouchSpeed (2 in water).
+            if (playerMoveState.state != PlayerMoveState.States.Crouching)
             {
                 actualSpeed = crouchSpeed;
                 playerMoveState.state = PlayerMoveState.States.Crouching;
