@@ -122,9 +122,8 @@ public class PlayerMovement : MonoBehaviour
     {
         if (TeamUtility.IO.InputManager.GetButtonDown("Crouch", TeamUtility.IO.PlayerID.One))
         {
-            // Crouch toggles by comparing speeds; if speed equals crouchSpeed, pressing crouch
-            // always ends a crouch.
-            if (actualSpeed != crouchSpeed)
+            // Crouch toggles on the move state, as speed may equal crouchSpeed (2 in water).
+            if (playerMoveState.state != PlayerMoveState.States.Crouching)
             {
                 actualSpeed = crouchSpeed;
                 playerMoveState.state = PlayerMoveState.States.Crouching;
@@ -136,8 +135,8 @@ public class PlayerMovement : MonoBehaviour
             }
         }
 
-        // Releasing the button ends the crouch only when the hold-to-crouch option is off.
-        if (TeamUtility.IO.InputManager.GetButtonUp("Crouch", TeamUtility.IO.PlayerID.One) && !optionsModel.GetHoldToCrouch())
+        // Releasing the button ends the crouch only when the hold-to-crouch option is on.
+        if (TeamUtility.IO.InputManager.GetButtonUp("Crouch", TeamUtility.IO.PlayerID.One) && optionsModel.GetHoldToCrouch())
         {
             actualSpeed = speed;
             playerMoveState.state = PlayerMoveState.States.Idle;

@@ -209,6 +209,8 @@ public class AreaDPlayerTests : AreaDTest
         EngineLoop.Call(trigger, "OnTriggerEnter", new object[] { body });
         Assert.Equal(new[] { "Close", "Open", "Close" }, animator.TriggerHistory);
         Assert.True(door.doorIsLocked);
+        // The partner's client gets the unlock and the lock of this bar-less door as well.
+        Assert.Equal(new[] { false, true }, PhotonStandIn.SentToOthers.FindAll(r => r.MethodName == "ToggleLockRPC" && r.ViewId == door.photonView.viewID).ConvertAll(r => (bool)r.Args[1]));
         LookAt(player, new Vector3(0f, 1.5f, -5f));
         Assert.Equal(false, looking[looking.Count - 1][0]);
         Assert.Equal("", crosshair.useIndicator.text);
@@ -329,10 +331,20 @@ public class AreaDPlayerTests : AreaDTest
         Assert.True(body.isGrounded);
         Assert.False(animator.GetBool("Jumping"));
 
+        // Crouch toggles by default; with hold-to-crouch on, letting go stands up.
         EngineLoop.PressKey(KeyCode.LeftControl);
         EngineLoop.Frames(2);
         Assert.True(animator.GetBool("Crouching"));
         Assert.Equal(1.5f, body.height);
+        EngineLoop.ReleaseKey(KeyCode.LeftControl);
+        EngineLoop.Frames(2);
+        Assert.True(animator.GetBool("Crouching"));
+        Press(KeyCode.LeftControl);
+        Assert.False(animator.GetBool("Crouching"));
+        ((OptionsModel)ModelManager.instance.GetModel("OptionsModel")).SetHoldToCrouch(true);
+        EngineLoop.PressKey(KeyCode.LeftControl);
+        EngineLoop.Frames(2);
+        Assert.True(animator.GetBool("Crouching"));
         EngineLoop.ReleaseKey(KeyCode.LeftControl);
         EngineLoop.Frames(2);
         Assert.False(animator.GetBool("Crouching"));
@@ -342,6 +354,13 @@ public class AreaDPlayerTests : AreaDTest
         EngineLoop.Frames(30);
         EngineLoop.SetAxis("Mouse X", 0f);
         Assert.True(player.transform.eulerAngles.y > 5f);
+
+        // Once the player is gone, a later sound-effect volume change no longer reaches its footsteps.
+        float volume = steps.volume;
+        Object.Destroy(player);
+        EngineLoop.Frame();
+        EventManager.TriggerEvent("optionsSFXVolumeChanged", 0.3f);
+        Assert.Equal(volume, steps.volume);
     }
 
     [Fact]
