@@ -24,9 +24,10 @@ namespace UnityEngine
             set { objectName = value; }
         }
 
+        // As in the engine, a component made with new (on no object) compares equal to null.
         static bool IsAlive(Object o)
         {
-            return !ReferenceEquals(o, null) && !o.destroyed;
+            return !ReferenceEquals(o, null) && !o.destroyed && !(o is Component c && ReferenceEquals(c.gameObject, null));
         }
 
         public static implicit operator bool(Object o)
