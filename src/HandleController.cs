@@ -25,10 +25,15 @@ public class HandleController : PunBehaviour, IInteractable
         // RotationManager and can match completion events against it.
         rotationManager = gameObject.AddComponent<RotationManager>();
         boxCollider = gameObject.GetComponent<BoxCollider>();
-        // The collider starts off and is only enabled by UnlockFromHandle.
-        boxCollider.enabled = false;
+        // The collider starts on; LockToHandle turns it off and UnlockFromHandle on again.
+        boxCollider.enabled = true;
 
         EventManager.StartListening("HANDLE_ROTATIONS_COMPLETE", CompleteRotations);
+    }
+
+    private void OnDestroy()
+    {
+        EventManager.StopListening("HANDLE_ROTATIONS_COMPLETE", CompleteRotations);
     }
 
     private void Update()
@@ -102,7 +107,7 @@ public class HandleController : PunBehaviour, IInteractable
             }
             
             // With the mouse, counting runs only while the crank is held; releasing it stops the
-            // counter, and the next press restarts it from zero rotations.
+            // counter and reports the stop, and the next press restarts it from zero rotations.
             if (Handle.handleSelected)
             {
                 if (!rotationManager.onStart)
@@ -132,6 +137,12 @@ public class HandleController : PunBehaviour, IInteractable
                 if (rotationManager.onStart)
                 {
                     rotationManager.OnStop();
+                }
+
+                if (handleSelected)
+                {
+                    EventManager.TriggerEvent("HANDLE_STOP_ROTATING", gameObject.GetComponent<PhotonView>().viewID);
+                    handleSelected = false;
                 }
             }
         }

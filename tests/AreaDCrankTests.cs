@@ -13,7 +13,7 @@ public class AreaDCrankTests : AreaDTest
         crank.transform.position = new Vector3(0f, 1.5f, 2f);
         crank.AddComponent<BoxCollider>();
         crank.AddComponent<PhotonView>();
-        HandleController controller = crank.AddComponent<AreaDPuzzleCrank>();
+        HandleController controller = crank.AddComponent<HandleController>();
         controller.cameraLockPosition = new GameObject("CrankView");
         controller.cameraLockPosition.transform.position = new Vector3(0f, 1.5f, 1f);
         GameObject handle = new GameObject("Handle");
@@ -122,6 +122,8 @@ public class AreaDCrankTests : AreaDTest
         PlayerAtTheCrank(crank);
         List<object[]> done = Heard(HandleEventTypes.HANDLE_COMPLETE_ROTATIONS);
         List<object[]> minigame = Heard(OptionEventTypes.IS_PLAYER_MINIGAME);
+        List<object[]> started = Heard(HandleEventTypes.HANDLE_START_ROTATING);
+        List<object[]> stopped = Heard(HandleEventTypes.HANDLE_STOP_ROTATING);
         Press(KeyCode.E);
         EngineLoop.Call(crank.Handle, "OnMouseDown", new object[0]);
         Turn("Mouse X", "Mouse Y", 2f, 2f, 0, 330);
@@ -130,9 +132,11 @@ public class AreaDCrankTests : AreaDTest
         EngineLoop.SetMousePosition(new Vector3(10f, 10f, 0f));
         EngineLoop.Frame();
         Assert.Equal(released, crank.Handle.transform.rotation);
+        Assert.Equal(crank.photonView.viewID, Assert.Single(stopped)[0]);
 
         EngineLoop.Call(crank.Handle, "OnMouseDown", new object[0]);
         Turn("Mouse X", "Mouse Y", 2f, 2f, 330, 390);
+        Assert.Equal(2, started.Count);
         Assert.Empty(done);
         Press(KeyCode.Escape);
         Assert.Equal(false, minigame[1][0]);
@@ -169,16 +173,5 @@ public class AreaDCrankTests : AreaDTest
         Assert.Equal(false, minigame[minigame.Count - 1][0]);
         Assert.True(painting.objectCollider.enabled);
         Assert.NotEqual(painting.cameraLockPosition.position, player.GetComponentInChildren<Camera>().transform.position);
-    }
-}
-
-/// <summary>A puzzle's crank, as HandleController's virtual Start and protected members are meant for: the base
-/// keeps its collider off, and the puzzle makes it usable (here at once).</summary>
-public class AreaDPuzzleCrank : HandleController
-{
-    protected override void Start()
-    {
-        base.Start();
-        boxCollider.enabled = true;
     }
 }
