@@ -40,8 +40,8 @@ public class ChessPuzzleController : BasePuzzleController
                 EventManager.TriggerEvent("INTERACTION_DOOR_UNLOCK", new object[2] {doorsOpenOnComplete[i].photonView.viewID, true});
             }
         }
-        // Achievements go to all clients so each unlocks its own with its own role.
-        GetComponent<PhotonView>().RPC("ChessPuzzleAchievementsUnlocked", PhotonTargets.All);
+        // OnSolutionCorrectRPC runs this on every client, so each unlocks its own with its own role.
+        ChessPuzzleAchievementsUnlocked();
     }
 
     protected override void RegisterListeners()

@@ -51,11 +51,11 @@ public class DungeonPuzzleController : BasePuzzleController {
         }
 
         // PhotonTargets.All runs the RPC locally too, so this client also gets its achievements.
-        GetComponent<PhotonView> ().RPC ("DungeonAchievementsUnlocked", PhotonTargets.All);
+        GetComponent<PhotonView> ().RPC ("DungeonAchievementsUnlocked", PhotonTargets.All, perfectPlay);
     }
 
     [PunRPC]
-    private void DungeonAchievementsUnlocked () {
+    private void DungeonAchievementsUnlocked (bool perfectPlay) {
         // Each client awards by its own role: students get the roam achievement and everyone else
         // the study achievement.
         if (pModel.GetUserRole () == (int)SpawnPointView.PLAYER_ROLE.ROLE_ONE) {
@@ -64,8 +64,7 @@ public class DungeonPuzzleController : BasePuzzleController {
             EventManager.TriggerEvent ("ACHIEVEMENT_UNLOCKED", "DUNGEON_PUZZLE_STUDY");
         }
 
-        // perfectPlay is set only on the client that ran EndReached; other clients keep their own
-        // value.
+        // perfectPlay is judged only on the client that ran EndReached, which sends it with the RPC.
         if (perfectPlay) {
             EventManager.TriggerEvent ("ACHIEVEMENT_UNLOCKED", "PERFECT_PLAY_DUNGEON_PUZZLE");
         }

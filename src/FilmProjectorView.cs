@@ -47,6 +47,7 @@ public class FilmProjectorView : MonoBehaviour {
 		// Only a film that is playing gets the shutdown sound, so repeated stop events stay
 		// silent.
 		if(videoIsPlaying) {
+			CancelInvoke("PlayProjectorPlayingSound");
 			audioSource.Stop();
 			audioSource.clip = projectorShutdownSound;
 			audioSource.loop = false;

@@ -48,10 +48,11 @@ public class FilmScreenVideoView : MonoBehaviour {
     }
 
     /// <summary>
-    /// Halts the sequence but leaves the current frame and screen state as they are.
+    /// Halts the sequence and hides the screen, so a later play starts the film again.
     /// </summary>
     void StopPlayback (object[] arg0) {
         StopAllCoroutines ();
+        videoScreen.enabled = false;
     }
 
 }

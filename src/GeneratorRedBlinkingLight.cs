@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Pulses red until the generator crank is used, then stays green at full strength.
+/// Pulses red until the generator turns on, then stays green at full strength.
 /// </summary>
 public class GeneratorRedBlinkingLight : MonoBehaviour {
 
@@ -14,15 +14,15 @@ public class GeneratorRedBlinkingLight : MonoBehaviour {
     public float maxRange;
 
     void Start () {
-        EventManager.StartListening ("CHESS_PUZZLE_GENERATOR_CRANK_USED", TurnLightGreen);
+        EventManager.StartListening ("CHESS_PUZZLE_GENERATOR_TURNED_ON", TurnLightGreen);
     }
 
     private void OnDestroy () {
-        EventManager.StopListening ("CHESS_PUZZLE_GENERATOR_CRANK_USED", TurnLightGreen);
+        EventManager.StopListening ("CHESS_PUZZLE_GENERATOR_TURNED_ON", TurnLightGreen);
     }
 
     /// <summary>
-    /// Set in Awake so the lights are red before any Start or crank event can run.
+    /// Set in Awake so the lights are red before any Start or turn-on event can run.
     /// </summary>
     void Awake () {
         spotLight.color = redColor;

@@ -17,6 +17,14 @@ public class VideoProjectorController : MonoBehaviour {
 		EventManager.StartListening("CHESS_PUZZLE_STOP_FILM_PROJECTOR", VideoStoppedPlaying);
 	}
 
+	void OnDestroy() {
+		EventManager.StopListening("CHESS_PUZZLE_FILM_ROLL_PLACED", FilmRollPlaced);
+		EventManager.StopListening("CHESS_PUZZLE_GENERATOR_TURNED_ON", GeneratorOn);
+		EventManager.StopListening("CHESS_PUZZLE_GENERATOR_TURNED_OFF", GeneratorOff);
+		EventManager.StopListening("CHESS_PUZZLE_PLAY_FILM_PRESSED", PlayButtonPressed);
+		EventManager.StopListening("CHESS_PUZZLE_STOP_FILM_PROJECTOR", VideoStoppedPlaying);
+	}
+
 	void PlayButtonPressed(object[] obj) {
 		// All three conditions are needed; videoIsPlaying blocks a second start until a stop event
 		// clears it.

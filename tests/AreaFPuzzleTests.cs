@@ -311,7 +311,9 @@ public class AreaFPuzzleTests : GameTest
         EngineLoop.Frame();
         Assert.Empty(Heard("CHESS_PUZZLE_PLAY_FILM_PROJECTOR"));
 
-        PowerOn();
+        // The partner cranks the generator: its RPC powers this client and turns the warning light green.
+        PhotonStandIn.ReceiveRpc(generator.photonView.viewID, "ToggleGeneratorRPC", true);
+        Assert.Equal(Color.green, blinker.spotLight.color);
         Quaternion before = reel.transform.localRotation;
         Use(projectorCrank);
         EngineLoop.RunFor(0.3f);
@@ -347,6 +349,28 @@ public class AreaFPuzzleTests : GameTest
         EngineLoop.Frames(10);
         Assert.True(Same(stopped, reel.transform.localRotation));
         Assert.True(projectorCrank.IsInteractable());
+
+        // Power lost 1 s into the next showing: the running sound never starts and the screen goes
+        // dark; with power back the film plays again from its first frame.
+        Use(projectorCrank);
+        EngineLoop.RunFor(0.6f);
+        Use(play);
+        EngineLoop.RunFor(1f);
+        PhotonStandIn.ReceiveRpc(generator.photonView.viewID, "ToggleGeneratorRPC", false);
+        EngineLoop.RunFor(2f);
+        Assert.Equal("shutdown", projector.GetComponent<AudioSource>().clip.name);
+        Assert.False(screen.videoScreen.enabled);
+        PhotonStandIn.ReceiveRpc(generator.photonView.viewID, "ToggleGeneratorRPC", true);
+        Use(projectorCrank);
+        EngineLoop.RunFor(0.6f);
+        Use(play);
+        Assert.Equal(3, Heard("CHESS_PUZZLE_PLAY_FILM_PROJECTOR").Count);
+        Assert.Same(screen.imageSequence[0], screen.videoScreen.texture);
+
+        // Gone with its scene, the projector hears no more generator events.
+        Object.Destroy(projector);
+        EngineLoop.Frame();
+        PhotonStandIn.ReceiveRpc(generator.photonView.viewID, "ToggleGeneratorRPC", false);
     }
 
     // ---- chess ----
@@ -683,6 +707,7 @@ public class AreaFPuzzleTests : GameTest
         Enter(end);
         Assert.Equal(new[] { "RED_LEVER_EASTER_EGG", "DUNGEON_PUZZLE_ROAM" }, Achievements());
         Assert.Equal(new object[] { false, false }, Heard("PUZZLE_EVENT_PUZZLE_PERFECT_PLAY_STATUS").Single());
+        Assert.Equal(new object[] { false }, PhotonStandIn.SentToOthers.Single(r => r.MethodName == "DungeonAchievementsUnlocked").Args);
 
         ((PlayerInfoModel)ModelManager.instance.GetModel(PlayerInfoModel.ID)).SetUserRole(1);
         DungeonEndPuzzleTrigger secondEnd = new GameObject("AnotherEnd").AddComponent<DungeonEndPuzzleTrigger>();
