@@ -24,6 +24,11 @@ public class ClusterManager : MonoBehaviour
         intensityStep = clusterLight.intensity / clusterModel.candles.Length;
     }
 
+    private void OnDestroy()
+    {
+        EventManager.StopListening(CandleClusterEventTypes.BLOW_OUT_CANDLE, UpdateCandlesAndLight);
+    }
+
     private void FixedUpdate()
     {
         if (clusterActive)

@@ -113,13 +113,15 @@ public class EyePuzzleController : BasePuzzleController {
     }
 
     private void PlayerPressedGlyph(object[] index) {
+        if (puzzleFinished) {
+            return;
+        }
         if (firstPick) {
             firstId = (int)index[0];
             firstPick = false;
         } else {
             secondId = (int)index[0];
-            // firstPick is not reset after a correct answer, so any later press checks the
-            // solution again.
+            // firstPick is not reset after a correct answer; puzzleFinished ends the checks.
             CheckSolution();
         }
     }

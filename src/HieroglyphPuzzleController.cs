@@ -158,9 +158,8 @@ public class HieroglyphPuzzleController : BasePuzzleController
         //open doors
         Invoke("OpenDoorsOnPuzzleSolved", 1f);
 
-        // This is called inside an RPC on every client, so each one sends this RPC to all; with N
-        // players each client runs the achievement check N times.
-        GetComponent<PhotonView>().RPC("HieroglyphAchievemtsUnlocked", PhotonTargets.All);
+        // This is called inside an RPC on every client, so each one runs the achievement check once.
+        HieroglyphAchievemtsUnlocked();
     }
 
     [PunRPC]

@@ -19,12 +19,13 @@ public class HieroglyphSlabPickup : BasePickup
 
     protected override void OnPickedUp()
     {
+        CancelInvoke("ResetSlab");
         OneShotAudioManager.instance.PlaySound(SoundEffectTypes.instance.PICKUP_ITEM, transform.position);
     }
 
     /// <summary>
     /// The slab falls under physics, then after resetTimeOnDrop seconds it is frozen and returned
-    /// to its start position and slot state.
+    /// to its start position and slot state, unless it is picked up again before then.
     /// </summary>
     public override void OnItemDropped()
     {

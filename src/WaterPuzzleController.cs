@@ -81,8 +81,8 @@ public class WaterPuzzleController : BasePuzzleController
         EventManager.TriggerEvent(WaterEventTypes.WATER_PUZZLE_COMPLETED);
         EventManager.TriggerEvent(WaterEventTypes.RAISE_WATER_LEVEL, false);
 
-        // Perfect play is judged only on the NAV player's client; other clients keep their own
-        // flag, which stays true.
+        // Perfect play is judged only on the NAV player's client, which alone sends the achievement
+        // RPC, with its verdict, so every client awards once.
         if (pModel.GetUserRole() == (int)SpawnPointView.PLAYER_ROLE.ROLE_TWO)
         {
             // Perfect play needs exactly as many turns as needed valves, each turn on a different
@@ -106,15 +106,13 @@ public class WaterPuzzleController : BasePuzzleController
             {
                 perfectPlay = false;
             }
-        }
 
-        // Every client runs OnPuzzleSolved and sends this RPC, so each client receives it once per
-        // client.
-        GetComponent<PhotonView>().RPC("WaterPuzzleAchievementsUnlocked", PhotonTargets.All);
+            GetComponent<PhotonView>().RPC("WaterPuzzleAchievementsUnlocked", PhotonTargets.All, perfectPlay);
+        }
     }
 
     [PunRPC]
-    private void WaterPuzzleAchievementsUnlocked()
+    private void WaterPuzzleAchievementsUnlocked(bool perfectPlay)
     {
         if (pModel.GetUserRole() == (int)SpawnPointView.PLAYER_ROLE.ROLE_ONE)
         {

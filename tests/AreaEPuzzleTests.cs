@@ -375,6 +375,11 @@ public class AreaEPuzzleTests : GameTest
         Assert.InRange(p.flicker.color.r, 0.77f, 0.83f);
         Assert.InRange(p.timer.timeLeft, 12.8f, 13f);
 
+        // The first slab is dropped and taken again at once: its pending return home is called off.
+        HieroglyphSlabPickup first = SlabFor(p, shown.solution[0]);
+        first.OnInteraction(player.viewID);
+        EventManager.TriggerEvent("INTERACTION_ITEM_DROPPED");
+        Assert.Null(first.transform.parent);
         for (int i = 0; i < 3; i++)
         {
             Place(player, SlabFor(p, shown.solution[i]), p.slots[i]);
@@ -386,6 +391,7 @@ public class AreaEPuzzleTests : GameTest
         Assert.True(p.exit.doorIsLocked);
         EngineLoop.RunFor(30f);
         Assert.False(p.exit.doorIsLocked);
+        Assert.Same(p.slots[0].transform, first.transform.parent);
         Assert.Equal(1, p.flames.Count(f => !f.isPlaying));
         Assert.Empty(Heard(GameEventTypes.GAME_OVER));
         Assert.Equal(new[] { "PAINTING_PUZZLE_ROAM", "PERFECT_PLAY_PAINTING_PUZZLE" }, Achievements());
@@ -422,6 +428,9 @@ public class AreaEPuzzleTests : GameTest
         Assert.Equal("Darkness took over", gameOver.GetCauseOfDeath());
         Assert.False(gameOver.PlayerWonGame());
         Assert.DoesNotContain("PERFECT_PLAY_PAINTING_PUZZLE", Achievements());
+
+        // The clusters went with the game scene: a later candle event finds none of them listening.
+        EventManager.TriggerEvent(CandleClusterEventTypes.BLOW_OUT_CANDLE, 1);
     }
 
     // ---- water ----
@@ -516,7 +525,8 @@ public class AreaEPuzzleTests : GameTest
     [Fact]
     public void WaterRisesFromTheSlabPutsTheTorchOutAndTheValvesOnTheNameplateSolveAndDrainIt()
     {
-        PhotonView player = Scene(master: true);
+        // The navigator turns the valves and judges perfect play.
+        PhotonView player = Scene(master: true, role: 1);
         Water w = BuildWater();
         EventManager.TriggerEvent(GameEventTypes.CALCULATE_PUZZLE_SOLUTION, PuzzleTypes.WATER);
         Assert.Single(PhotonStandIn.SentToOthers, r => r.MethodName == "GetSolutionFromMaster");
@@ -541,7 +551,23 @@ public class AreaEPuzzleTests : GameTest
         Assert.False(w.water.gameObject.activeSelf);
         Assert.False(w.sound.gameObject.activeSelf);
         Assert.Empty(Heard(GameEventTypes.GAME_OVER));
-        Assert.Equal(new[] { "WATER_PUZZLE_ROAM", "PERFECT_PLAY_WATER_PUZZLE" }, Achievements());
+        Assert.Equal(new[] { "WATER_PUZZLE_STUDY", "PERFECT_PLAY_WATER_PUZZLE" }, Achievements());
+        Assert.Equal(new object[] { true }, PhotonStandIn.SentToOthers.Single(r => r.MethodName == "WaterPuzzleAchievementsUnlocked").Args);
+    }
+
+    [Fact]
+    public void OnTheRoamersClientTheWaterAchievementsWaitForTheNavigatorsVerdict()
+    {
+        Scene(master: false);
+        int view = BuildWater().controller.GetComponent<PhotonView>().viewID;
+        PhotonStandIn.ReceiveRpc(view, "PlayerSolvedWaterPuzzle");
+        Assert.Single(Heard(PuzzleEventTypes.PLAYER_SOLVED_PUZZLE));
+        Assert.Empty(Achievements());
+        Assert.Empty(PhotonStandIn.SentToOthers);
+
+        PhotonStandIn.ReceiveRpc(view, "WaterPuzzleAchievementsUnlocked", false);
+        Assert.Equal(new[] { "WATER_PUZZLE_ROAM" }, Achievements());
+        Assert.Equal(new object[] { false, false }, Heard(PuzzleEventTypes.PUZZLE_PERFECT_PLAY_STATUS).Single());
     }
 
     /// <summary>This player's camera with its effects, and its head under the player's view.</summary>
