@@ -85,8 +85,7 @@ public class TheaterHandleDirectionView : MonoBehaviour {
     }
 
     private void OnMouseExit() {
-        if (isInteractable) {
-            ToggleHighlight(false);
-        }
+        // Also while the arrows wait out their delay, so no arrow stays selected.
+        ToggleHighlight(false);
     }
 }

@@ -68,8 +68,8 @@ public class TheaterRecordPlayerView : Photon.PunBehaviour, IInteractable
         audioSource.volume = optionModel.GetSoundFXVolume();
         audioSource.Play();
 
-        // This flag is local, so two players using it before the RPC arrives can each send the
-        // start RPC.
+        // The start RPC sets this flag on every client; two players using it before the RPC arrives
+        // can still each send it.
         if (!theaterPuzzleStarted)
         {
             theaterPuzzleStarted = true;
@@ -80,6 +80,7 @@ public class TheaterRecordPlayerView : Photon.PunBehaviour, IInteractable
     [PunRPC]
     private void StartTheaterPuzzleRPC()
     {
+        theaterPuzzleStarted = true;
         // The slab event expects a GameObject, so a new empty one is passed here.
         EventManager.TriggerEvent("PUZZLE_EVENT_PLAYER_STEPPED_ON_START_PUZZLE_SLAB", PuzzleTypes.THEATER, new GameObject());
     }

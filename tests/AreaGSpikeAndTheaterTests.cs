@@ -548,6 +548,14 @@ public class AreaGSpikeAndTheaterTests : GameTest
         Assert.Equal(1, king.currentPositionIndex);
         Assert.Equal(new Vector3(0, 0, 5), king.transform.localPosition);
         Assert.True(handle.animator.GetBool("Stop"));
+
+        // The pointer leaves the clicked arrow while the arrows wait: Interact then turns nothing.
+        EngineLoop.Call(arrow, "OnMouseEnter", new object[0]);
+        EngineLoop.Call(arrow, "OnMouseDown", new object[0]);
+        EngineLoop.Call(arrow, "OnMouseExit", new object[0]);
+        EngineLoop.Frame();
+        Press(KeyCode.E);
+        Assert.Equal(2, Sent("HandleHasBeenTurned"));
     }
 
     [Fact]
