@@ -166,7 +166,7 @@ public class HieroglyphPuzzleController : BasePuzzleController
     private void HieroglyphAchievemtsUnlocked()
     {
         //Achievement check
-        if (pModel.GetUserRole() == 0)
+        if (pModel.GetUserRole() == (int)SpawnPointView.PLAYER_ROLE.ROLE_ONE)
         {
             EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "PAINTING_PUZZLE_ROAM");
         }
