@@ -13,10 +13,10 @@ public class EyeStartingSlabView : MonoBehaviour {
 
 
     private void Start() {
-        EventManager.StartListening("playerWalkieTalkiePickup", new UnityAction<object[]>(WalkieTalkiePickedUp));
+        EventManager.StartListening("playerWalkieTalkiePickup", WalkieTalkiePickedUp);
     }
     private void OnDestroy() {
-        EventManager.StopListening("playerWalkieTalkiePickup", new UnityAction<object[]>(WalkieTalkiePickedUp));
+        EventManager.StopListening("playerWalkieTalkiePickup", WalkieTalkiePickedUp);
     }
 
     private void WalkieTalkiePickedUp(object[] arg0) {
