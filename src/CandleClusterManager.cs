@@ -74,7 +74,7 @@ public class CandleClusterManager : MonoBehaviour
         InvokeRepeating("BlowOutCandleInvoke", timeStep, timeStep);
     }
 
-    private void StopDarkness(object[] agr0)
+    private void StopDarkness(object[] arg0)
     {
         CancelInvoke("BlowOutCandleInvoke");
     }
