@@ -57,7 +57,7 @@ public class GameSetup : PunBehaviour {
             playerModel.SetUserRole((int)playerRole);
             photonView.RPC("SwitchRoles", PhotonTargets.Others, (int)playerRole);
 
-            if ((int)playerRole == 0)
+            if (playerRole == SpawnPointView.PLAYER_ROLE.ROLE_ONE)
             {
                 playerOneRole.text = "Explorer";
                 playerTwoRole.text = "Librarian";
