@@ -42,10 +42,10 @@ public class LobbySystem : Photon.PunBehaviour
         joiningRoomPanel.SetActive(true);
     }
 
-    void JoinSelectedRoom(object[] name)                                        // Called when a serverListItem is selected
+    void JoinSelectedRoom(object[] args)                                        // Called when a serverListItem is selected
     {
         RoomInfo[] roomList = PhotonNetwork.GetRoomList();                      // Gets a list of all rooms from photon server
-        string roomname = (string)name[0];
+        string roomname = (string)args[0];
         for (int i = 0; i < roomList.Length; i++)                               // Loops through all rooms until it finds the associated to the selected serverList item
         {
             if (roomList[i].name == roomname)
