@@ -13,13 +13,13 @@ public class BishopView : ChessPiece {
 
     public override void HighlightPossibleMoves (ChessBoardRowView[] rows) {
         // Each pass walks one diagonal direction, up to 8 steps.
-        for (int manyOpeningsToCheck = 0; manyOpeningsToCheck < 4; manyOpeningsToCheck++) {
+        for (int direction = 0; direction < 4; direction++) {
 
             for (int steps = 0; steps < 8; steps++) {
                 int row = 0;
                 int column = 0;
 
-                switch (manyOpeningsToCheck) {
+                switch (direction) {
 
                     case 0:
                         column = currentTile.column + (steps + 1);

@@ -18,13 +18,13 @@ public class QueenView : ChessPiece {
 
     private void CheckDiagonalLines (ChessBoardRowView[] rows) {
         // Walks the four diagonal directions, up to 8 steps each.
-        for (int manyOpeningsToCheck = 0; manyOpeningsToCheck < 4; manyOpeningsToCheck++) {
+        for (int direction = 0; direction < 4; direction++) {
 
             for (int steps = 0; steps < 8; steps++) {
                 int row = 0;
                 int column = 0;
 
-                switch (manyOpeningsToCheck) {
+                switch (direction) {
 
                     case 0:
                         column = currentTile.column + (steps + 1);
@@ -55,13 +55,13 @@ public class QueenView : ChessPiece {
 
     private void CheckSraightLines (ChessBoardRowView[] rows) {
         // Walks up, right, down and left in that order.
-        for (int manyOpeningsToCheck = 0; manyOpeningsToCheck < 4; manyOpeningsToCheck++) {
+        for (int direction = 0; direction < 4; direction++) {
 
             for (int steps = 0; steps < 8; steps++) {
                 int row = 0;
                 int column = 0;
 
-                switch (manyOpeningsToCheck) {
+                switch (direction) {
 
                     case 0:
                         column = currentTile.column;

@@ -12,13 +12,13 @@ public class RookView : ChessPiece {
     }
 
     public override void HighlightPossibleMoves (ChessBoardRowView[] rows) {
-        for (int manyOpeningsToCheck = 0; manyOpeningsToCheck < 4; manyOpeningsToCheck++) {
+        for (int direction = 0; direction < 4; direction++) {
 
             for (int steps = 0; steps < 8; steps++) {
                 int row = 0;
                 int column = 0;
 
-                switch (manyOpeningsToCheck) {
+                switch (direction) {
 
                     case 0:
                         column = currentTile.column;
