@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 
 /// <summary>
 /// Moves the chandelier down when the lever is pulled, and back up once it reaches the bottom.
@@ -34,17 +33,17 @@ public class ChandelierView : MonoBehaviour {
         // The chandelier starts aimed at the top, so a model placed elsewhere moves there before
         // any lever pull.
         targetPosition = topPosition;
-        EventManager.StartListening("DUNGEON_PUZZLE_CHANDELIER_SWITCH_PULLED", new UnityAction<object[]>(OnLeverPulled));
+        EventManager.StartListening("DUNGEON_PUZZLE_CHANDELIER_SWITCH_PULLED", OnLeverPulled);
 
         chandelierAudioSource = chandelierModel.GetComponent<AudioSource>();
         OptionsModel model = ModelManager.instance.GetModel("OptionsModel") as OptionsModel;
         chandelierAudioSource.volume = model.GetSoundFXVolume();
-        EventManager.StartListening("optionsSFXVolumeChanged", new UnityAction<object[]>(OnSoundFXChanged));
+        EventManager.StartListening("optionsSFXVolumeChanged", OnSoundFXChanged);
     }
 
     private void OnDestroy() {
-        EventManager.StopListening("DUNGEON_PUZZLE_CHANDELIER_SWITCH_PULLED", new UnityAction<object[]>(OnLeverPulled));
-        EventManager.StopListening("optionsSFXVolumeChanged", new UnityAction<object[]>(OnSoundFXChanged));
+        EventManager.StopListening("DUNGEON_PUZZLE_CHANDELIER_SWITCH_PULLED", OnLeverPulled);
+        EventManager.StopListening("optionsSFXVolumeChanged", OnSoundFXChanged);
     }
 
     private void OnSoundFXChanged(object[] arg0) {

@@ -1,6 +1,5 @@
 using TeamUtility.IO;
 using UnityEngine;
-using UnityEngine.Events;
 
 /// <summary>
 /// The PhotonView's viewID is what the open and close events are matched against.
@@ -38,15 +37,15 @@ public class DropGateView : Photon.PunBehaviour {
         audioSource = GetComponent<AudioSource>();
 
         //The event to listen to when the gate should close
-        EventManager.StartListening("DUNGEON_PUZZLE_DROP_GATE_CLOSE", new UnityAction<object[]>(OnGateClose));
+        EventManager.StartListening("DUNGEON_PUZZLE_DROP_GATE_CLOSE", OnGateClose);
 
         //The event to listen to when the gate should open
-        EventManager.StartListening("DUNGEON_PUZZLE_DROP_GATE_OPEN", new UnityAction<object[]>(OnGateOpen));
+        EventManager.StartListening("DUNGEON_PUZZLE_DROP_GATE_OPEN", OnGateOpen);
     }
 
     private void OnDestroy() {
-        EventManager.StopListening("DUNGEON_PUZZLE_DROP_GATE_CLOSE", new UnityAction<object[]>(OnGateClose));
-        EventManager.StopListening("DUNGEON_PUZZLE_DROP_GATE_OPEN", new UnityAction<object[]>(OnGateOpen));
+        EventManager.StopListening("DUNGEON_PUZZLE_DROP_GATE_CLOSE", OnGateClose);
+        EventManager.StopListening("DUNGEON_PUZZLE_DROP_GATE_OPEN", OnGateOpen);
     }
 
     /// <summary>

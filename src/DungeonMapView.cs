@@ -1,6 +1,5 @@
 using TeamUtility.IO;
 using UnityEngine;
-using UnityEngine.Events;
 
 
 /// <summary>
@@ -38,8 +37,8 @@ public class DungeonMapView : MonoBehaviour, IInteractable {
     bool isBeingInspected;
 
     void Start() {
-        EventManager.StartListening("DUNGEON_PUZZLE_CHANDELIER_IN_RANGE_OF_MAP", new UnityAction<object[]>(OnChandelierInRange));
-        EventManager.StartListening("DUNGEON_PUZZLE_CHANDELIER_OUT_RANGE_OF_MAP", new UnityAction<object[]>(OnChandelierOutRange));
+        EventManager.StartListening("DUNGEON_PUZZLE_CHANDELIER_IN_RANGE_OF_MAP", OnChandelierInRange);
+        EventManager.StartListening("DUNGEON_PUZZLE_CHANDELIER_OUT_RANGE_OF_MAP", OnChandelierOutRange);
         // Reading .material gives this renderer its own material instance, so alpha changes do not
         // touch other maps sharing it.
         mat = GetComponent<Renderer>().material;
@@ -53,8 +52,8 @@ public class DungeonMapView : MonoBehaviour, IInteractable {
 
 
     private void OnDestroy() {
-        EventManager.StopListening("DUNGEON_PUZZLE_CHANDELIER_IN_RANGE_OF_MAP", new UnityAction<object[]>(OnChandelierInRange));
-        EventManager.StopListening("DUNGEON_PUZZLE_CHANDELIER_OUT_RANGE_OF_MAP", new UnityAction<object[]>(OnChandelierOutRange));
+        EventManager.StopListening("DUNGEON_PUZZLE_CHANDELIER_IN_RANGE_OF_MAP", OnChandelierInRange);
+        EventManager.StopListening("DUNGEON_PUZZLE_CHANDELIER_OUT_RANGE_OF_MAP", OnChandelierOutRange);
     }
 
     //Triggers when the chandelier enters the trigger range

@@ -32,7 +32,7 @@ public class MazeDoorSwitch : MonoBehaviour, IInteractable {
             confettiAudioSource = gameObject.GetComponent<AudioSource>();
             OptionsModel model = ModelManager.instance.GetModel("OptionsModel") as OptionsModel;
             confettiAudioSource.volume = model.GetSoundFXVolume();
-            EventManager.StartListening("optionsSFXVolumeChanged", new UnityEngine.Events.UnityAction<object[]>(OnSoundFXChanged));
+            EventManager.StartListening("optionsSFXVolumeChanged", OnSoundFXChanged);
         }
     }
 
