@@ -25,7 +25,7 @@ public class CandleLightFlicker : MonoBehaviour
 	public float offsetSpeed = 8;
 	public GameObject clusterLight;
 	public Transform currentPosition;
-	private Transform originalPosition;
+	private Transform clusterTransform;
 	private int amountOfFlickers;
 	private Vector3 orgPos;
 
@@ -36,8 +36,8 @@ public class CandleLightFlicker : MonoBehaviour
 		originalIntensity = GetComponent<Light>().intensity;
 		// This is clusterLight's own Transform, not a copy, so it moves with every jitter. orgPos
 		// keeps the starting position.
-		originalPosition = clusterLight.GetComponent<Transform>();
-		orgPos = originalPosition.localPosition;
+		clusterTransform = clusterLight.GetComponent<Transform>();
+		orgPos = clusterTransform.localPosition;
 		// Starts a jitter every 0.2 s. Each run waits about 0.16 s, so it usually ends before the
 		// next one begins.
 		InvokeRepeating("OffSetLight", 0f, .2f);
@@ -55,10 +55,10 @@ public class CandleLightFlicker : MonoBehaviour
 	{
 		// Random offset per axis within [minOffSet, maxOffset], taken from the current position
 		// rather than the start.
-		Vector3 currentPos = new Vector3(originalPosition.localPosition.x + Random.Range(minOffSet, maxOffset), originalPosition.localPosition.y + Random.Range(minOffSet, maxOffset), originalPosition.localPosition.z + Random.Range(minOffSet, maxOffset));
+		Vector3 targetPos = new Vector3(clusterTransform.localPosition.x + Random.Range(minOffSet, maxOffset), clusterTransform.localPosition.y + Random.Range(minOffSet, maxOffset), clusterTransform.localPosition.z + Random.Range(minOffSet, maxOffset));
 		// Lerp fraction is offsetSpeed * deltaTime. At 8 and 60 fps it moves about 13% toward the
 		// target.
-		clusterLight.GetComponent<Transform>().localPosition = Vector3.Lerp(originalPosition.localPosition, currentPos, offsetSpeed * Time.deltaTime);
+		clusterLight.GetComponent<Transform>().localPosition = Vector3.Lerp(clusterTransform.localPosition, targetPos, offsetSpeed * Time.deltaTime);
 		yield return new WaitForSeconds(0.01f);
 		clusterLight.GetComponent<Transform>().localPosition = Vector3.Lerp(clusterLight.GetComponent<Transform>().localPosition, orgPos, offsetSpeed * Time.deltaTime);
 		yield return new WaitForSeconds(0.15f);
@@ -81,7 +81,7 @@ public class CandleLightFlicker : MonoBehaviour
 			lightSource.intensity = originalIntensity * EvalWave();
 		}
 		Color c = originalColor;
-		Color cRef = gameObject.GetComponent<Light>().color;
+		Color currentColor = gameObject.GetComponent<Light>().color;
 		// Single-channel modes scale that channel from the original color and keep the others as
 		// currently set.
 		if (colorChannel == enColorchannels.All)
@@ -90,15 +90,15 @@ public class CandleLightFlicker : MonoBehaviour
 		}
 		else if (colorChannel == enColorchannels.red)
 		{
-			lightSource.color = new Color(c.r * EvalWave(), cRef.g, cRef.b, cRef.a);
+			lightSource.color = new Color(c.r * EvalWave(), currentColor.g, currentColor.b, currentColor.a);
 		}
 		else if (colorChannel == enColorchannels.green)
 		{
-			lightSource.color = new Color(cRef.r, c.g * EvalWave(), cRef.b, cRef.a);
+			lightSource.color = new Color(currentColor.r, c.g * EvalWave(), currentColor.b, currentColor.a);
 		}
 		else
 		{
-			lightSource.color = new Color(cRef.r, cRef.g, c.b * EvalWave(), cRef.a);
+			lightSource.color = new Color(currentColor.r, currentColor.g, c.b * EvalWave(), currentColor.a);
 		}
 	}
 
