@@ -41,12 +41,12 @@ public class OneShotAudioManager : MonoBehaviour
     {
         // The instance comes from a Resources prefab at this path and is parented if a parent is
         // given; the clip is set but not played.
-        var test = (GameObject) Instantiate(Resources.Load("Prefabs/AudioSourcePrefab"), position, Quaternion.identity);
+        var audioSourceObject = (GameObject) Instantiate(Resources.Load("Prefabs/AudioSourcePrefab"), position, Quaternion.identity);
 
         if (parentObject != null)
-            test.transform.parent = parentObject.transform;
+            audioSourceObject.transform.parent = parentObject.transform;
 
-        var audioSource = test.GetComponent<AudioSource>();
+        var audioSource = audioSourceObject.GetComponent<AudioSource>();
         
         audioSource.clip = audioClip;
         
