@@ -12,14 +12,14 @@ public class FinalHallwayWindController : MonoBehaviour
     private OptionsModel audioSettings;
 
     private void Start() {
-        EventManager.StartListening("optionsSFXVolumeChanged", new UnityEngine.Events.UnityAction<object[]>(UpdateVolume));
-        EventManager.StartListening("PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE", new UnityEngine.Events.UnityAction<object[]>(StartWindAudio));
+        EventManager.StartListening("optionsSFXVolumeChanged", UpdateVolume);
+        EventManager.StartListening("PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE", StartWindAudio);
         audioSettings = ModelManager.instance.GetModel("OptionsModel") as OptionsModel;
     }
 
     private void OnDestroy() {
-        EventManager.StopListening("optionsSFXVolumeChanged", new UnityEngine.Events.UnityAction<object[]>(UpdateVolume));
-        EventManager.StopListening("PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE", new UnityEngine.Events.UnityAction<object[]>(StartWindAudio));
+        EventManager.StopListening("optionsSFXVolumeChanged", UpdateVolume);
+        EventManager.StopListening("PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE", StartWindAudio);
     }
 
     private void StartWindAudio(object[] puzzleType) {
