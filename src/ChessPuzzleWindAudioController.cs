@@ -71,7 +71,7 @@ public class ChessPuzzleWindAudioController : MonoBehaviour {
         }
         else if ((PuzzleTypes)puzzleType[0] == PuzzleTypes.CHESS) {
 
-            EventManager.TriggerEvent("soundPuzzleSoundtrackEnded", new object[]{(PuzzleTypes)puzzleType[0]});
+            EventManager.TriggerEvent("soundPuzzleSoundtrackEnded", new object[]{puzzleType[0]});
 
             //Calm
             audioCalm.clip = audioClipCalm;
