@@ -1,16 +1,18 @@
+using UnityEngine;
+
 /// <summary>
 /// Shows the listed meshes again on this client the first time the local player enters, then
 /// switches itself off.
 /// </summary>
-public class GhostObjectReenabler : UnityEngine.MonoBehaviour
+public class GhostObjectReenabler : MonoBehaviour
 { // opposite of GhostObjectCleaner
 
-    public UnityEngine.GameObject[] ghostObjects;
+    public GameObject[] ghostObjects;
     private bool triggered;
 
-    private void OnTriggerEnter(UnityEngine.Collider other)
+    private void OnTriggerEnter(Collider other)
     {
-        if (other.gameObject.tag != "Player" || this.triggered)
+        if (other.gameObject.tag != "Player" || triggered)
         {
             return;
         }
@@ -18,17 +20,17 @@ public class GhostObjectReenabler : UnityEngine.MonoBehaviour
         // Remote players are ignored, so each client handles this for itself.
         if (other.gameObject.GetComponent<PhotonView>().isMine)
         {
-            this.triggered = true;
-            this.EnableObjects();
+            triggered = true;
+            EnableObjects();
         }
     }
 
     private void EnableObjects()
     {
-        foreach (var obj in this.ghostObjects)
+        foreach (var obj in ghostObjects)
         {
-            obj.GetComponent<UnityEngine.MeshRenderer>().enabled = true;
+            obj.GetComponent<MeshRenderer>().enabled = true;
         }
-        this.enabled = false;
+        enabled = false;
     }
 }
