@@ -58,7 +58,7 @@ public class AdvancedSoundOnTriggerUtil : MonoBehaviour
 		OnSoundFXVolumeChanged(null);
 
 		// pick time to wait before playing
-		this.timeBeforeTrigger = Random.Range(this.minTimeBeforeAudio, this.maxTimeBeforeAudio);
+		timeBeforeTrigger = Random.Range(minTimeBeforeAudio, maxTimeBeforeAudio);
 		timeLeftForReset = timeBeforeReset;
 		audioPlayed = false;
 		startCountdown = false;
@@ -92,14 +92,14 @@ public class AdvancedSoundOnTriggerUtil : MonoBehaviour
 			{
 				// Time.deltaTime inside FixedUpdate returns the fixed step, so the countdown runs
 				// in real seconds.
-				this.timeBeforeTrigger -= Time.deltaTime;
+				timeBeforeTrigger -= Time.deltaTime;
 
 				if (timeBeforeTrigger < 0)
 				{
-					this.audioPlayed = true;
-					this.timeBeforeFollowUp = Random.Range(this.minTimeBeforeFollowUpAudio, this.maxTimeBeforeFollowUpAudio);
+					audioPlayed = true;
+					timeBeforeFollowUp = Random.Range(minTimeBeforeFollowUpAudio, maxTimeBeforeFollowUpAudio);
 					// An empty clip array makes Random.Range(0, 0) return 0 and the index throws.
-					this.randomAudioSource.GetComponent<AudioSource>().PlayOneShot(this.randomAudioClips[Random.Range(0, this.randomAudioClips.Length)]);
+					randomAudioSource.GetComponent<AudioSource>().PlayOneShot(randomAudioClips[Random.Range(0, randomAudioClips.Length)]);
 				}
 			}
 		}
@@ -128,7 +128,7 @@ public class AdvancedSoundOnTriggerUtil : MonoBehaviour
 
 				if(timeLeftForReset < 0)
 				{
-					timeBeforeTrigger = Random.Range(this.minTimeBeforeAudio, this.maxTimeBeforeAudio);
+					timeBeforeTrigger = Random.Range(minTimeBeforeAudio, maxTimeBeforeAudio);
 					audioPlayed = false;
 					timeLeftForReset = timeBeforeReset;
 					amountOfTimesItHasReset++;
