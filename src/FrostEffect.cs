@@ -20,14 +20,14 @@ public class FrostEffect : MonoBehaviour
     {
         frostAmount = 0.0f;
         frostStep = stepInterval / seconds;
-        this.CancelInvoke("DecreaseFrost");
-        this.InvokeRepeating("IncreaseFrost", stepInterval, stepInterval);
+        CancelInvoke("DecreaseFrost");
+        InvokeRepeating("IncreaseFrost", stepInterval, stepInterval);
     }
 
     public void RemoveEffect()
     {
-        this.CancelInvoke("IncreaseFrost");
-        this.InvokeRepeating("DecreaseFrost", stepInterval, stepInterval);
+        CancelInvoke("IncreaseFrost");
+        InvokeRepeating("DecreaseFrost", stepInterval, stepInterval);
     }
 
     public void IncreaseFrost()
@@ -35,7 +35,7 @@ public class FrostEffect : MonoBehaviour
         frostAmount = Mathf.Min(frostAmount + frostStep, 1.0f);
         if (frostAmount >= 1.0f)
         {
-            this.CancelInvoke("IncreaseFrost");
+            CancelInvoke("IncreaseFrost");
         }
     }
 
@@ -44,7 +44,7 @@ public class FrostEffect : MonoBehaviour
         frostAmount = Mathf.Max(frostAmount - frostStep * 4, 0.0f);
         if (frostAmount <= 0.0f)
         {
-            this.CancelInvoke("DecreaseFrost");
+            CancelInvoke("DecreaseFrost");
         }
     }
 }

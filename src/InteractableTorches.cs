@@ -48,7 +48,7 @@ public class InteractableTorches : MonoBehaviour, IInteractable
           {
                OneShotAudioManager.instance.PlaySound(SoundEffectTypes.instance.LIT_TORCH, transform.position);
           }
-          this.isOn = !this.isOn;
+          isOn = !isOn;
           particles.SetActive(isOn);
           torchLight.SetActive(isOn);
      }
