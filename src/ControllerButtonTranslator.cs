@@ -9,7 +9,7 @@ public static class ControllerButtonTranslator
 	{
 		// The table and dictionary are rebuilt on every call. Keys must stay unique or
 		// Dictionary.Add throws.
-		string[][] array = new string[20][]
+		string[][] buttonPairs = new string[20][]
 		{
 			new string[2] { "Joystick1Button0", "A" },
 			new string[2] { "Joystick1Button1", "B" },
@@ -32,17 +32,16 @@ public static class ControllerButtonTranslator
 			new string[2] { "JoystickButton8", "LS Click" },
 			new string[2] { "JoystickButton9", "RS Click" }
 		};
-		string text = null;
-		Dictionary<string, string> dictionary = new Dictionary<string, string>();
-		string[][] array2 = array;
-		foreach (string[] array3 in array2)
+		string label = null;
+		Dictionary<string, string> labels = new Dictionary<string, string>();
+		foreach (string[] pair in buttonPairs)
 		{
-			dictionary.Add(array3[0], array3[1]);
+			labels.Add(pair[0], pair[1]);
 		}
-		if (!dictionary.TryGetValue(joystickButton, out text))
+		if (!labels.TryGetValue(joystickButton, out label))
 		{
 			return "Unknown key";
 		}
-		return text;
+		return label;
 	}
 }
