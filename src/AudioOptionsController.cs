@@ -19,7 +19,7 @@ public class AudioOptionsController : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		eventSystem = Object.FindObjectOfType<EventSystem>();
+		eventSystem = FindObjectOfType<EventSystem>();
 		audioOptions = ModelManager.instance.GetModel("OptionsModel") as OptionsModel;
 		microphoneList = Microphone.devices;
 		LoadFromModel();
@@ -79,19 +79,18 @@ public class AudioOptionsController : MonoBehaviour
 	private void SetUpMicSelector()
 	{
 		micSelectorDropdown.options.Clear();
-		int num = 0;
-		string[] devices = Microphone.devices;
-		foreach (string text in devices)
+		int index = 0;
+		foreach (string device in Microphone.devices)
 		{
 			micSelectorDropdown.options.Add(new Dropdown.OptionData
 			{
-				text = text
+				text = device
 			});
-			if (audioOptions.GetMicDevice() == text)
+			if (audioOptions.GetMicDevice() == device)
 			{
-				micSelectorDropdown.value = num;
+				micSelectorDropdown.value = index;
 			}
-			num++;
+			index++;
 		}
 		// Clears listeners before adding one, so repeated rebuilds do not stack handlers.
 		micSelectorDropdown.onValueChanged.RemoveAllListeners();
