@@ -19,7 +19,7 @@ public class GameOptionsController : MonoBehaviour
 	/// </summary>
 	private void Start()
 	{
-		eventSystem = Object.FindObjectOfType<EventSystem>();
+		eventSystem = FindObjectOfType<EventSystem>();
 		gameOptions = ModelManager.instance.GetModel("OptionsModel") as OptionsModel;
 		LoadFromModel();
 	}

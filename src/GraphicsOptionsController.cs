@@ -28,7 +28,7 @@ public class GraphicsOptionsController : MonoBehaviour
 	/// </summary>
 	private void Awake()
     {
-        eventSystem = Object.FindObjectOfType<EventSystem>();
+        eventSystem = FindObjectOfType<EventSystem>();
         graphicsOptions = ModelManager.instance.GetModel("GraphicsOptionsModel") as GraphicsModel;
 		gameOptions = ModelManager.instance.GetModel("OptionsModel") as OptionsModel;
 		LoadFromModel();
