@@ -18,21 +18,21 @@ public class InputPropertyManager : MonoBehaviour
 	{
 		OptionsModel optionsModel = optionModel[0] as OptionsModel;
 		InputManager.GetAxisConfiguration("KeyboardAndMouse", "LookHorizontal").sensitivity = optionsModel.GetMouseSensitivity();
-		AxisConfiguration axisConfiguration = InputManager.GetAxisConfiguration("KeyboardAndMouse", "LookVertical");
-		axisConfiguration.sensitivity = optionsModel.GetMouseSensitivity();
-		axisConfiguration.invert = optionsModel.GetMouseYInverted();
+		AxisConfiguration mouseLookVertical = InputManager.GetAxisConfiguration("KeyboardAndMouse", "LookVertical");
+		mouseLookVertical.sensitivity = optionsModel.GetMouseSensitivity();
+		mouseLookVertical.invert = optionsModel.GetMouseYInverted();
 		InputManager.GetAxisConfiguration("Windows_Gamepad", "LookHorizontal").sensitivity = optionsModel.GetControllerSensitivity();
-		AxisConfiguration axisConfiguration2 = InputManager.GetAxisConfiguration("Windows_Gamepad", "LookVertical");
-		axisConfiguration2.sensitivity = optionsModel.GetControllerSensitivity();
+		AxisConfiguration gamepadLookVertical = InputManager.GetAxisConfiguration("Windows_Gamepad", "LookVertical");
+		gamepadLookVertical.sensitivity = optionsModel.GetControllerSensitivity();
 		// The gamepad vertical axis inverts when the option is off and not when it is on, opposite
 		// to the mouse mapping above.
 		if (optionsModel.GetControllerYInverted())
 		{
-			axisConfiguration2.invert = false;
+			gamepadLookVertical.invert = false;
 		}
 		else
 		{
-			axisConfiguration2.invert = true;
+			gamepadLookVertical.invert = true;
 		}
 	}
 }
