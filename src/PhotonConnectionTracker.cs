@@ -130,7 +130,7 @@ public class PhotonConnectionTracker : Photon.PunBehaviour
         {
             // The string is the game version passed to Photon; clients on different version
             // strings are kept apart.
-            PhotonNetwork.ConnectUsingSettings("1.9.1");
+            PhotonNetwork.ConnectUsingSettings(GameInfo.GAME_VERSION);
         }
         else
         {
