@@ -58,9 +58,9 @@ public class GameOverModel : SaveModel
       return lastReachedCheckpoint;
    }
 
-   public void SetlastReachedCheckpoint(int chechpointEnum)
+   public void SetlastReachedCheckpoint(int checkpoint)
    {
-      lastReachedCheckpoint = chechpointEnum;
+      lastReachedCheckpoint = checkpoint;
    }
 
    public int GetAmountOfPlayersEscaped()
