@@ -78,10 +78,10 @@ public class MouseStateController : MonoBehaviour
     /// <summary>
     /// Index 0 is a CursorLockMode, index 1 whether the cursor is visible.
     /// </summary>
-    private void UpdateMouseState(object[] mouseStateVisiblity)
+    private void UpdateMouseState(object[] lockModeAndVisibility)
     {
-        currentState = (CursorLockMode)mouseStateVisiblity[0];
-        cursorActiveAllowed = (bool)mouseStateVisiblity[1];
+        currentState = (CursorLockMode)lockModeAndVisibility[0];
+        cursorActiveAllowed = (bool)lockModeAndVisibility[1];
     }
 
     void SetDefaultState(object[] arg0)
