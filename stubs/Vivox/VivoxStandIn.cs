@@ -70,8 +70,7 @@ namespace VivoxUnity
             channel.remotes.Add(accountName);
             foreach (var session in channel.sessions)
             {
-                var s = session;
-                s.Login.Client.Post(() => s.AddParticipant(RemoteAccount(s, accountName)));
+                session.Login.Client.Post(() => session.AddParticipant(RemoteAccount(session, accountName)));
             }
         }
 
@@ -116,9 +115,8 @@ namespace VivoxUnity
             foreach (var other in channel.sessions)
             {
                 session.AddParticipant(other.Login.Account);
-                var o = other;
                 var account = session.Login.Account;
-                o.Login.Client.Post(() => o.AddParticipant(account));
+                other.Login.Client.Post(() => other.AddParticipant(account));
             }
             channel.sessions.Add(session);
         }
@@ -129,9 +127,8 @@ namespace VivoxUnity
             if (!channel.sessions.Remove(session)) return;
             foreach (var other in channel.sessions)
             {
-                var o = other;
                 string name = session.Login.Account.Name;
-                o.Login.Client.Post(() => o.RemoveParticipant(name));
+                other.Login.Client.Post(() => other.RemoveParticipant(name));
             }
         }
 
