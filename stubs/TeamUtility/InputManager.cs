@@ -158,7 +158,7 @@ namespace TeamUtility.IO
 
         private static KeyCode MouseKey(int button)
         {
-            return (KeyCode)((int)KeyCode.Mouse0 + button);
+            return KeyCode.Mouse0 + button;
         }
 
         // Loads the settings on first use and hooks into the frame loop.
