@@ -379,11 +379,10 @@ namespace UnityEngine
         {
             if (destroyed) return;
             foreach (Transform child in transform.children.ToList()) child.gameObject.DestroyNow();
-            bool wasActive = activeInHierarchy;
             foreach (Component c in components.ToList())
             {
                 MonoBehaviour mb = c as MonoBehaviour;
-                if (mb != null) mb.OnDestroying(wasActive);
+                if (mb != null) mb.OnDestroying();
             }
             foreach (Component c in components) c.destroyed = true;
             if (transform.parent != null) transform.parent.children.Remove(transform);
@@ -547,7 +546,7 @@ namespace UnityEngine
         {
             if (destroyed) return;
             MonoBehaviour mb = this as MonoBehaviour;
-            if (mb != null) mb.OnDestroying(owner.activeInHierarchy);
+            if (mb != null) mb.OnDestroying();
             owner.components.Remove(this);
             base.DestroyNow();
         }
@@ -629,7 +628,7 @@ namespace UnityEngine
             }
         }
 
-        internal void OnDestroying(bool wasActive)
+        internal void OnDestroying()
         {
             if (onEnabled)
             {
