@@ -1,6 +1,6 @@
 // Stand-in for the game engine's coroutines and yield instructions: a coroutine runs to its first yield
 // when started and resumes in the frame loop (null: next frame; WaitForSeconds: once that much frame
-// time has passed; WaitForEndOfFrame: after LateUpdate; WaitUntil/WaitWhile; nested routines).
+// time has passed; WaitForEndOfFrame: after LateUpdate; WaitUntil; nested routines).
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@
 // makes it active and raises sceneLoaded.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
