@@ -263,11 +263,6 @@ namespace UnityEngine
             get { return this; }
         }
 
-        public Scene Scene
-        {
-            get { return scene; }
-        }
-
         public bool activeSelf
         {
             get { return activeSelfFlag; }
