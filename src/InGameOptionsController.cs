@@ -14,20 +14,19 @@ public class InGameOptionsController : MonoBehaviour
 	/// </summary>
 	private void Awake()
 	{
-		bool flag = false;
-		LoadingController.Scenes[] array = activeInTheseScenes;
-		foreach (LoadingController.Scenes scenes in array)
+		bool activeInThisScene = false;
+		foreach (LoadingController.Scenes scene in activeInTheseScenes)
 		{
-			if (SceneManagerHelper.ActiveSceneBuildIndex == (int)scenes)
+			if (SceneManagerHelper.ActiveSceneBuildIndex == (int)scene)
 			{
 				optionsMenuSelector.SetActive(false);
-				flag = true;
+				activeInThisScene = true;
 				break;
 			}
 		}
-		if (!flag)
+		if (!activeInThisScene)
 		{
-			base.enabled = false;
+			enabled = false;
 		}
 	}
 	private void Start()
