@@ -52,10 +52,10 @@ public class SpawnController : Photon.PunBehaviour
 		// Checkpoints start at 1, so the spawn point index is cpPassed - 1; a value of 0 would
 		// index out of range.
 		int cpPassed = gameOverModel.GetLastReachedCheckpoint();
-        SpawnPointModel checkpointModel;
+        SpawnPointModel spawnPointModel;
 
         // Setting playerPos
-        checkpointModel = spawnPoints[cpPassed - 1];
+        spawnPointModel = spawnPoints[cpPassed - 1];
 
         // No need for the sound and cutscene when player rejoins in a checkpoint
         if (cpPassed > 1)
@@ -92,13 +92,13 @@ public class SpawnController : Photon.PunBehaviour
 
 		// Each SpawnPointModel holds two points; the one whose role matches this user is used and
 		// the other is assumed to belong to the partner.
-		if ((int)checkpointModel.spawnPoints[0].playerRole == playerModel.GetUserRole())
+		if ((int)spawnPointModel.spawnPoints[0].playerRole == playerModel.GetUserRole())
 		{
-			spawnPosition = checkpointModel.spawnPoints[0];
+			spawnPosition = spawnPointModel.spawnPoints[0];
 		}
 		else
 		{
-			spawnPosition = checkpointModel.spawnPoints[1];
+			spawnPosition = spawnPointModel.spawnPoints[1];
 		}
 		EventManager.TriggerEvent("DYNAMIC_MESH_FILTER_TOGGLE_MESH_AREAS", spawnPosition.enabledMeshAreas, 0f);
 		playerSpawnPoints.Add(PhotonNetwork.player, spawnPosition);
