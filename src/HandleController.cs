@@ -13,7 +13,7 @@ public class HandleController : PunBehaviour, IInteractable
     public Handle Handle = null;
     
     private bool handleMiniGameActive = false;
-    private bool handleSelected = false;
+    private bool handleRotating = false;
 
     protected string useIndicator;
     protected BoxCollider boxCollider;
@@ -77,10 +77,10 @@ public class HandleController : PunBehaviour, IInteractable
             // the first frame with a real angle and the stop event once when it returns to idle.
             if (rotationManager.angle != RotationManager.IDLE_VALUE)
             {
-                if (!handleSelected)
+                if (!handleRotating)
                 {
                     EventManager.TriggerEvent("HANDLE_START_ROTATING", gameObject.GetComponent<PhotonView>().viewID);
-                    handleSelected = true;
+                    handleRotating = true;
                 }
 
                 Vector3 handleRotation = Handle.transform.rotation.eulerAngles;
@@ -89,10 +89,10 @@ public class HandleController : PunBehaviour, IInteractable
             }
             else
             {
-                if (handleSelected)
+                if (handleRotating)
                 {
                     EventManager.TriggerEvent("HANDLE_STOP_ROTATING", gameObject.GetComponent<PhotonView>().viewID);
-                    handleSelected = false;
+                    handleRotating = false;
                 }
             }
         }
@@ -117,18 +117,18 @@ public class HandleController : PunBehaviour, IInteractable
 
                 if (rotationManager.angle != RotationManager.IDLE_VALUE)
                 {
-                    if (!handleSelected)
+                    if (!handleRotating)
                     {
                         EventManager.TriggerEvent("HANDLE_START_ROTATING", gameObject.GetComponent<PhotonView>().viewID);
-                        handleSelected = true;
+                        handleRotating = true;
                     }
                 }
                 else
                 {
-                    if (handleSelected)
+                    if (handleRotating)
                     {
                         EventManager.TriggerEvent("HANDLE_STOP_ROTATING", gameObject.GetComponent<PhotonView>().viewID);
-                        handleSelected = false;
+                        handleRotating = false;
                     }
                 }
             }
@@ -139,10 +139,10 @@ public class HandleController : PunBehaviour, IInteractable
                     rotationManager.OnStop();
                 }
 
-                if (handleSelected)
+                if (handleRotating)
                 {
                     EventManager.TriggerEvent("HANDLE_STOP_ROTATING", gameObject.GetComponent<PhotonView>().viewID);
-                    handleSelected = false;
+                    handleRotating = false;
                 }
             }
         }
@@ -162,7 +162,7 @@ public class HandleController : PunBehaviour, IInteractable
             // Unlocking first stops the counter and returns the player before the completion is
             // announced.
             UnlockFromHandle();
-            handleSelected = false;
+            handleRotating = false;
             EventManager.TriggerEvent("HANDLE_COMPLETE_ROTATIONS", gameObject.GetComponent<PhotonView>().viewID);
         }
     }
