@@ -203,7 +203,7 @@ public class GameSceneController : Photon.PunBehaviour
     private void GameOverRPC(bool state)
     {
         // Saved before the scene load so the win state survives into the game over scene.
-        gameModel.SetWinState((bool)state);
+        gameModel.SetWinState(state);
         ModelManager.instance.SaveData();
         LoadingController.LoadScene(LoadingController.Scenes.GAME_OVER);
     }
