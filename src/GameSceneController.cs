@@ -173,7 +173,7 @@ public class GameSceneController : Photon.PunBehaviour
     public override void OnDisconnectedFromPhoton()
     {
         base.OnDisconnectedFromPhoton();
-        EventManager.TriggerEvent("NOTIFICATION_DISPLAY_TEXT", "Disconnected from server, returning to menu");
+        EventManager.TriggerEvent("NOTIFICATION_DISPLAY_TEXT", NotificationText.DISCONNECTED);
         // The three-second delay leaves the notification on screen before leaving the room.
         Invoke("WaitForExit", 3.0f);
     }
@@ -181,7 +181,7 @@ public class GameSceneController : Photon.PunBehaviour
     public override void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer)
     {
         base.OnPhotonPlayerDisconnected(otherPlayer);
-        EventManager.TriggerEvent("NOTIFICATION_DISPLAY_TEXT", "Your partner left, returning to menu");
+        EventManager.TriggerEvent("NOTIFICATION_DISPLAY_TEXT", NotificationText.PARTNER_DISCONNECTED);
         Invoke("WaitForExit", 3.0f);
     }   
 

@@ -44,7 +44,7 @@ public class SpawnPointView : MonoBehaviour
             // Checkpoint one is the starting point, so reaching it shows no notification.
             if (checkpoint != CHECKPOINTS.ONE)
             {
-                EventManager.TriggerEvent("NOTIFICATION_DISPLAY_TEXT", "Checkpoint Reached");
+                EventManager.TriggerEvent("NOTIFICATION_DISPLAY_TEXT", NotificationText.CHECKPOINT_REACHED);
             }
 
             // Debuglogging
