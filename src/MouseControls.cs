@@ -141,9 +141,8 @@ public class MouseControls : MonoBehaviour
         // but not scaled. The configuration name must match exactly.
         if(InputManager.GetInputConfiguration(PlayerID.One).name == "Windows_Gamepad")
         {
-            Vector2 correctMouseMovements = new Vector2(smallMouseMovements.x, smallMouseMovements.y);
-            _smoothMouse.x = correctMouseMovements.x * optionsModel.GetControllerSensitivity();
-            _smoothMouse.y = correctMouseMovements.y * optionsModel.GetControllerSensitivity();
+            _smoothMouse.x = smallMouseMovements.x * optionsModel.GetControllerSensitivity();
+            _smoothMouse.y = smallMouseMovements.y * optionsModel.GetControllerSensitivity();
         }
         else
         {
