@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Shared movement state read by PlayerMovement, with one instance for the whole process.
+/// Movement state read by PlayerMovement. Made with new, it is on no GameObject and compares equal to
+/// null, so each read of Instance makes a new one and each PlayerMovement keeps its own.
 /// </summary>
 public class PlayerMoveState : MonoBehaviour
 {
