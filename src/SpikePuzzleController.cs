@@ -79,7 +79,7 @@ public class SpikePuzzleController : BasePuzzleController
     [PunRPC]
     private void SpikeAchievementsUnlocked()
     {
-        if (pModel.GetUserRole() == 0)
+        if (pModel.GetUserRole() == (int)SpawnPointView.PLAYER_ROLE.ROLE_ONE)
         {
             EventManager.TriggerEvent("ACHIEVEMENT_UNLOCKED", "SPIKE_PUZZLE_ROAM");
         }
@@ -146,8 +146,7 @@ public class SpikePuzzleController : BasePuzzleController
             return;
         }
         EventManager.TriggerEvent("playerTogglePlayerMovement", false);
-        IEnumerator resetPlayer = ResetPlayer(player);
-        StartCoroutine(resetPlayer);
+        StartCoroutine(ResetPlayer(player));
     }
 
     private IEnumerator ResetPlayer(GameObject player)
