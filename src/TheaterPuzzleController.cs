@@ -15,7 +15,7 @@ public class TheaterPuzzleController : BasePuzzleController {
     public GameObject[] activeGameObjectsPerScene;
     public AudioClip lastLine;
     private int currentSceneIndex;
-    private OptionsModel optiomModel;
+    private OptionsModel optionsModel;
     private bool perfectPlay = true;
     private PlayerInfoModel pModel;
 
@@ -122,8 +122,8 @@ public class TheaterPuzzleController : BasePuzzleController {
         // The models are fetched here, so pModel and the audio volume are set only once listeners
         // are registered.
         pModel = ModelManager.instance.GetModel("PlayerInfoModel") as PlayerInfoModel;
-        optiomModel = (OptionsModel)ModelManager.instance.GetModel("OptionsModel");
-        theaterAudioSource.volume = optiomModel.GetSoundFXVolume();
+        optionsModel = (OptionsModel)ModelManager.instance.GetModel("OptionsModel");
+        theaterAudioSource.volume = optionsModel.GetSoundFXVolume();
         theaterAudioSource.loop = false;
     }
 
