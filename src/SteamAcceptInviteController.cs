@@ -87,7 +87,7 @@ public class SteamAcceptInviteController : MonoBehaviour
 	private IEnumerator GoToLobbyAndJoinGame()
 	{
 		yield return new WaitForSeconds(1f);
-		if (SceneManagerHelper.ActiveSceneBuildIndex != 5)
+		if (SceneManagerHelper.ActiveSceneBuildIndex != (int)LoadingController.Scenes.LOBBY_SCENE)
 		{
 			lobbyActive = false;
 			LoadingController.LoadScene(LoadingController.Scenes.LOBBY_SCENE);
@@ -99,7 +99,7 @@ public class SteamAcceptInviteController : MonoBehaviour
 
 		while (!lobbyActive)
 		{
-			if (SceneManagerHelper.ActiveSceneBuildIndex == 5)
+			if (SceneManagerHelper.ActiveSceneBuildIndex == (int)LoadingController.Scenes.LOBBY_SCENE)
 			{
 				lobbyActive = true;
 			}

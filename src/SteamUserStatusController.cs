@@ -15,7 +15,7 @@ public class SteamUserStatusController : MonoBehaviour
 	}
 	private void OnSceneLoaded(Scene scene, LoadSceneMode loadMode)
 	{
-		if(scene.buildIndex != 6 && scene.buildIndex != 7)
+		if(scene.buildIndex != (int)LoadingController.Scenes.GAME_SCENE && scene.buildIndex != (int)LoadingController.Scenes.GAME_OVER)
 		{
 			SteamFriends.SetRichPresence("status", "Currently browsing the menus");
 		}
