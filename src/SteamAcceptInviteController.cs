@@ -72,8 +72,7 @@ public class SteamAcceptInviteController : MonoBehaviour
 			Debug.Log("[STEAM]: Lobby joined!");
 			if (SteamManager.Initialized)
 			{
-				var steamID = current_lobbyID;
-				if (SteamMatchmaking.GetLobbyOwner((CSteamID)steamID) == SteamUser.GetSteamID())
+				if (SteamMatchmaking.GetLobbyOwner((CSteamID)current_lobbyID) == SteamUser.GetSteamID())
 				{
 					return;
 				}
