@@ -9,7 +9,7 @@ public class SteamAvatarController : PunBehaviour
 	public RawImage playerAvatar;
 	public RawImage otherPlayerAvatar;
 	public GameObject[] avatars;
-	private byte[] Image;
+	private byte[] avatarPixels;
 	private int avatarNumber;
 	private Texture2D myAvatar;
 	private Texture2D otherAvatar;
@@ -31,9 +31,9 @@ public class SteamAvatarController : PunBehaviour
 			return;
 		}
 		var data = myAvatar.EncodeToPNG();
-		Texture2D texture2D = new Texture2D(1, 1);
-		texture2D.LoadImage(data);
-		playerAvatar.texture = texture2D;
+		Texture2D avatarCopy = new Texture2D(1, 1);
+		avatarCopy.LoadImage(data);
+		playerAvatar.texture = avatarCopy;
 		if (!PhotonNetwork.isMasterClient)
 		{
 			photonView.RPC("SteamRPC_SendAvatarToPlayer", PhotonTargets.MasterClient, myAvatar.EncodeToPNG());
@@ -43,19 +43,19 @@ public class SteamAvatarController : PunBehaviour
 	private Texture2D GetPlayerAvatar(CSteamID user)
 	{
 		avatarNumber = SteamFriends.GetMediumFriendAvatar(user);
-		uint num;
-		uint num2;
-		if (SteamUtils.GetImageSize(avatarNumber, out num, out num2) && num > 0u && num2 > 0u)
+		uint width;
+		uint height;
+		if (SteamUtils.GetImageSize(avatarNumber, out width, out height) && width > 0u && height > 0u)
 		{
-			Image = new byte[(int)(num * num2) * 4];
-			Texture2D texture2D = new Texture2D((int)num, (int)num2, TextureFormat.RGBA32, false, true);
-			if (SteamUtils.GetImageRGBA(avatarNumber, Image, (int)(num * num2) * 4))
+			avatarPixels = new byte[(int)(width * height) * 4];
+			Texture2D avatar = new Texture2D((int)width, (int)height, TextureFormat.RGBA32, false, true);
+			if (SteamUtils.GetImageRGBA(avatarNumber, avatarPixels, (int)(width * height) * 4))
 			{
-				texture2D.LoadRawTextureData(Image);
-				texture2D.Apply();
+				avatar.LoadRawTextureData(avatarPixels);
+				avatar.Apply();
 			}
-			myAvatar = texture2D;
-			return texture2D;
+			myAvatar = avatar;
+			return avatar;
 		}
 		return new Texture2D(0, 0);
 	}
@@ -81,18 +81,18 @@ public class SteamAvatarController : PunBehaviour
 	{
 		base.OnJoinedRoom();
 		SetPlayerAvatar();
-		foreach (var gameObject in avatars)
+		foreach (var avatarObject in avatars)
 		{
-			gameObject.SetActive(true);
+			avatarObject.SetActive(true);
 		}
 	}
 
 	public override void OnLeftRoom()
 	{
 		base.OnLeftRoom();
-		foreach (var gameObject in avatars)
+		foreach (var avatarObject in avatars)
 		{
-			gameObject.SetActive(false);
+			avatarObject.SetActive(false);
 		}
 	}
 
