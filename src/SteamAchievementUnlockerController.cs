@@ -26,10 +26,10 @@ public class SteamAchievementUnlockerController : MonoBehaviour
     {
         Debug.LogError("Achievement Unlocked: " + AchievementName);
         if (SteamManager.Initialized){
-            bool achievement;
+            bool achieved;
 
-            SteamUserStats.GetAchievement(AchievementName, out achievement);
-            if (!achievement)
+            SteamUserStats.GetAchievement(AchievementName, out achieved);
+            if (!achieved)
             {
                 SteamUserStats.SetAchievement(AchievementName);
                 // StoreStats pushes the change to Steam; SetAchievement alone only changes local
