@@ -73,11 +73,11 @@ public class SteamInviteController : PunBehaviour
 		MessageModel.instance.SetButtonState(false);
 		EventManager.TriggerEvent("matchmakingMessageStatus", true);
 		SteamFriends.ActivateGameOverlayInviteDialog(m_Lobby);
-		var tempText = roomNameInputField.text.Trim();
+		var roomName = roomNameInputField.text.Trim();
 		RoomOptions customRoomOptions = new RoomOptions()
 		{
 			CustomRoomPropertiesForLobby = new string[] { customRoomName },
-			CustomRoomProperties = new ExitGames.Client.Photon.Hashtable() { { customRoomName, tempText } },
+			CustomRoomProperties = new ExitGames.Client.Photon.Hashtable() { { customRoomName, roomName } },
 			IsVisible = false,
 			MaxPlayers = maxAmountOfPlayers
 		};
