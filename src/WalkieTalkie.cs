@@ -38,12 +38,12 @@ public class WalkieTalkie : BasePickup
         string buttonKey = "";
         if (ioConfig.name == "KeyboardAndMouse")
         {
-            buttonKey = keyBindingModel.GetSpecificPushToTalkKey(TeamUtility.IO.InputDevice.KeyboardAndMouse.ToString()) as string;
+            buttonKey = keyBindingModel.GetSpecificPushToTalkKey(TeamUtility.IO.InputDevice.KeyboardAndMouse.ToString());
         }
         else if(ioConfig.name == "Windows_Gamepad")
         {
             // On gamepad the interact binding is shown as the push-to-talk key.
-            buttonKey = keyBindingModel.GetSpecificInteractKey("Windows_Gamepad") as string;
+            buttonKey = keyBindingModel.GetSpecificInteractKey("Windows_Gamepad");
         }
         return buttonKey;
     }
