@@ -72,8 +72,7 @@ public class SteamAcceptInviteController : MonoBehaviour
 			Debug.Log("[STEAM]: Lobby joined!");
 			if (SteamManager.Initialized)
 			{
-				var steamID = current_lobbyID;
-				if (SteamMatchmaking.GetLobbyOwner((CSteamID)steamID) == SteamUser.GetSteamID())
+				if (SteamMatchmaking.GetLobbyOwner((CSteamID)current_lobbyID) == SteamUser.GetSteamID())
 				{
 					return;
 				}
@@ -87,7 +86,7 @@ public class SteamAcceptInviteController : MonoBehaviour
 	private IEnumerator GoToLobbyAndJoinGame()
 	{
 		yield return new WaitForSeconds(1f);
-		if (SceneManagerHelper.ActiveSceneBuildIndex != 5)
+		if (SceneManagerHelper.ActiveSceneBuildIndex != (int)LoadingController.Scenes.LOBBY_SCENE)
 		{
 			lobbyActive = false;
 			LoadingController.LoadScene(LoadingController.Scenes.LOBBY_SCENE);
@@ -99,7 +98,7 @@ public class SteamAcceptInviteController : MonoBehaviour
 
 		while (!lobbyActive)
 		{
-			if (SceneManagerHelper.ActiveSceneBuildIndex == 5)
+			if (SceneManagerHelper.ActiveSceneBuildIndex == (int)LoadingController.Scenes.LOBBY_SCENE)
 			{
 				lobbyActive = true;
 			}
