@@ -4,7 +4,7 @@ using UnityEngine;
 using VivoxUnity;
 using Xunit;
 
-public class AreaHVoiceTests : GameTest
+public class VoiceTests : GameTest
 {
     /// <summary>The persistent managers object with Steam and the Vivox controller, run until the login is answered.</summary>
     private static OptionsModel LoggedInVoice(System.Action whileLoggingIn = null)

@@ -5,7 +5,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-public class AreaHSteamTests : GameTest
+public class SteamTests : GameTest
 {
     /// <summary>The persistent managers object with the Steam parts the first scene holds.</summary>
     private static GameObject Managers()

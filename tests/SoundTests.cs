@@ -7,8 +7,8 @@ using UnityEngine.AI;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
 
-/// <summary>What the scenes of area I hold, built as the engine would: fields set before Awake.</summary>
-static class AreaIScene
+/// <summary>What the scenes of the sound, ambience, level, camera and quality tests hold, built as the engine would: fields set before Awake.</summary>
+static class SoundScene
 {
     public static T Build<T>(string name, Action<T> setup) where T : Component
     {
@@ -64,16 +64,16 @@ static class AreaIScene
     }
 }
 
-public class AreaISoundTests : GameTest
+public class SoundTests : GameTest
 {
     [Fact]
     public void RoamingMusicGivesWayToThePuzzleSoundtrackAtTheMusicVolume()
     {
         Hub();
-        AudioClip first = AreaIScene.Clip("first", 60), hieroglyph = AreaIScene.Clip("hieroglyph", 30);
-        AudioClip afterHieroglyph = AreaIScene.Clip("afterHieroglyph", 60);
-        AudioSource roamingSource = AreaIScene.Source("Roaming"), puzzleSource = AreaIScene.Source("PuzzleMusic");
-        AudioSource otherSource = AreaIScene.Source("OtherMusic");
+        AudioClip first = SoundScene.Clip("first", 60), hieroglyph = SoundScene.Clip("hieroglyph", 30);
+        AudioClip afterHieroglyph = SoundScene.Clip("afterHieroglyph", 60);
+        AudioSource roamingSource = SoundScene.Source("Roaming"), puzzleSource = SoundScene.Source("PuzzleMusic");
+        AudioSource otherSource = SoundScene.Source("OtherMusic");
         var roaming = new GameObject("RoamingMusic").AddComponent<RoamingMusicController>();
         roaming.firstRoamingTrack = first;
         roaming.roamingAudioSource = roamingSource;
@@ -83,10 +83,10 @@ public class AreaISoundTests : GameTest
         music.soundtracksOfPuzzles = new[] { new SoundtrackModel { puzzleType = PuzzleTypes.HIEROGLYPH, audioClip = new[] { hieroglyph }, shouldLoop = true } };
         var water = new GameObject("WaterMusic").AddComponent<WaterPuzzleSoundtrackController>();
         water.audioSourceOfPuzzle = otherSource;
-        water.soundtracksOfPuzzles = new[] { new SoundtrackModel { puzzleType = PuzzleTypes.WATER, audioClip = new[] { AreaIScene.Clip("water", 30) } } };
+        water.soundtracksOfPuzzles = new[] { new SoundtrackModel { puzzleType = PuzzleTypes.WATER, audioClip = new[] { SoundScene.Clip("water", 30) } } };
         var theater = new GameObject("TheaterMusic").AddComponent<TheaterPuzzleSoundtrackController>();
         theater.audioSourceOfPuzzle = otherSource;
-        theater.soundtracksOfPuzzles = new[] { new SoundtrackModel { puzzleType = PuzzleTypes.THEATER, audioClip = new[] { AreaIScene.Clip("theater", 30) } } };
+        theater.soundtracksOfPuzzles = new[] { new SoundtrackModel { puzzleType = PuzzleTypes.THEATER, audioClip = new[] { SoundScene.Clip("theater", 30) } } };
         EngineLoop.Frame();
 
         // GameSceneController, half a second after the game starts.
@@ -107,7 +107,7 @@ public class AreaISoundTests : GameTest
         Assert.False(roamingSource.isPlaying);
         Assert.False(otherSource.isPlaying);
 
-        AreaIScene.MusicSlider(0.4f);
+        SoundScene.MusicSlider(0.4f);
         Assert.Equal(0.4f, puzzleSource.volume, 3);
 
         EventManager.TriggerEvent("PUZZLE_EVENT_PUZZLE_HAS_ENDED", (int)PuzzleTypes.HIEROGLYPH);
@@ -118,7 +118,7 @@ public class AreaISoundTests : GameTest
         Assert.Equal(0.4f, roamingSource.volume, 3);
 
         // The ended soundtrack no longer follows the option.
-        AreaIScene.MusicSlider(0.3f);
+        SoundScene.MusicSlider(0.3f);
         Assert.Equal(0f, puzzleSource.volume);
         Assert.Equal(0.3f, roamingSource.volume, 3);
     }
@@ -129,15 +129,15 @@ public class AreaISoundTests : GameTest
         Hub();
         var sounds = new GameObject("Sounds");
         var clips = sounds.AddComponent<SoundEffectTypes>();
-        clips.LIT_TORCH = AreaIScene.Clip("lit", 1);
-        clips.EXTINGUISH_TORCH = AreaIScene.Clip("extinguish", 1);
-        clips.PUZZLE_SOLVED = AreaIScene.Clip("solved", 2);
+        clips.LIT_TORCH = SoundScene.Clip("lit", 1);
+        clips.EXTINGUISH_TORCH = SoundScene.Clip("extinguish", 1);
+        clips.PUZZLE_SOLVED = SoundScene.Clip("solved", 2);
         sounds.AddComponent<OneShotAudioManager>();
-        AudioSource flatSource = AreaIScene.Source("2DAudio");
+        AudioSource flatSource = SoundScene.Source("2DAudio");
         flatSource.gameObject.AddComponent<OneShot2DAudioController>().audioSource = flatSource;
-        AudioSource hum = AreaIScene.Source("Hum");
+        AudioSource hum = SoundScene.Source("Hum");
         hum.gameObject.AddComponent<SoundEffectVolumeUpdater>();
-        var torch = AreaIScene.Build<InteractableTorches>("Torch", t =>
+        var torch = SoundScene.Build<InteractableTorches>("Torch", t =>
         {
             t.particles = new GameObject("Flames");
             t.torchLight = new GameObject("TorchLight");
@@ -149,7 +149,7 @@ public class AreaISoundTests : GameTest
         // The local player looks at the torch from two metres.
         var eyes = new GameObject("PlayerCamera").AddComponent<Camera>();
         eyes.transform.position = new Vector3(0f, 1f, 0f);
-        AreaIScene.Build<PlayerInteraction>("PlayerBody", p =>
+        SoundScene.Build<PlayerInteraction>("PlayerBody", p =>
         {
             p.camera = eyes;
             p.maxInteractionDistance = 10f;
@@ -169,7 +169,7 @@ public class AreaISoundTests : GameTest
         Assert.Equal(new[] { clips.LIT_TORCH, clips.EXTINGUISH_TORCH }, AudioSource.PlayedAtPoint.Select(p => p.clip));
         Assert.All(AudioSource.PlayedAtPoint, p => Assert.Equal((0.25f, torch.transform.position), (p.volume, p.position)));
 
-        AreaIScene.EffectsSlider(0.6f);
+        SoundScene.EffectsSlider(0.6f);
         Assert.Equal(0.6f, hum.volume);
         // PlayerController, when the partner's puzzle is solved.
         EventManager.TriggerEvent("soundPLAY_2D_AUDIO", new object[] { SoundEffectTypes.instance.PUZZLE_SOLVED });
@@ -192,18 +192,18 @@ public class AreaISoundTests : GameTest
     public void APlayerEnteringPlaysTheTriggerSoundOnceThenTheTriggerGoesOff()
     {
         Hub();
-        AudioSource source = AreaIScene.Source("Creak");
+        AudioSource source = SoundScene.Source("Creak");
         var trigger = new GameObject("CreakTrigger").AddComponent<SoundOnTriggerEnter>();
         trigger.audioSource = source;
-        trigger.audioClip = AreaIScene.Clip("creak", 1.5f);
+        trigger.audioClip = SoundScene.Clip("creak", 1.5f);
         EngineLoop.Frame();
 
         var crate = new GameObject("Crate");
         crate.AddComponent<BoxCollider>();
-        AreaIScene.Touch(trigger, crate);
+        SoundScene.Touch(trigger, crate);
         Assert.False(source.isPlaying);
-        AreaIScene.EffectsSlider(0.5f);
-        AreaIScene.Touch(trigger, AreaIScene.Player(false));
+        SoundScene.EffectsSlider(0.5f);
+        SoundScene.Touch(trigger, SoundScene.Player(false));
         Assert.True(source.isPlaying);
         Assert.Equal(0.5f, source.volume);
 
@@ -214,13 +214,13 @@ public class AreaISoundTests : GameTest
 
     static AdvancedSoundOnTriggerUtil Whisper(out AudioSource primary, out AudioSource followUp)
     {
-        primary = AreaIScene.Source("Whisper");
-        followUp = AreaIScene.Source("Scream");
+        primary = SoundScene.Source("Whisper");
+        followUp = SoundScene.Source("Scream");
         var util = new GameObject("WhisperTrigger").AddComponent<AdvancedSoundOnTriggerUtil>();
         util.randomAudioSource = primary.gameObject;
-        util.randomAudioClips = new[] { AreaIScene.Clip("whisper", 1) };
+        util.randomAudioClips = new[] { SoundScene.Clip("whisper", 1) };
         util.randomFollowUpAudioSource = followUp.gameObject;
-        util.followUpAudioClips = new[] { AreaIScene.Clip("scream", 1) };
+        util.followUpAudioClips = new[] { SoundScene.Clip("scream", 1) };
         return util;
     }
 
@@ -236,10 +236,10 @@ public class AreaISoundTests : GameTest
         util.maxTimeBeforeFollowUpAudio = 4f;
         EngineLoop.Frame();
 
-        AreaIScene.Touch(util, AreaIScene.Player(true));
+        SoundScene.Touch(util, SoundScene.Player(true));
         Assert.Single(primary.PlayedOneShots);
         Assert.Equal(0.25f, primary.volume * primary.PlayedOneShots[0].volume);
-        AreaIScene.EffectsSlider(0.5f);
+        SoundScene.EffectsSlider(0.5f);
         // The first clip ends after a second; the delay, counted from its start, is not over.
         EngineLoop.RunFor(2.5f);
         Assert.Empty(followUp.PlayedOneShots);
@@ -247,7 +247,7 @@ public class AreaISoundTests : GameTest
         Assert.Single(followUp.PlayedOneShots);
         Assert.Equal(0.5f, followUp.volume * followUp.PlayedOneShots[0].volume);
 
-        AreaIScene.Touch(util, AreaIScene.Player(true));
+        SoundScene.Touch(util, SoundScene.Player(true));
         EngineLoop.RunFor(5f);
         Assert.Single(primary.PlayedOneShots);
         Assert.Single(followUp.PlayedOneShots);
@@ -271,7 +271,7 @@ public class AreaISoundTests : GameTest
         EngineLoop.RunFor(5f);
         Assert.Empty(primary.PlayedOneShots);
 
-        AreaIScene.Touch(util, AreaIScene.Player(false));
+        SoundScene.Touch(util, SoundScene.Player(false));
         EngineLoop.RunFor(1.9f);
         Assert.Empty(primary.PlayedOneShots);
         EngineLoop.RunFor(0.2f);
@@ -287,21 +287,21 @@ public class AreaISoundTests : GameTest
     }
 }
 
-public class AreaIAmbienceTests : GameTest
+public class AmbienceTests : GameTest
 {
     [Fact]
     public void TheChessWindTurnsFromCalmToStormAndBackAndFallsSilentAtTheSpikes()
     {
         Hub();
         var wind = new GameObject("ChessWind").AddComponent<ChessPuzzleWindAudioController>();
-        wind.audioClipCalm = AreaIScene.Clip("calm", 20);
-        wind.audioClipStorm = AreaIScene.Clip("storm", 20);
-        wind.audioClipInside = AreaIScene.Clip("inside", 20);
-        wind.audioCalm = AreaIScene.Source("Calm");
-        wind.audioStorm = AreaIScene.Source("Storm");
-        wind.audioInside = AreaIScene.Source("Inside");
-        wind.generatorSource = AreaIScene.Source("Generator");
-        wind.generatorSource.clip = AreaIScene.Clip("generator", 20);
+        wind.audioClipCalm = SoundScene.Clip("calm", 20);
+        wind.audioClipStorm = SoundScene.Clip("storm", 20);
+        wind.audioClipInside = SoundScene.Clip("inside", 20);
+        wind.audioCalm = SoundScene.Source("Calm");
+        wind.audioStorm = SoundScene.Source("Storm");
+        wind.audioInside = SoundScene.Source("Inside");
+        wind.generatorSource = SoundScene.Source("Generator");
+        wind.generatorSource.clip = SoundScene.Clip("generator", 20);
         wind.generatorSource.loop = true;
         var dungeon = new GameObject("DungeonPuzzle");
         dungeon.AddComponent<PhotonView>();
@@ -313,7 +313,7 @@ public class AreaIAmbienceTests : GameTest
         EngineLoop.Frame();
 
         // The student leaving the dungeon solves it, and the first snow intensity follows at once.
-        AreaIScene.Touch(dungeonEnd, AreaIScene.Player(true));
+        SoundScene.Touch(dungeonEnd, SoundScene.Player(true));
         EngineLoop.RunFor(2.1f);
         Assert.True(wind.audioStorm.isPlaying);
         Assert.Equal(0.25f, wind.audioStorm.volume, 3);
@@ -326,7 +326,7 @@ public class AreaIAmbienceTests : GameTest
         EngineLoop.Frame();
         Assert.Equal(0.25f, wind.audioStorm.volume, 3);
 
-        AreaIScene.EffectsSlider(0.5f);
+        SoundScene.EffectsSlider(0.5f);
         EventManager.TriggerEvent("PUZZLE_EVENT_PLAYER_SOLVED_PUZZLE", new object[] { PuzzleTypes.CHESS });
         EngineLoop.RunFor(2.1f);
         Assert.True(wind.audioCalm.isPlaying);
@@ -334,7 +334,7 @@ public class AreaIAmbienceTests : GameTest
         Assert.False(wind.audioStorm.isPlaying);
 
         wind.generatorSource.Play();
-        EventManager.TriggerEvent("PUZZLE_EVENT_PLAYER_STEPPED_ON_START_PUZZLE_SLAB", PuzzleTypes.SPIKES, AreaIScene.Player(true));
+        EventManager.TriggerEvent("PUZZLE_EVENT_PLAYER_STEPPED_ON_START_PUZZLE_SLAB", PuzzleTypes.SPIKES, SoundScene.Player(true));
         EngineLoop.RunFor(3.1f);
         foreach (AudioSource source in new[] { wind.audioCalm, wind.audioStorm, wind.audioInside, wind.generatorSource })
         {
@@ -347,8 +347,8 @@ public class AreaIAmbienceTests : GameTest
     {
         Hub();
         var hallway = new GameObject("FinalHallway").AddComponent<FinalHallwayWindController>();
-        hallway.windSource = AreaIScene.Source("Wind");
-        hallway.windClip = AreaIScene.Clip("wind", 20);
+        hallway.windSource = SoundScene.Source("Wind");
+        hallway.windClip = SoundScene.Clip("wind", 20);
         hallway.snowstorm = new GameObject("Snowstorm");
         hallway.snowstorm.SetActive(false);
         EngineLoop.Frame();
@@ -362,7 +362,7 @@ public class AreaIAmbienceTests : GameTest
         EngineLoop.RunFor(1.5f);
         Assert.InRange(hallway.windSource.volume, 0.1f, 0.15f);
         // The slider moved while the wind rises: the fade ends there.
-        AreaIScene.EffectsSlider(0.05f);
+        SoundScene.EffectsSlider(0.05f);
         EngineLoop.RunFor(2f);
         Assert.True(hallway.windSource.isPlaying && hallway.windSource.loop);
         Assert.Equal(0.05f, hallway.windSource.volume);
@@ -377,7 +377,7 @@ public class AreaIAmbienceTests : GameTest
         var animator = model.AddComponent<Animator>();
         var end = new GameObject("ZombieEnd").transform;
         end.position = new Vector3(12f, 0f, 0f);
-        var zombie = AreaIScene.Build<WalkingZombieController>("ZombieTrigger", z =>
+        var zombie = SoundScene.Build<WalkingZombieController>("ZombieTrigger", z =>
         {
             z.destination = end;
             z.agent = agent;
@@ -389,7 +389,7 @@ public class AreaIAmbienceTests : GameTest
         Assert.False(model.activeSelf);
         Assert.Equal(6f, agent.speed);
 
-        AreaIScene.Touch(zombie, AreaIScene.Player(false));
+        SoundScene.Touch(zombie, SoundScene.Player(false));
         Assert.True(model.activeSelf);
         Assert.Equal((int)WalkingZombieController.ANIMATION.WALK, animator.GetInteger("state"));
         EngineLoop.RunFor(1f);
@@ -399,19 +399,19 @@ public class AreaIAmbienceTests : GameTest
         Assert.False(model.activeSelf);
         Assert.Equal(12f, model.transform.position.x, 3);
 
-        AreaIScene.Touch(zombie, AreaIScene.Player(true));
+        SoundScene.Touch(zombie, SoundScene.Player(true));
         Assert.False(model.activeSelf);
     }
 }
 
-public class AreaILevelTests : GameTest
+public class LevelTests : GameTest
 {
     static DynamicMeshModel Area(DynamicMeshArea area, bool shown, out GameObject[] meshes)
     {
         GameObject[] list = Enumerable.Range(0, 3).Select(i => new GameObject(area + " mesh " + i)).ToArray();
         foreach (GameObject mesh in list) mesh.SetActive(shown);
         meshes = list;
-        return AreaIScene.Build<DynamicMeshModel>(area.ToString(), m =>
+        return SoundScene.Build<DynamicMeshModel>(area.ToString(), m =>
         {
             m.area = area;
             m.linearMeshList = list;
@@ -439,12 +439,12 @@ public class AreaILevelTests : GameTest
         EventManager.StartListening("DYNAMIC_MESH_FILTER_AREA_STATE_UPDATED", updates.Add);
         EngineLoop.Frame();
 
-        AreaIScene.Touch(eyesTrigger, AreaIScene.Player(false));
+        SoundScene.Touch(eyesTrigger, SoundScene.Player(false));
         EngineLoop.RunFor(1f);
         Assert.All(entrance, m => Assert.True(m.activeSelf));
         Assert.Empty(updates);
 
-        AreaIScene.Touch(eyesTrigger, AreaIScene.Player(true));
+        SoundScene.Touch(eyesTrigger, SoundScene.Player(true));
         EngineLoop.Frame(0.05f);
         Assert.Equal(new[] { true, true, false }, entrance.Select(m => m.activeSelf));
         Assert.Equal(new[] { true, false, false }, eyes.Select(m => m.activeSelf));
@@ -469,9 +469,9 @@ public class AreaILevelTests : GameTest
         new GameObject("DynamicMesh").AddComponent<DynamicMeshController>().meshAreas = new[] { entranceModel, eyesModel };
         EngineLoop.Frame();
 
-        AreaIScene.Touch(AreaTrigger(DynamicMeshArea.EYES_PUZZLE), AreaIScene.Player(true));
+        SoundScene.Touch(AreaTrigger(DynamicMeshArea.EYES_PUZZLE), SoundScene.Player(true));
         EngineLoop.Frame(0.05f);
-        AreaIScene.Touch(AreaTrigger(DynamicMeshArea.ENTRANCE), AreaIScene.Player(true));
+        SoundScene.Touch(AreaTrigger(DynamicMeshArea.ENTRANCE), SoundScene.Player(true));
         EngineLoop.RunFor(1f);
         Assert.All(entrance, m => Assert.True(m.activeSelf));
         Assert.All(eyes, m => Assert.False(m.activeSelf));
@@ -480,10 +480,10 @@ public class AreaILevelTests : GameTest
 
         // The area's last mesh is already shown; a second toggle comes while the others are on their way.
         eyes[2].SetActive(true);
-        AreaIScene.Touch(AreaTrigger(DynamicMeshArea.EYES_PUZZLE), AreaIScene.Player(true));
+        SoundScene.Touch(AreaTrigger(DynamicMeshArea.EYES_PUZZLE), SoundScene.Player(true));
         EngineLoop.Frame(0.05f);
         Assert.Equal(DynamicMeshModel.MeshState.ENABLING, eyesModel.GetMeshState());
-        AreaIScene.Touch(AreaTrigger(DynamicMeshArea.EYES_PUZZLE), AreaIScene.Player(true));
+        SoundScene.Touch(AreaTrigger(DynamicMeshArea.EYES_PUZZLE), SoundScene.Player(true));
         EngineLoop.RunFor(1f);
         Assert.All(eyes, m => Assert.True(m.activeSelf));
         Assert.Equal(DynamicMeshModel.MeshState.ENABLED, eyesModel.GetMeshState());
@@ -500,15 +500,15 @@ public class AreaILevelTests : GameTest
         reenabler.ghostObjects = new[] { ghost.gameObject };
         EngineLoop.Frame();
 
-        AreaIScene.Touch(cleaner, AreaIScene.Player(false));
+        SoundScene.Touch(cleaner, SoundScene.Player(false));
         Assert.True(ghost.enabled);
-        AreaIScene.Touch(cleaner, AreaIScene.Player(true));
+        SoundScene.Touch(cleaner, SoundScene.Player(true));
         Assert.False(ghost.enabled);
-        AreaIScene.Touch(reenabler, AreaIScene.Player(false));
+        SoundScene.Touch(reenabler, SoundScene.Player(false));
         Assert.False(ghost.enabled);
-        AreaIScene.Touch(reenabler, AreaIScene.Player(true));
+        SoundScene.Touch(reenabler, SoundScene.Player(true));
         Assert.True(ghost.enabled);
-        AreaIScene.Touch(cleaner, AreaIScene.Player(true));
+        SoundScene.Touch(cleaner, SoundScene.Player(true));
         Assert.True(ghost.enabled);
     }
 
@@ -526,28 +526,28 @@ public class AreaILevelTests : GameTest
         EngineLoop.Frame();
         Assert.Equal(fog.fogColor, RenderSettings.fogColor);
 
-        GameObject partner = AreaIScene.Player(false), me = AreaIScene.Player(true);
-        AreaIScene.Touch(area, partner);
+        GameObject partner = SoundScene.Player(false), me = SoundScene.Player(true);
+        SoundScene.Touch(area, partner);
         Assert.False(sun.activeSelf);
-        AreaIScene.Touch(area, me);
+        SoundScene.Touch(area, me);
         Assert.True(sun.activeSelf);
-        AreaIScene.Touch(area, partner, "OnTriggerExit");
+        SoundScene.Touch(area, partner, "OnTriggerExit");
         Assert.True(sun.activeSelf);
-        AreaIScene.Touch(area, me, "OnTriggerExit");
+        SoundScene.Touch(area, me, "OnTriggerExit");
         Assert.False(sun.activeSelf);
-        AreaIScene.Touch(area, me, "OnTriggerStay");
+        SoundScene.Touch(area, me, "OnTriggerStay");
         Assert.True(sun.activeSelf);
     }
 }
 
-public class AreaICameraTests : GameTest
+public class CameraTests : GameTest
 {
     [Fact]
     public void EffectsAreOffDuringTheIntroFilmThenFollowTheGraphicsOptions()
     {
         Hub();
         var graphics = (GraphicsModel)ModelManager.instance.GetModel(GraphicsModel.ID);
-        AreaIScene.Options().SetBrightness(0.3f);
+        SoundScene.Options().SetBrightness(0.3f);
         var camera = new GameObject("PlayerCamera");
         camera.AddComponent<Camera>();
         camera.AddComponent<CameraEffectsController>();
@@ -584,7 +584,7 @@ public class AreaICameraTests : GameTest
     }
 }
 
-public class AreaIQualityTests : GameTest
+public class QualityTests : GameTest
 {
     [Fact]
     public void TheFpsTestLowersSettingsUntilTheFrameRateIsHighEnoughAndSavesThem()

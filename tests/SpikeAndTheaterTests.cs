@@ -7,8 +7,8 @@ using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
 
-/// <summary>Area G: the spike floor and the theater, run from their start to solved and to failed.</summary>
-public class AreaGSpikeAndTheaterTests : GameTest
+/// <summary>The spike floor and the theater, run from their start to solved and to failed.</summary>
+public class SpikeAndTheaterTests : GameTest
 {
     // ---------------------------------------------------------------- shared scene parts
 
@@ -71,7 +71,7 @@ public class AreaGSpikeAndTheaterTests : GameTest
         return door;
     }
 
-    /// <summary>The fader is area D's: raise the event that PlayerController named in its fade-out, as the fader does.</summary>
+    /// <summary>The fader is not built here: raise the event that PlayerController named in its fade-out, as the fader does.</summary>
     private static void FadeOutEnds(List<object[]> fadeOuts)
     {
         EventManager.TriggerEvent((string)fadeOuts.Last()[0]);

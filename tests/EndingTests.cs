@@ -5,9 +5,9 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>Area D: checkpoints and notifications, the escape ending, the game-over scene with retry,
+/// <summary>Checkpoints and notifications, the escape ending, the game-over scene with retry,
 /// and the outro lines.</summary>
-public class AreaDEndingTests : AreaDTest
+public class EndingTests : GameSceneTest
 {
     static GameObject Panel(string name, Transform parent = null)
     {

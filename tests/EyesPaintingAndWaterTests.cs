@@ -7,10 +7,10 @@ using Xunit;
 using Valve = WaterPuzzleController.VALVE_COLORS;
 
 /// <summary>
-/// Puzzles I: each puzzle is started from its slab by a "Player"-tagged object and played through the
+/// Each puzzle is started from its slab by a "Player"-tagged object and played through the
 /// game's own classes to solved and to failed or game over, on this client in a room with the partner.
 /// </summary>
-public class AreaEPuzzleTests : GameTest
+public class EyesPaintingAndWaterTests : GameTest
 {
     // Every event of interest heard since the scene was built, in order.
     readonly List<KeyValuePair<string, object[]>> heard = new List<KeyValuePair<string, object[]>>();

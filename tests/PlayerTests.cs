@@ -3,8 +3,8 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area D: what the game scene holds for the player, and the tests' shared steps.</summary>
-public abstract class AreaDTest : GameTest
+/// <summary>What the game scene holds for the player, and the tests' shared steps.</summary>
+public abstract class GameSceneTest : GameTest
 {
     /// <summary>The game scene's managers object: the hub, the one-shot audio and its clips.</summary>
     protected static void Managers()
@@ -142,9 +142,9 @@ public abstract class AreaDTest : GameTest
     }
 }
 
-/// <summary>Area D: the player (fade and teleport, using things, pickups and slots, doors, inspecting,
+/// <summary>The player (fade and teleport, using things, pickups and slots, doors, inspecting,
 /// movement).</summary>
-public class AreaDPlayerTests : AreaDTest
+public class PlayerTests : GameSceneTest
 {
     [Fact]
     public void TeleportFadesOutMovesThePlayerWhileBlackAndFadesBackIn()

@@ -8,8 +8,8 @@ using UnityEngine.UI;
 using Xunit;
 using Scenes = LoadingController.Scenes;
 
-/// <summary>Area C: connection tracking, main menu, lobby (server list, join, create, random), room screen, roles and checkpoints.</summary>
-public class AreaCLobbyTests : GameTest
+/// <summary>Connection tracking, main menu, lobby (server list, join, create, random), room screen, roles and checkpoints.</summary>
+public class LobbyTests : GameTest
 {
     // ---------------------------------------------------------------- scene building
 

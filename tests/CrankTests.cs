@@ -2,9 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Area D: the crank handles (Handle, HandleController, RotationManager, MouseTexture) and inspecting an
+/// <summary>The crank handles (Handle, HandleController, RotationManager, MouseTexture) and inspecting an
 /// object up close (SimpleInspectUtillity).</summary>
-public class AreaDCrankTests : AreaDTest
+public class CrankTests : GameSceneTest
 {
     /// <summary>A crank as a scene holds it: the usable body, its camera view, and the turning handle behind it.</summary>
     static HandleController Crank()

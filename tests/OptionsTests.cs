@@ -13,8 +13,8 @@ using UnityStandardAssets.ImageEffects;
 using Xunit;
 using Scenes = LoadingController.Scenes;
 
-/// <summary>Issue 3: saved models, scene changes, splash/info screens, options screens, keybindings, menu input and sounds.</summary>
-public class AreaBOptionsTests : GameTest
+/// <summary>Saved models, scene changes, splash/info screens, options screens, keybindings, menu input and sounds.</summary>
+public class OptionsTests : GameTest
 {
     const string KB = "KeyboardAndMouse";
     const string PAD = "Windows_Gamepad";

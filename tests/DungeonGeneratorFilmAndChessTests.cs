@@ -5,10 +5,10 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// Area F: the dungeon maze, the generator with its barometer, the film projector and the chess
+/// The dungeon maze, the generator with its barometer, the film projector and the chess
 /// puzzle, each built as the game scene holds it and run from its start slab or interaction.
 /// </summary>
-public class AreaFPuzzleTests : GameTest
+public class DungeonGeneratorFilmAndChessTests : GameTest
 {
     readonly Dictionary<string, List<object[]>> heard = new Dictionary<string, List<object[]>>();
     GameObject player;
@@ -197,7 +197,7 @@ public class AreaFPuzzleTests : GameTest
     }
 
     [Fact]
-    public void AreaFBarometerHitsLightTheGeneratorAndTheCrankRestoresPower()
+    public void BarometerHitsLightTheGeneratorAndTheCrankRestoresPower()
     {
         Scene();
         BuildGeneratorRoom();
@@ -249,7 +249,7 @@ public class AreaFPuzzleTests : GameTest
     // ---- film projector ----
 
     [Fact]
-    public void AreaFReelInSlotCrankedAndPlayedRunsTheFilmOnce()
+    public void ReelInSlotCrankedAndPlayedRunsTheFilmOnce()
     {
         Scene();
         BuildGeneratorRoom();
@@ -455,7 +455,7 @@ public class AreaFPuzzleTests : GameTest
     }
 
     [Fact]
-    public void AreaFChessUnderFrostIsSolvedAfterAWrongMoveResetsTheBoard()
+    public void ChessUnderFrostIsSolvedAfterAWrongMoveResetsTheBoard()
     {
         Scene();
         BuildGeneratorRoom();
@@ -524,7 +524,7 @@ public class AreaFPuzzleTests : GameTest
     }
 
     [Fact]
-    public void AreaFChessBoardIsCheckedOnlyWhenTheMoveBudgetRunsOutAndThenResets()
+    public void ChessBoardIsCheckedOnlyWhenTheMoveBudgetRunsOutAndThenResets()
     {
         Scene();
         BuildGeneratorRoom();
@@ -652,7 +652,7 @@ public class AreaFPuzzleTests : GameTest
     }
 
     [Fact]
-    public void AreaFDungeonLeversMoveGatesTheChandelierLightsTheMapAndTheRoamerSolvesIt()
+    public void DungeonLeversMoveGatesTheChandelierLightsTheMapAndTheRoamerSolvesIt()
     {
         Scene(0);
         BuildDungeon();
@@ -690,7 +690,7 @@ public class AreaFPuzzleTests : GameTest
     }
 
     [Fact]
-    public void AreaFDungeonRedLeverEasterEggCostsPerfectPlayAndOnlyTheRoamerEndsIt()
+    public void DungeonRedLeverEasterEggCostsPerfectPlayAndOnlyTheRoamerEndsIt()
     {
         Scene(0);
         BuildDungeon();

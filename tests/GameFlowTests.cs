@@ -6,9 +6,9 @@ using UnityEngine.UI;
 using UnityEngine.Video;
 using Xunit;
 
-/// <summary>Area D: starting the game scene together, the intro film, the game-over timer, the game-over
+/// <summary>Starting the game scene together, the intro film, the game-over timer, the game-over
 /// scene and retry, the pause menu, notifications, checkpoints and the escape ending.</summary>
-public class AreaDGameFlowTests : AreaDTest
+public class GameFlowTests : GameSceneTest
 {
     GameSceneController scene;
     SpawnController spawner;
