@@ -19,7 +19,7 @@ public class SteamTests : GameTest
 
     private static void ConnectToPhoton()
     {
-        PhotonNetwork.ConnectUsingSettings("1.9.1");
+        PhotonNetwork.ConnectUsingSettings(GameInfo.GAME_VERSION);
         EngineLoop.Frames(3);
     }
 

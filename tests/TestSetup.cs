@@ -24,7 +24,7 @@ public abstract class GameTest : IDisposable
     /// <summary>This client in a two-player room, as the master (the partner joins it) or as the joining client.</summary>
     protected static void InRoom(bool master)
     {
-        PhotonNetwork.ConnectUsingSettings("1.9.1");
+        PhotonNetwork.ConnectUsingSettings(GameInfo.GAME_VERSION);
         EngineLoop.Frames(3);
         if (master)
         {

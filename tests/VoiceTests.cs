@@ -22,7 +22,7 @@ public class VoiceTests : GameTest
 
     private static void JoinRoom(string name)
     {
-        PhotonNetwork.ConnectUsingSettings("1.9.1");
+        PhotonNetwork.ConnectUsingSettings(GameInfo.GAME_VERSION);
         EngineLoop.Frames(3);
         PhotonNetwork.CreateRoom(name, new RoomOptions { MaxPlayers = 2 }, null);
         EngineLoop.Frames(3);
@@ -39,7 +39,7 @@ public class VoiceTests : GameTest
     public void VoiceLogsInAndOpensTheRoomsChannelWithTheOptionsVolumeAndMicrophone()
     {
         // The room is joined while the login is still being answered: its channel opens once logged in.
-        PhotonNetwork.ConnectUsingSettings("1.9.1");
+        PhotonNetwork.ConnectUsingSettings(GameInfo.GAME_VERSION);
         EngineLoop.Frames(3);
         var options = LoggedInVoice(() => PhotonNetwork.CreateRoom("Crypt", new RoomOptions { MaxPlayers = 2 }, null));
         Assert.Contains("Error: [Vivox Voice Controller]: Cannot join a channel when not logged in.", EngineLoop.Log);
