@@ -512,11 +512,6 @@ internal static class PhotonServer
         return room;
     }
 
-    internal static GameObject InstantiateRemote(string prefabName, Vector3 position, Quaternion rotation)
-    {
-        return Instantiate(prefabName, position, rotation, LastRemotePlayer("InstantiateRemote"));
-    }
-
     #endregion
 
     #region Views

@@ -34,12 +34,6 @@ public static class PhotonStandIn
         return PhotonServer.AddRoom(roomName, options, playerNickNames);
     }
 
-    // PhotonNetwork.Instantiate as done by the last other player in the current room.
-    public static GameObject InstantiateRemote(string prefabName, Vector3 position, Quaternion rotation)
-    {
-        return PhotonServer.InstantiateRemote(prefabName, position, rotation);
-    }
-
     // An RPC from the partner arrives for the view with this id.
     public static void ReceiveRpc(int viewId, string methodName, params object[] args)
     {

@@ -81,9 +81,6 @@ namespace Steamworks
         // Whether a Steam client is there for SteamAPI.Init to find (true unless a test says otherwise).
         public static bool SteamClientRunning { get; set; }
 
-        // Whether SteamAPI.Init has succeeded and Shutdown has not been called since.
-        public static bool Initialized { get { return initialized; } }
-
         // The signed-in user's id and name.
         public static ulong LocalSteamId { get; set; }
         public static string PersonaName { get; set; }

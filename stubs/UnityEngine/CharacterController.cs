@@ -17,8 +17,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
-        public Vector3 moveDirection { get; internal set; }
-        public float moveLength { get; internal set; }
 
         public GameObject gameObject
         {
@@ -135,9 +133,7 @@ namespace UnityEngine
                 controller = this,
                 collider = ground,
                 point = feet,
-                normal = Vector3.up,
-                moveDirection = motion.normalized,
-                moveLength = motion.magnitude
+                normal = Vector3.up
             };
             foreach (MonoBehaviour mb in gameObject.GetComponents<MonoBehaviour>())
             {

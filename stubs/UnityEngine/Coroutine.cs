@@ -1,6 +1,6 @@
 // Stand-in for the game engine's coroutines and yield instructions: a coroutine runs to its first yield
 // when started and resumes in the frame loop (null: next frame; WaitForSeconds: once that much frame
-// time has passed; WaitForEndOfFrame: after LateUpdate; WaitUntil; nested routines).
+// time has passed; WaitForEndOfFrame: after LateUpdate; nested routines).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,40 +23,6 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction
     {
-    }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current
-        {
-            get { return null; }
-        }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public void Reset()
-        {
-        }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !predicate(); }
-        }
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -127,7 +93,6 @@ namespace UnityEngine
                 if (nested != null)
                 {
                     stack.Push(nested);
-                    if (nested is CustomYieldInstruction) return;
                     continue;
                 }
                 waitingOn = y;

@@ -473,11 +473,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public bool CompareTag(string otherTag)
-        {
-            return tag == otherTag;
-        }
-
         public static GameObject Find(string name)
         {
             string[] path = name.Trim('/').Split('/');
@@ -554,7 +549,6 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>() { return owner.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return owner.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return owner.GetComponentInParent<T>(); }
-        public bool CompareTag(string otherTag) { return owner.tag == otherTag; }
     }
 
     public class Behaviour : Component
