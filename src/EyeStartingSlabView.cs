@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 
 /// <summary>
 /// The slab starts the puzzle once, and only after a walkie-talkie pickup has been heard.
